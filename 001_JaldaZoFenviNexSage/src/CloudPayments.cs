@@ -1,0 +1,3 @@
+using Newtonsoft.Json;
+using System.Data.SqlClient;
+using System.Text;

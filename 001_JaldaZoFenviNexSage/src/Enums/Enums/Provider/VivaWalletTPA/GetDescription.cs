@@ -1,0 +1,7 @@
+namespace Enums.Enums.Provider.VivaWalletTPA
+{
+    class GetDescription
+    {
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Shift4 {
+    public static class Shift4ReceiptDefaults
+    {
+        public const int PaxColumns = 29;
+    }
+}

@@ -1,0 +1,7 @@
+namespace JaldaZo.FenviNex.Sage.Models.MbWay.Sibs
+{
+    public enum PaymentStatus
+    {
+        PAID, UNPAID, CANC, UNKN
+    }
+}

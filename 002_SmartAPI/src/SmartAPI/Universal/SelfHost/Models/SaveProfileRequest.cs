@@ -1,0 +1,7 @@
+namespace SmartAPI.Universal.SelfHost.Models
+{
+    public class SaveProfileRequest
+    {
+        public string Json { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Globalization;
+
+namespace VelvaTo.SQLite.CustomAttributes
+{
+    [AttributeUsage(AttributeTargets.Property, Inherited = false, AllowMultiple = false)]
+    public class FormatAttribute : Attribute
+    {
+        public string Format { get; }
+        public FormatAttribute(string format)
+        {
+            Format = $"#,0.0000 {CultureInfo.CurrentCulture.NumberFormat.CurrencySymbol}";
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VelvaTo.SQLite.Interfaces
+{
+    public interface ILicensing<T> : VelvaTo.Core.Interfaces.ILicensing<T>
+    {
+        ISmartApp SmartApp { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VelvaTo.SQLServer.Interfaces
+{
+    public interface ILicensing<T> : Core.Interfaces.ILicensing<T>
+    {
+        ISmartApp SmartApp { get; set; }
+    }
+}
