@@ -45,6 +45,8 @@ namespace VelvaTo.DataProvider
             if (smartResponse?.Status == HttpStatusCode.OK)
             {
                 SmartApp = smartResponse.Data as ISmartApp;
+                SmartApp.xAPIKeys.AddRange(xAPIKeys);
+                SmartApp.displayErrors = displayErrors;
                 SmartApp.Init(smartAppInitParameters);
                 return;
             }
@@ -60,6 +62,8 @@ namespace VelvaTo.DataProvider
                 if (boleanResponse != DialogResult.OK) return;
 
                 SmartApp = configForm.SmartApp;
+                SmartApp.xAPIKeys.AddRange(xAPIKeys);
+                SmartApp.displayErrors = displayErrors;
                 SmartApp.Init(smartAppInitParameters);
             }
         }

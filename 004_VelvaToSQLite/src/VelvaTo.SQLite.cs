@@ -89,7 +89,7 @@ namespace VelvaTo.SQLite
         {
             var assemblyName = Assembly.GetExecutingAssembly().GetName();
 
-            string appPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string appPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
 
             return Path.Combine(appPath, assemblyName.Name + ".xml");
         }
@@ -309,7 +309,7 @@ namespace VelvaTo.SQLite
         public FrameworkControllers FrameworkControllers { get; set; }
         public WebAPIController WebAPI { get; set; }
         public ConfigController Config { get; set; }
-        public ILicensing<Core.Models.License> Licensing { get; set; }
+        public Interfaces.ILicensing<Core.Models.License> Licensing { get; set; }
         public LicenseSettings LicenseSettings { get; set; }
         public LogController LogController { get; set; }
         public DatabaseTypeUniversal DatabaseType { get; set; } = DatabaseTypeUniversal.SQLite;
@@ -368,6 +368,7 @@ namespace VelvaTo.SQLite
             LogController.DoConfigNLogWriteToFile();
 
             DTO = new SQLUtility(this);
+            HttpUtility = new HTTPUtility();
 
             if (extensibility)
             {
@@ -529,7 +530,7 @@ namespace VelvaTo.SQLite
         {
             try
             {
-                _connectionString = "Data Source=" + ((ConfigParameters)Parameters).PathToDatabase + ";Version=3;";
+                _connectionString = "Data Source=" + ((Models.ConfigParameters)Parameters).PathToDatabase + ";Version=3;";
 
                 LicenseSettings = LicenseUtility.LicenseSettings.FirstOrDefault(x => x.AppName == _appName);
                 if (LicenseSettings == null)

@@ -101,6 +101,7 @@ namespace VelvaTo.SQLServer
             LogController.SetupNLog();
             LogController.DoConfigNLogWriteToFile();
             DTO = new SQLUtility(this);
+            HttpUtility = new HTTPUtility();
 
             if (extensibility)
             {

@@ -6,6 +6,7 @@ namespace JaldaZo.FenviNex.Sage.Enums
     {
         public enum Provider
         {
+            NoneOrFail = -1,
             [Description("<< Selecione o Provedor >>")]
             None,
             [Description("Easypay - MbWay")]
@@ -63,6 +64,7 @@ namespace JaldaZo.FenviNex.Sage.Enums
         }
         public enum TpaPeriodState
         {
+            NoneOrFail = -1,
             [Description("Abertura de Periodo")]
             Open,
             [Description("Fecho de Periodo")]
@@ -72,6 +74,15 @@ namespace JaldaZo.FenviNex.Sage.Enums
         {
             Merchant,
             Client
+        }
+
+        public enum PreAuthStatus
+        {
+        }
+
+        public enum DefaultKeyboardMode
+        {
+            Numeric
         }
     }
 }

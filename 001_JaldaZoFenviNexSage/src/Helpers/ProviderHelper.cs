@@ -133,7 +133,7 @@ namespace JaldaZo.FenviNex.Sage.Helpers
                             MBWaySettingsModel settingsModel = (MBWaySettingsModel)profile;
                             MBWaySelect mBWaySelect = new MBWaySelect();
                             IMBWay pdq = mBWaySelect.MbWayProvider(settingsModel, smartApp);
-                            PaymentResponseModel response = pdq.RequestPayment(settingsModel.APIKey, settingsModel.AccountID, settingsModel.AccountReceiveID, transactionAmount.ToString(), customer, Guid.NewGuid().ToString(),"TRN", false, null);
+                            PaymentResponseModel response = pdq.RequestPayment(settingsModel.APIKey, settingsModel.AccountID, settingsModel.AccountReceiveID, transactionAmount.ToString(), customer, Guid.NewGuid().ToString(),"TRN", false, JsonConvert.SerializeObject(settingsModel));
                             result.Success = response != null && response.Success;
                             result.Message = response?.CodeDescription;
                         }
@@ -154,7 +154,7 @@ namespace JaldaZo.FenviNex.Sage.Helpers
                                     result = tpaPtd.Receive(tpaSettings, transactionAmount.EuroToCent(), ref closed, txId, txSecurityCode, null, (short)tpaSettings.TenderID, null);
                                     break;
                                 case "IN":
-                                    result = tpaPtd.Refund(tpaSettings, transactionAmount.EuroToCent(), txId, txSecurityCode, null, string.Empty, string.Empty, string.Empty, (short)tpaSettings.TenderID, null, ((dynamic)customData).ToString());
+                                    result = tpaPtd.Release(tpaSettings, transactionAmount.EuroToCent(), txId, txSecurityCode, null, string.Empty, string.Empty, string.Empty, (short)tpaSettings.TenderID, null, ((dynamic)customData).ToString());
                                     break;
                             }
 
@@ -225,7 +225,7 @@ namespace JaldaZo.FenviNex.Sage.Helpers
             string merchantReceipt = string.Empty;
             try
             {
-                IProviderSettings profile = new ProviderHelper(smartApp).ReadProfilesDataBase(offline).Profiles.Find(x => x.ProfileName == profileName);
+                IProviderSettings profile = new ProviderHelper(smartApp).ReadProfilesDataBase(offline).Profiles.Find(x => x.ProfileName == profileName || x.ID == profileName);
                 if (profile == null)
                 {
                     smartApp.Logger.Warn("PerformPeriod - Não foi possível carregar o profile: " + profileName + " , no sistema");
@@ -639,7 +639,7 @@ namespace JaldaZo.FenviNex.Sage.Helpers
                         var useLegacyPrinting = merchantTicket.ToLowerInvariant().Contains("completo");
                         if (!printMerchantReceipt && !useLegacyPrinting) continue;
 #pragma warning disable CS0618 // Type or member is obsolete
-                        result = PrinterHelper.PrintTextUsingWindowsPrinting(printer, merchantTicket, print: false);
+                        result = PrinterHelper.PrintTextUsingWindowsPrinting(printer, merchantTicket);
 #pragma warning restore CS0618 // Type or member is obsolete
                         break;
                     case Enums.Enums.TicketKind.Client:
@@ -774,19 +774,19 @@ namespace JaldaZo.FenviNex.Sage.Helpers
             providerSettings.Workstations = p1 != null ? p1.Workstations : null;
 
             profileContainer.Profiles.Add(providerSettings);
-            var profiles = JsonConvert.SerializeObject(profileContainer, new ProviderSettingsConverter());
-            var query = "SELECT ProviderType,ProfileData FROM SD_Cashless_Settings WHERE ProviderType = @p2 AND ProfileData = @p3";
+            var profiles = JsonConvert.SerializeObject(new ProfileContainer() { Profiles = { providerSettings } }, new ProviderSettingsConverter());
+            var query = "SELECT ProviderType,ProfileData FROM SD_Cashless_Settings WHERE ProviderType = @p2 AND ProfileName = @p3";
 
-            if (Convert.ToInt32(smartApp.DTO.ExecuteScalar(query, 15, new[] {
+            if (smartApp.DTO.ExecuteScalar(query, 15, new[] {
                 smartApp.DTO.CreateParameter("@p2",providerSettings.ProviderType.ToString(),System.Data.DbType.String ),
                 smartApp.DTO.CreateParameter("@p3",profileName,System.Data.DbType.String ),
-            })) == 0)
+            }) == null)
             {
-                query = "INSERT INTO SD_Cashless_Settings (ProviderType,ProfileData) VALUES (@p2,@p3)";
+                query = "INSERT INTO SD_Cashless_Settings (ProviderType,ProfileName,ProfileData) VALUES (@p2,@p3,@p4)";
             }
             else
             {
-                query = "UPDATE SD_Cashless_Settings SET ProfileData=@p2 , ProviderType = @p3 WHERE ProviderType = @p3 AND ProfileName = @p2";
+                query = "UPDATE SD_Cashless_Settings SET ProfileData=@p4 , ProviderType = @p2 WHERE ProviderType = @p2 AND ProfileName = @p3";
             }
 
             return smartApp.DTO.ExecuteCommandCommandWithAffectedRows(query, 15, new[] {
@@ -799,7 +799,7 @@ namespace JaldaZo.FenviNex.Sage.Helpers
         public bool DeleteProvider(string profileName, bool offline)
         {
             var profileContainer = ReadProfilesDataBase(offline);
-            var p1 = profileContainer.Profiles.FirstOrDefault(x => x.ProfileName == profileName);
+            var p1 = profileContainer.Profiles.FirstOrDefault(x => x.ProfileName == profileName || x.ID == profileName);
             if (p1 != null)
             {
                 profileContainer.Profiles.Remove(p1);
@@ -813,7 +813,7 @@ namespace JaldaZo.FenviNex.Sage.Helpers
 
             return smartApp.DTO.ExecuteCommandCommandWithAffectedRows(query, 15, new[] {
                 smartApp.DTO.CreateParameter("@p2",p1.ProviderType.ToString(),System.Data.DbType.String ),
-                smartApp.DTO.CreateParameter("@p3",profileName,System.Data.DbType.String ),
+                smartApp.DTO.CreateParameter("@p3",p1.ProfileName,System.Data.DbType.String ),
                 smartApp.DTO.CreateParameter("@p4",profiles,System.Data.DbType.String )
             }) > 0;
         }

@@ -51,7 +51,7 @@ namespace JaldaZo.FenviNex.Sage.IfthenPayMBWSoap
             }
             set {
                 this.idPedidoField = value;
-                this.RaisePropertyChanged(App.Records.StringDecoder.GetString(32410));
+                this.RaisePropertyChanged(global::App.Records.StringDecoder.GetString(32410));
             }
         }
         
@@ -63,7 +63,7 @@ namespace JaldaZo.FenviNex.Sage.IfthenPayMBWSoap
             }
             set {
                 this.valorField = value;
-                this.RaisePropertyChanged(App.Records.StringDecoder.GetString(32427));
+                this.RaisePropertyChanged(global::App.Records.StringDecoder.GetString(32427));
             }
         }
         
@@ -75,7 +75,7 @@ namespace JaldaZo.FenviNex.Sage.IfthenPayMBWSoap
             }
             set {
                 this.codigoMoedaField = value;
-                this.RaisePropertyChanged(App.Records.StringDecoder.GetString(32438));
+                this.RaisePropertyChanged(global::App.Records.StringDecoder.GetString(32438));
             }
         }
         
@@ -87,7 +87,7 @@ namespace JaldaZo.FenviNex.Sage.IfthenPayMBWSoap
             }
             set {
                 this.estadoField = value;
-                this.RaisePropertyChanged(App.Records.StringDecoder.GetString(32461));
+                this.RaisePropertyChanged(global::App.Records.StringDecoder.GetString(32461));
             }
         }
         
@@ -99,7 +99,7 @@ namespace JaldaZo.FenviNex.Sage.IfthenPayMBWSoap
             }
             set {
                 this.dataHoraField = value;
-                this.RaisePropertyChanged(App.Records.StringDecoder.GetString(32474));
+                this.RaisePropertyChanged(global::App.Records.StringDecoder.GetString(32474));
             }
         }
         
@@ -111,7 +111,7 @@ namespace JaldaZo.FenviNex.Sage.IfthenPayMBWSoap
             }
             set {
                 this.msgDescricaoField = value;
-                this.RaisePropertyChanged(App.Records.StringDecoder.GetString(32491));
+                this.RaisePropertyChanged(global::App.Records.StringDecoder.GetString(32491));
             }
         }
         
@@ -172,7 +172,7 @@ namespace JaldaZo.FenviNex.Sage.IfthenPayMBWSoap
             }
             set {
                 this.idPedidoField = value;
-                this.RaisePropertyChanged(App.Records.StringDecoder.GetString(32410));
+                this.RaisePropertyChanged(global::App.Records.StringDecoder.GetString(32410));
             }
         }
         
@@ -184,7 +184,7 @@ namespace JaldaZo.FenviNex.Sage.IfthenPayMBWSoap
             }
             set {
                 this.estadoField = value;
-                this.RaisePropertyChanged(App.Records.StringDecoder.GetString(32461));
+                this.RaisePropertyChanged(global::App.Records.StringDecoder.GetString(32461));
             }
         }
         
@@ -196,7 +196,7 @@ namespace JaldaZo.FenviNex.Sage.IfthenPayMBWSoap
             }
             set {
                 this.dataHoraPedidoRegistadoField = value;
-                this.RaisePropertyChanged(App.Records.StringDecoder.GetString(32516));
+                this.RaisePropertyChanged(global::App.Records.StringDecoder.GetString(32516));
             }
         }
         
@@ -208,7 +208,7 @@ namespace JaldaZo.FenviNex.Sage.IfthenPayMBWSoap
             }
             set {
                 this.dataHoraPedidoAtualizadoField = value;
-                this.RaisePropertyChanged(App.Records.StringDecoder.GetString(32563));
+                this.RaisePropertyChanged(global::App.Records.StringDecoder.GetString(32563));
             }
         }
         
@@ -220,7 +220,7 @@ namespace JaldaZo.FenviNex.Sage.IfthenPayMBWSoap
             }
             set {
                 this.msgDescricaoField = value;
-                this.RaisePropertyChanged(App.Records.StringDecoder.GetString(32491));
+                this.RaisePropertyChanged(global::App.Records.StringDecoder.GetString(32491));
             }
         }
         
@@ -280,7 +280,7 @@ namespace JaldaZo.FenviNex.Sage.IfthenPayMBWSoap
             }
             set {
                 this.estadoPedidosField = value;
-                this.RaisePropertyChanged(App.Records.StringDecoder.GetString(32612));
+                this.RaisePropertyChanged(global::App.Records.StringDecoder.GetString(32612));
             }
         }
         
@@ -292,7 +292,7 @@ namespace JaldaZo.FenviNex.Sage.IfthenPayMBWSoap
             }
             set {
                 this.estadoField = value;
-                this.RaisePropertyChanged(App.Records.StringDecoder.GetString(32461));
+                this.RaisePropertyChanged(global::App.Records.StringDecoder.GetString(32461));
             }
         }
         
@@ -304,7 +304,7 @@ namespace JaldaZo.FenviNex.Sage.IfthenPayMBWSoap
             }
             set {
                 this.dataHoraField = value;
-                this.RaisePropertyChanged(App.Records.StringDecoder.GetString(32474));
+                this.RaisePropertyChanged(global::App.Records.StringDecoder.GetString(32474));
             }
         }
         
@@ -316,7 +316,7 @@ namespace JaldaZo.FenviNex.Sage.IfthenPayMBWSoap
             }
             set {
                 this.msgDescricaoField = value;
-                this.RaisePropertyChanged(App.Records.StringDecoder.GetString(32491));
+                this.RaisePropertyChanged(global::App.Records.StringDecoder.GetString(32491));
             }
         }
         

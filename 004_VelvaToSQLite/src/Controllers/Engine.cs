@@ -69,7 +69,7 @@ namespace VelvaTo.SQLite.Controllers
         public SmartResponse Initialize(object parameters)
         {
             SmartResponse result = null;
-            var parameterInfo = (ConfigParameters)parameters;
+            var parameterInfo = (Models.ConfigParameters)parameters;
 
             try
             {
@@ -194,7 +194,7 @@ namespace VelvaTo.SQLite.Controllers
                         if (SmartApp.IsInitialized)
                         {
                             var licensingController = new LicensingController(SmartApp, false);
-                            licensingController.Init(true, hideMessages: true);
+                            licensingController.Init(true);
                         }
                     }
                     catch (Exception ex)

@@ -29,7 +29,7 @@ namespace VelvaTo.SQLite.Controllers
                 { "Authorization", $"Bearer {token.Token}" }
             };
 
-            string result = HTTPUtility.EXECUTE(Url + "/license.php", $"key={key}&secret={LicenseUtility.GetSecretKey(appName)}&ip={fiscalNumber}", "POST", "", Headers, out string errorType, out string errorDescription, timeoutMilliseconds: 20000);
+            string result = HTTPUtility.EXECUTE(Url + "/license.php", $"key={key}&secret={LicenseUtility.GetSecretKey(appName)}&ip={fiscalNumber}", "POST", "", Headers, out string errorType, out string errorDescription, string.Empty, "application/json", 20000);
 
             if (!string.IsNullOrWhiteSpace(errorType) || !string.IsNullOrWhiteSpace(errorDescription))
                 return null;
@@ -60,7 +60,7 @@ namespace VelvaTo.SQLite.Controllers
                 { "Authorization", $"Bearer {token.Token}" }
             };
 
-            string result = HTTPUtility.EXECUTE(Url + "/license_ucpn.php", $"key={key}&secret={LicenseUtility.GetSecretKey(appName)}&ip={fiscalNumber}&notes={notes}", "POST", "", Headers, out string errorType, out string errorDescription, timeoutMilliseconds: 20000);
+            string result = HTTPUtility.EXECUTE(Url + "/license_ucpn.php", $"key={key}&secret={LicenseUtility.GetSecretKey(appName)}&ip={fiscalNumber}&notes={notes}", "POST", "", Headers, out string errorType, out string errorDescription, string.Empty, "application/json", 20000);
 
             if (!string.IsNullOrWhiteSpace(errorType) || !string.IsNullOrWhiteSpace(errorDescription))
             {

@@ -43,6 +43,11 @@ namespace VelvaTo.SQLite.Controllers
         public static string DefaultPropertyValue = nameof(NLog);
         private ISmartApp SmartApp;
 
+        public LogController(ISmartApp smartApp)
+        {
+            SmartApp = smartApp;
+        }
+
         /// <summary>
         /// Each DoConfig call replaces the field, but targets and rules already added stay in the
         /// configuration. Calling a setup method twice therefore adds a second rule and writes each
@@ -121,9 +126,9 @@ namespace VelvaTo.SQLite.Controllers
                 // Create and initialize Sentry configuration
                 var sentryConfig = SentryConfiguration.Create(
                     dsn: sentryDsn,
-                    appName: applicationName,
+                    projectName: applicationName,
                     environment: environment,
-                    version: version,
+                    release: version,
                     sampleRate: parsedSampleRate,
                     enabled: isEnabled
                 );
@@ -183,7 +188,7 @@ namespace VelvaTo.SQLite.Controllers
             dbTarget = new DatabaseTarget()
             {
                 Name = "db",
-                DBProvider = "System.Data.SQLite.SQLiteFactory, System.Data.SQLite",
+                DBProvider = "System.Data.SQLite.SQLiteConnection, System.Data.SQLite",
                 ConnectionString = connectionString,
                 CommandText = @"INSERT INTO UX_SD_Logs 
                 (Key1, Key2, Value, WorkstationID, SessionID, UserAlt, DtAlt)

@@ -62,7 +62,7 @@ namespace VelvaTo.SQLite.Controllers
             {
                 // All types are built before any controller is created. An error on any table
                 // therefore leaves this list without any controllers.
-                using (var result = new QueryController(SmartApp).DynamicSqlQueryV2(queryToSearch, System.Data.CommandType.Text))
+                using (var result = new QueryController(SmartApp).DynamicSqlQueryV2(queryToSearch))
                 {
                     result.Rows.Cast<DataRow>().ToList().ForEach(fe =>
                     {
@@ -70,7 +70,7 @@ namespace VelvaTo.SQLite.Controllers
 
                         // LIMIT 1 is used because only the column structure of the result is
                         // needed.
-                        using (var resultStructure = new QueryController(SmartApp).DynamicSqlQueryV2("SELECT * FROM " + tableName + " LIMIT 1", System.Data.CommandType.Text))
+                        using (var resultStructure = new QueryController(SmartApp).DynamicSqlQueryV2("SELECT * FROM " + tableName + " LIMIT 1"))
                         {
                             var type = resultStructure.CreateTypeFromDataTable(tableName);
                             controllerTypes.Add(type);

@@ -109,7 +109,7 @@ namespace VelvaTo.SQLite.Controllers
                 );
             ";
 
-            new SQLUtility(SmartApp).ExecuteCommandCommandWithAffectedRows(query, System.Data.CommandType.Text, parameters);
+            new SQLUtility(SmartApp).ExecuteCommandCommandWithAffectedRows(query, 15, parameters);
         }
     }
 }

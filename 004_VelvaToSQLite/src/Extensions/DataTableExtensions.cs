@@ -7,7 +7,7 @@ namespace VelvaTo.SQLite.Extensions
 {
 public static class DataTableExtensions
 {
-    public static Type CreateTypeFromDataTable(DataTable dataTable, string className)
+    public static Type CreateTypeFromDataTable(this DataTable dataTable, string className)
     {
         AssemblyName assemblyName = new AssemblyName("DataTableExtensions");
         AssemblyBuilder assemblyBuilder = AppDomain.CurrentDomain.DefineDynamicAssembly(assemblyName, AssemblyBuilderAccess.Run);

@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 
 namespace VelvaTo.SQLite.Utilities
 {
-    public class HTTPUtility
+    public class HTTPUtility : IHttpUtility
     {
 		public static ISmartApp SmartApp => UnityController.SmartApp;
 		public static bool GET(string URI, string Parameters, Dictionary<string, string> Headers, out string Object, out string ErrorType, out string ErrorDescription)
@@ -615,5 +615,46 @@ namespace VelvaTo.SQLite.Utilities
                 return (true, SuccessObject, ErrorResponse, ErrorType, ErrorDescription);
             }
         }
+
+        #region IHttpUtility implementation
+        // The app's HttpUtility (ISmartApp.HttpUtility) hands each call to the static methods above.
+
+        bool IHttpUtility.GET(string URI, string Parameters, Dictionary<string, string> Headers, ref string Object, ref string ErrorType, ref string ErrorDescription)
+        {
+            return GET(URI, Parameters, Headers, out Object, out ErrorType, out ErrorDescription);
+        }
+
+        bool IHttpUtility.EXECUTE<T>(string URI, string Parameters, string Method, string Body, Dictionary<string, string> Headers, out T Object, out string ErrorType, out string ErrorDescription, string ContentType, int TimeOut, SecurityProtocolType securityProtocolType)
+        {
+            return EXECUTE(URI, Parameters, Method, Body, Headers, out Object, out ErrorType, out ErrorDescription, ContentType, TimeOut, securityProtocolType);
+        }
+
+        bool IHttpUtility.EXECUTE<T>(string URI, string Parameters, string Method, string Body, Dictionary<string, string> Headers, out T Object, out string ErrorType, out string ErrorDescription, string userAgent, string ContentType, int TimeOut, SecurityProtocolType securityProtocolType)
+        {
+            return EXECUTE(URI, Parameters, Method, Body, Headers, out Object, out ErrorType, out ErrorDescription, userAgent, ContentType, TimeOut, securityProtocolType);
+        }
+
+        bool IHttpUtility.EXECUTE<T, U>(string URI, string Parameters, string Method, string Body, Dictionary<string, string> Headers, out T SuccessObject, out U ErrorResponse, out string ErrorType, out string ErrorDescription, string ContentType, int TimeOut, SecurityProtocolType securityProtocolType)
+        {
+            return EXECUTE(URI, Parameters, Method, Body, Headers, out SuccessObject, out ErrorResponse, out ErrorType, out ErrorDescription, ContentType, TimeOut, securityProtocolType);
+        }
+
+        bool IHttpUtility.EXECUTE<T, U>(string URI, string Parameters, string Method, string Body, Dictionary<string, string> Headers, out T SuccessObject, out U ErrorResponse, out string ErrorType, out string ErrorDescription, string userAgent, string ContentType, int TimeOut, SecurityProtocolType securityProtocolType)
+        {
+            return EXECUTE(URI, Parameters, Method, Body, Headers, out SuccessObject, out ErrorResponse, out ErrorType, out ErrorDescription, userAgent, ContentType, TimeOut, securityProtocolType);
+        }
+
+        /// <summary>
+        /// The request object goes as the JSON body (a string as it is), and the user agent is
+        /// "name/version".
+        /// </summary>
+        bool IHttpUtility.EXECUTE<T>(string endpoint, string queryParams, VelvaTo.Core.Utilities.CustomHttpMethod httpMethod, object requestObject, Dictionary<string, string> requestHeader, out T responseObject, out string httpErrorStatusCode, out string httpErrorResult, string userAgentName, string userAgentVersion, int timeout, SecurityProtocolType securityProtocol)
+        {
+            string body = requestObject == null ? string.Empty : requestObject as string ?? JsonConvert.SerializeObject(requestObject);
+            string userAgent = string.IsNullOrEmpty(userAgentName) ? string.Empty : userAgentName + (string.IsNullOrEmpty(userAgentVersion) ? string.Empty : "/" + userAgentVersion);
+
+            return EXECUTE(endpoint, queryParams, httpMethod.ToString(), body, requestHeader, out responseObject, out httpErrorStatusCode, out httpErrorResult, userAgent, "application/json", timeout, securityProtocol);
+        }
+        #endregion
 	}
 }

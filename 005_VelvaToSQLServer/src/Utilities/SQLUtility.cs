@@ -527,5 +527,15 @@ namespace VelvaTo.SQLServer.Utilities
 			}
 			return null;
 		}
+
+		/// <summary>
+		/// The ISO 4217 numeric code of a currency, e.g. "978" for EUR; null when the currency is not
+		/// in UX_SD_Currency_ISO.
+		/// </summary>
+		public string GetISOCurrencyCode(string currencyID)
+		{
+			return ExecuteScalar("SELECT ISO4217 FROM UX_SD_Currency_ISO WHERE CurrencyID = @CurrencyID;", 15,
+				CreateParameter("@CurrencyID", currencyID, DbType.String))?.ToString();
+		}
 	}
 }

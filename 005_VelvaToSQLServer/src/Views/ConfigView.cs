@@ -14,6 +14,7 @@ using VelvaTo.SQLServer.Controllers;
 using VelvaTo.SQLServer.Interfaces;
 using VelvaTo.SQLServer.Models;
 using VelvaTo.SQLServer.Utilities;
+using ConfigParameters = VelvaTo.SQLServer.Models.ConfigParameters;
 
 namespace VelvaTo.SQLServer.Views
 {

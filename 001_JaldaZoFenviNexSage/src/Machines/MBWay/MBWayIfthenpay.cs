@@ -98,7 +98,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
             // Variável para guardar a informação no log
             List<string> log = new List<string>();
 
-            IfthenPayMBWSoap mbwService = null;
+            IfthenPayMBWSoap.IfthenPayMBWSoap mbwService = null;
 
             try
             {
@@ -106,7 +106,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
 
                 // Endereço do serviço
                 EndpointAddress ea = new EndpointAddress("https://mbw.ifthenpay.com/IfthenPayMBW.asmx");
-                using (ChannelFactory<IfthenPayMBWSoap> mbw = new ChannelFactory<IfthenPayMBWSoap>(httpBinding, ea))
+                using (ChannelFactory<IfthenPayMBWSoap.IfthenPayMBWSoap> mbw = new ChannelFactory<IfthenPayMBWSoap.IfthenPayMBWSoap>(httpBinding, ea))
                 {
                     mbwService = mbw.CreateChannel();
 

@@ -21,7 +21,7 @@ namespace VelvaTo.SQLite.Controllers.Web
 {
 	public class UXTablesController : ApiController, IUXTablesController
 	{
-		private readonly ISmartApp SmartApp;
+		private readonly Interfaces.ISmartApp SmartApp;
 		private string InfoControllerNotFoundProvidedName = Global.InfoControllerNotFoundProvidedTableName;
 
 		public UXTablesController()
@@ -29,7 +29,7 @@ namespace VelvaTo.SQLite.Controllers.Web
 			SmartApp = Shared.SmartApp;
 		}
 
-		public UXTablesController(ISmartApp smartApp)
+		public UXTablesController(Interfaces.ISmartApp smartApp)
 		{
 			SmartApp = smartApp;
 		}
@@ -118,7 +118,7 @@ namespace VelvaTo.SQLite.Controllers.Web
 
 			if (controller != null)
 			{
-				var smartResponse = controller.Patch(entity);
+				var smartResponse = controller.Patch(JsonConvert.DeserializeObject(entity.ToString(), controller.Type));
 
 				if (smartResponse.Status == HttpStatusCode.OK)
 				{

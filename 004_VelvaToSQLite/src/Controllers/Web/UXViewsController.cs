@@ -17,7 +17,7 @@ namespace VelvaTo.SQLite.Controllers.Web
 {
 	public class UXViewsController : ApiController, IUXViewsController
 	{
-		private readonly ISmartApp SmartApp;
+		private readonly Interfaces.ISmartApp SmartApp;
 		private string InfoControllerNotFoundProvidedName = Global.InfoControllerNotFoundProvidedTableName;
 
 		public UXViewsController()
@@ -25,7 +25,7 @@ namespace VelvaTo.SQLite.Controllers.Web
 			SmartApp = Shared.SmartApp;
 		}
 
-		public UXViewsController(ISmartApp smartApp)
+		public UXViewsController(Interfaces.ISmartApp smartApp)
 		{
 			SmartApp = smartApp;
 		}

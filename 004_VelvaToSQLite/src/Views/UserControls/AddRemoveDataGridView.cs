@@ -56,6 +56,7 @@ namespace VelvaTo.SQLite.Views.UserControls
     /// </summary>
     public interface IDataGridView
     {
+        DataGridView DataGridView { get; }
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         DataGridViewColumnCollection MyDataGridColumns { get; }
         object MyDataGridDataSource { get; set; }

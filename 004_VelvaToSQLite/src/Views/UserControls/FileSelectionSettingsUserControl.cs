@@ -194,7 +194,7 @@ namespace VelvaTo.SQLite.Views.UserControls
 
         private void dataGridView1_CellContentClick(object sender, DataGridViewCellEventArgs e)
         {
-            var dgvT = (DataGridView)sender;
+            var dgvT = (System.Windows.Forms.DataGridView)sender;
             // RowIndex -1 is the header row. Removing a grid row deletes the matching row of the
             // bound table, so SelectedFiles no longer returns it.
             if (e.ColumnIndex == dgvT.Columns[ColumnNameDeleteButton].Index && e.RowIndex >= 0)

@@ -7,12 +7,10 @@ using JaldaZo.FenviNex.Sage.Models;
 using JaldaZo.FenviNex.Sage.Models.TPAs.NewNote;
 using JaldaZo.FenviNex.Sage.Properties;
 using JaldaZo.FenviNex.Sage.Utilities;
-using JaldaZo.FenviNex.Sage.Utilities.Extensions;
 using VelvaTo.Core.Interfaces;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using JaldaZo.FenviNex.Sage.Forms;
 using JaldaZo.FenviNex.Sage.Models.TPAs;
 using JaldaZo.FenviNex.Sage.Helpers;
 

@@ -289,6 +289,12 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
             return true;
         }
 
+        public void WorkstationVisible(bool visible)
+        {
+        }
+
+        public Tuple<bool, string> OpenPeriod(TPAsSettingsModel tPAsSettingsModel) => Tuple.Create(false, string.Empty);
+
         public Tuple<bool, string> ClosePeriod(TPAsSettingsModel tPAsSettingsModel, string iban = "")
         {
 

@@ -248,7 +248,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Verifone
 
                 new SyncLogsUtility(_smartApp).AddLog(HardwareModel, HardwareBrand, SyncLogsUtility.GetCurrentMethod(), $"Condition: {transactionAmount}", Offline);
 
-                transactionResult = CreateRefundPayment((VerifoneSettingsModel)tPAsSettingsModel, transactionAmount, originTransDocument, originTransSerial, originTransDocNumber, tenderID, (dynamic)transaction, originalPurchaseResult);
+                transactionResult.Success = CreateRefundPayment((VerifoneSettingsModel)tPAsSettingsModel, transactionAmount, originTransDocument, originTransSerial, originTransDocNumber, tenderID, (dynamic)transaction, originalPurchaseResult);
 
                 return transactionResult;
             }
@@ -308,6 +308,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Verifone
                     TransactionMessage = _paymentTransactionMessage;
                     return transactionResult;
                 }
+                transactionResult.Success = _isPaymentTransactionSucessful;
             }
             catch (Exception exc)
             {

@@ -22,7 +22,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.VerifoneSibs
     /// </summary>
     /// <seealso cref="JaldaZo.FenviNex.Sage.Interfaces.IPDQ" />
     /// <seealso cref="System.IDisposable" />
-    public class TPAVerifoneSibs : Interfaces.IPDQ
+    public class TPAVerifoneSibs : IPDQ
     {
 
         #region Properties

@@ -56,7 +56,6 @@ namespace SmartAPI.Universal.SelfHost
         public static void Config(string[] args)
         {
             SetupConfig(args);
-            Debugger.Launch();
 
             var xApiKeys = IniFileController.GetInstance()?.Read("X-API-KEYS")?.Split(';') ?? ConfigurationManager.AppSettings.Get("X-API-KEYS")?.Split(';');
             if (xApiKeys != null)
@@ -88,7 +87,7 @@ namespace SmartAPI.Universal.SelfHost
                 hideLoadingFormAndCloseConfigFormOnSmartStart: false,
                 appStartup: new StartupModule()
                 {
-                    Assembly = typeof(App).Assembly.GetName().Name,
+                    Assembly = typeof(JaldaZo.FenviNex.Sage.App).Assembly.GetName().Name,
                     Parameters = new StartupModuleParameters()
                     {
                         Offline = false,

@@ -48,6 +48,7 @@ namespace VelvaTo.SQLite.Views.UserControls.SmartLabel
             this.Controls.Add(this.label7);
             this.Name = "ModelToUse";
             this.Size = new System.Drawing.Size(645, 48);
+            this.Load += new System.EventHandler(this.ModelToUse_Load);
             this.ResumeLayout(false);
         }
 

@@ -172,7 +172,7 @@ namespace SmartAPI.Universal.SelfHost.Controllers.Apps.FenviNex
                             Message = Global.ProfileNotFound
                         });
                 }
-                response = providerHelper.PerformTransaction(((char)request.CashFlow).ToString(), request.TransactionAmount, matchingProvider, request.CustomData, request.Printer, string.Empty, false);
+                response = providerHelper.PerformTransaction(request.CashFlow == Models.PerformTransactionRequestCashFlow.Plus ? "OUT" : "IN", request.TransactionAmount, matchingProvider, request.CustomData, request.Printer, string.Empty, false);
             }
             catch (Exception)
             {

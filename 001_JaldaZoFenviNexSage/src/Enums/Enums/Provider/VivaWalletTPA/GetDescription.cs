@@ -1,7 +1,0 @@
-namespace Enums.Enums.Provider.VivaWalletTPA
-{
-    class GetDescription
-    {
-
-    }
-}

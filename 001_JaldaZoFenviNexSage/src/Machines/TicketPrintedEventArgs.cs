@@ -1,0 +1,8 @@
+using System;
+
+namespace JaldaZo.FenviNex.Sage.Machines
+{
+    public class TicketPrintedEventArgs : EventArgs
+    {
+    }
+}

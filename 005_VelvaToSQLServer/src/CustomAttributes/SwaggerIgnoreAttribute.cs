@@ -1,0 +1,9 @@
+using System;
+
+namespace VelvaTo.SQLServer.CustomAttributes
+{
+    [AttributeUsage(AttributeTargets.Parameter)]
+    public class SwaggerIgnoreAttribute : Attribute
+    {
+    }
+}

@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+
+namespace VelvaTo.SQLServer.Logging
+{
+	public class SentryDataFilter
+	{
+		private static readonly List<string> SensitivePatterns = new List<string>
+		{
+			"(?i)(password|passwd|pwd|pass)\\s*[:=]\\s*[^\\s]+", "(?i)(api.?key|apikey|secret|token|authorization)\\s*[:=]\\s*[^\\s]+", "(?i)(license|licensekey|license.?key)\\s*[:=]\\s*[^\\s]+", "(?i)(connection.?string)\\s*[:=]\\s*[^\\s}]+", "(?i)(x-api-key|x-auth-token)\\s*[:=]\\s*[^\\s]+", "Bearer\\s+[A-Za-z0-9\\-._~\\+\\/]+=*", "\\b\\d{4}[\\s\\-]?\\d{4}[\\s\\-]?\\d{4}[\\s\\-]?\\d{4}\\b", "(?i)(sage.?password|sage.?user|sage.?token)\\s*[:=]\\s*[^\\s]+", "(?i)(companynif|nif|vat.?number)\\s*[:=]\\s*\\d+", "(?i)(account.?number|invoice.?number|customer.?id)\\s*[:=]\\s*[^\\s}]+"
+		};
+
+		private static readonly string[] SensitiveFieldNames = new string[26]
+		{
+			"password", "passwd", "pwd", "pass", "secret", "apikey", "api_key", "api-key", "token", "authorization",
+			"auth_token", "license", "licensekey", "license_key", "connectionstring", "connection_string", "companynif", "nif", "vatnumber", "sagepassword",
+			"sagetoken", "accountnumber", "invoicenumber", "creditcard", "ccnumber", "cvv"
+		};
+
+		public static string StripSensitiveData(string input)
+		{
+			if (string.IsNullOrEmpty(input))
+			{
+				return input;
+			}
+			string text = input;
+			foreach (string sensitivePattern in SensitivePatterns)
+			{
+				try
+				{
+					text = Regex.Replace(text, sensitivePattern, "[REDACTED]", RegexOptions.IgnoreCase);
+				}
+				catch (RegexMatchTimeoutException)
+				{
+				}
+			}
+			return text;
+		}
+
+		public static bool IsSensitiveField(string fieldName)
+		{
+			if (string.IsNullOrEmpty(fieldName))
+			{
+				return false;
+			}
+			string normalized = fieldName.ToLower().Replace("_", "").Replace("-", "");
+			return SensitiveFieldNames.Any((string s) => normalized.Contains(s));
+		}
+
+		public static Dictionary<string, object> FilterDictionary(Dictionary<string, object> input)
+		{
+			if (input == null)
+			{
+				return null;
+			}
+			Dictionary<string, object> dictionary = new Dictionary<string, object>();
+			foreach (KeyValuePair<string, object> item in input)
+			{
+				if (IsSensitiveField(item.Key))
+				{
+					dictionary[item.Key] = "[REDACTED]";
+				}
+				else if (item.Value is string input2)
+				{
+					dictionary[item.Key] = StripSensitiveData(input2);
+				}
+				else if (item.Value is Dictionary<string, object> input3)
+				{
+					dictionary[item.Key] = FilterDictionary(input3);
+				}
+				else
+				{
+					dictionary[item.Key] = item.Value;
+				}
+			}
+			return dictionary;
+		}
+
+		public static string SanitizeExceptionMessage(string message)
+		{
+			if (string.IsNullOrEmpty(message))
+			{
+				return message;
+			}
+			string input = StripSensitiveData(message);
+			return Regex.Replace(input, "[A-Za-z]:\\\\(?:[^\\\\\\n\\r]*\\\\)*[^\\\\\\n\\r]*", "[FILE_PATH]", RegexOptions.IgnoreCase);
+		}
+
+		public static string SanitizeRequestContent(string content)
+		{
+			if (string.IsNullOrEmpty(content))
+			{
+				return content;
+			}
+			return StripSensitiveData(content);
+		}
+
+		public static bool LooksSageSensitive(string text)
+		{
+			if (string.IsNullOrEmpty(text) || text.Length < 50)
+			{
+				return false;
+			}
+			return new string[6] { "invoice", "account", "customer", "transaction", "nif", "vat" }.Any((string indicator) => text.IndexOf(indicator, StringComparison.OrdinalIgnoreCase) >= 0);
+		}
+	}
+}

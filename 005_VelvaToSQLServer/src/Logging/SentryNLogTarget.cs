@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using NLog;
+using NLog.Targets;
+using VelvaTo.SQLServer.Services;
+using Sentry;
+
+namespace VelvaTo.SQLServer.Logging
+{
+	[Target("Sentry")]
+	public class SentryNLogTarget : TargetWithLayout
+	{
+		public LogLevel MinimumSentryLevel { get; set; } = LogLevel.Error;
+
+		public bool CaptureBreadcrumbs { get; set; } = true;
+
+		protected override void Write(LogEventInfo logEvent)
+		{
+			if (logEvent == null)
+			{
+				return;
+			}
+			SentryService sentryService = SentryService.GetInstance();
+			if (!sentryService.IsInitialized)
+			{
+				return;
+			}
+			if (logEvent.Level >= MinimumSentryLevel)
+			{
+				CaptureToSentry(logEvent, sentryService);
+			}
+			else if (CaptureBreadcrumbs && logEvent.Level >= LogLevel.Debug)
+			{
+				CaptureBreadcrumb(logEvent, sentryService);
+			}
+		}
+
+		private void CaptureToSentry(LogEventInfo logEvent, SentryService sentryService)
+		{
+			try
+			{
+				SentryLevel sentryLevel = MapLogLevelToSentryLevel(logEvent.Level);
+				Dictionary<string, object> dictionary = new Dictionary<string, object>
+				{
+					["logger_name"] = logEvent.LoggerName,
+					["log_level"] = logEvent.Level.ToString()
+				};
+				if (logEvent.Properties != null && logEvent.Properties.Count > 0)
+				{
+					foreach (KeyValuePair<object, object> objectProperty in logEvent.Properties)
+					{
+						string text = objectProperty.Key.ToString();
+						if (!SentryDataFilter.IsSensitiveField(text))
+						{
+							dictionary[text] = objectProperty.Value ?? "null";
+						}
+					}
+				}
+				Dictionary<string, object> dictionary2 = new Dictionary<string, object>
+				{
+					["log_message"] = logEvent.FormattedMessage,
+					["logger_name"] = logEvent.LoggerName,
+					["timestamp"] = logEvent.TimeStamp
+				};
+				if (logEvent.Exception != null)
+				{
+					if (!string.IsNullOrEmpty(logEvent.Exception.Message))
+					{
+						dictionary2["exception_message"] = logEvent.Exception.Message;
+					}
+					foreach (KeyValuePair<string, object> item in SentryContextExtractor.ExtractContext(logEvent.Exception))
+					{
+						dictionary2[item.Key] = item.Value;
+					}
+					sentryService.CaptureException(logEvent.Exception, sentryLevel, dictionary, dictionary2);
+				}
+				else
+				{
+					sentryService.CaptureMessage(logEvent.FormattedMessage, sentryLevel, dictionary);
+				}
+			}
+			catch (Exception ex)
+			{
+				LogManager.GetCurrentClassLogger().Error($"Error sending log to Sentry: {ex.Message}");
+			}
+		}
+
+		private void CaptureBreadcrumb(LogEventInfo logEvent, SentryService sentryService)
+		{
+			try
+			{
+				Dictionary<string, object> dictionary = new Dictionary<string, object>
+				{
+					["logger"] = logEvent.LoggerName,
+					["level"] = logEvent.Level.ToString()
+				};
+				if (logEvent.Properties != null && logEvent.Properties.Count > 0)
+				{
+					foreach (KeyValuePair<object, object> objectProperty in logEvent.Properties)
+					{
+						string text = objectProperty.Key.ToString();
+						if (!SentryDataFilter.IsSensitiveField(text))
+						{
+							dictionary[text] = objectProperty.Value ?? "null";
+						}
+					}
+				}
+				SentryLevel level = MapLogLevelToSentryLevel(logEvent.Level);
+				sentryService.AddBreadcrumb(logEvent.FormattedMessage, logEvent.LoggerName ?? "general", dictionary, level);
+			}
+			catch (Exception ex)
+			{
+				LogManager.GetCurrentClassLogger().Warn($"Error adding breadcrumb to Sentry: {ex.Message}");
+			}
+		}
+
+		private SentryLevel MapLogLevelToSentryLevel(LogLevel nlogLevel)
+		{
+			if (nlogLevel == LogLevel.Fatal)
+			{
+				return SentryLevel.Fatal;
+			}
+			if (nlogLevel == LogLevel.Error)
+			{
+				return SentryLevel.Error;
+			}
+			if (nlogLevel == LogLevel.Warn)
+			{
+				return SentryLevel.Warning;
+			}
+			if (nlogLevel == LogLevel.Info)
+			{
+				return SentryLevel.Info;
+			}
+			if (nlogLevel == LogLevel.Debug)
+			{
+				return SentryLevel.Debug;
+			}
+			if (nlogLevel == LogLevel.Trace)
+			{
+				return SentryLevel.Debug;
+			}
+			return SentryLevel.Info;
+		}
+	}
+}
