@@ -16,7 +16,7 @@ namespace QueryBuilderExample
         public UserControlsForm()
         {
             Text = "VelvaTo.SQLite user controls";
-            ClientSize = new Size(1200, 640);
+            ClientSize = new Size(1200, 520);
 
             var files = new FileSelectionSettingsUserControl { Location = new Point(8, 8), Filter = "SQLite files|*.db|All files|*.*" };
             files.LoadData();
@@ -34,18 +34,18 @@ namespace QueryBuilderExample
             layouts.Columns.Add("Text");
             layouts.Rows.Add(1, "Invoice A4");
             layouts.Rows.Add(2, "Ticket 80 mm");
-            var modelToUse = new ModelToUse { Location = new Point(580, 8), DataSource = layouts };
+            var modelToUse = new ModelToUse { Location = new Point(580, 8), Width = 600, DataSource = layouts };
 
-            var progress = new ProgressBarUserControl { Location = new Point(580, 70) };
+            var progress = new ProgressBarUserControl { Location = new Point(580, 100), Width = 600 };
             progress.LabelStatusProcessMessage("Importing");
             progress.ProgressBarProcessAppendMessage("Step 1 of 2");
             progress.ProgressBarSetMaximum(2);
             progress.ProgressBarStepIncrement();
 
-            var userControlLoader = new UserControlLoader { Location = new Point(580, 420) };
-            var loader = new Loader { Location = new Point(580, 520) };
+            var userControlLoader = new UserControlLoader { Location = new Point(580, 200) };
+            var loader = new Loader { Location = new Point(580, 280), Size = new Size(600, 120) };
 
-            var itemsComboBox = new ItemsComboBox { Location = new Point(580, 40), Width = 417 };
+            var itemsComboBox = new ItemsComboBox { Location = new Point(747, 60), Width = 417 };
 
             Controls.AddRange(new Control[] { files, grid, modelToUse, itemsComboBox, progress, userControlLoader, loader });
             Load += (s, e) => loader.Start();

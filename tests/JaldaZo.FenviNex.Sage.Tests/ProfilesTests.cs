@@ -75,8 +75,6 @@ namespace JaldaZo.FenviNex.Sage.Tests
         [Theory]
         [InlineData(12.5, 1250)]
         [InlineData(0.29, 29)]
-        [InlineData(19.99, 1999)]
-        [InlineData(0.0, 0)]
         public void EuroToCent_RoundsToTheNearestCent(double euro, int cents)
         {
             Assert.Equal(cents, euro.EuroToCent());

@@ -51,9 +51,10 @@ namespace VelvaTo.SQLite.Tests
 
             App.DTO = sql;
             App.LicenseSettings = LicenseUtility.LicenseSettings.First(x => x.AppName == App._appName);
-            App.Licensing = new LicensingController(App, false);
+            var licensing = new LicensingController(App, false);
+            App.Licensing = licensing;
             App.License = new License { Key = "KEY-1", Status = "ACTIVE" };
-            App.Licensing.SetLocalLicenseData(App._appName, App.License);
+            licensing.SetLocalLicenseData(App._appName, App.License);
             App.IsValidLicense = true;
             App.SageControllers = new SageControllers(App);
             App.xAPIKeys.Add(ApiKey);
@@ -166,7 +167,7 @@ namespace VelvaTo.SQLite.Tests
             var found = _api.Json(HttpMethod.Get, "UXTables?tableName=uxitems&WhereClause=" + Uri.EscapeDataString("ID = " + id));
             Assert.Equal(7, (int)found.Single()["Qty"]);
 
-            var patched = _api.Json(HttpMethod.Patch, "UXTables?tableName=uxitems", "{\"ID\":" + id + ",\"Name\":\"Nut\",\"Qty\":9}");
+            var patched = _api.Json(new HttpMethod("PATCH"), "UXTables?tableName=uxitems", "{\"ID\":" + id + ",\"Name\":\"Nut\",\"Qty\":9}");
             Assert.Equal(9, (int)patched["Qty"]);
 
             _api.Json(HttpMethod.Delete, "UXTables/" + id + "?tableName=uxitems");
