@@ -101,6 +101,27 @@ namespace VelvaTo.DataProvider.Tests
             Assert.Equal(path, ((SQLite.Models.ConfigParameters)smartApp.Parameters).PathToDatabase);
         }
 
+        [Theory]
+        [InlineData("True", true)]
+        [InlineData("true", true)]
+        [InlineData("yes", false)]
+        [InlineData(null, false)]
+        public void ConfigSQLServerLoadInfo_FillsTheFieldsFromTheIni_UseWindowsAuthOnlyForABooleanTrue(string useWindowsAuth, bool expected)
+        {
+            var ini = IniFileController.GetInstance();
+            ini.Write("Server", "127.0.0.1,1433");
+            ini.Write("Database", "Sales");
+            ini.Write("UseWindowsAuth", useWindowsAuth);
+
+            using (var config = new ConfigSQLServer())
+            {
+                config.LoadInfo();
+                var parameters = (SQLServer.Models.ConfigParameters)config.GetParameters();
+
+                Assert.Equal(("127.0.0.1,1433", "Sales", expected), (parameters.Server, parameters.Database, parameters.UseWindowsAuth));
+            }
+        }
+
         [Fact]
         public void ConfigSQLiteVerifyCore_FileThatIsNoDatabase_IsAnErrorResponse()
         {

@@ -230,8 +230,8 @@ namespace VelvaTo.SQLServer.Controllers
                 Layout = "1"
             });
             // DtAlt is an ISO 8601 text timestamp with milliseconds, which SQL Server converts to
-            // DATETIME whatever the login's language. The colons are escaped because NLog treats a colon inside ${date} as the
-            // start of another option.
+            // DATETIME whatever the login's language. The colons are escaped because NLog treats a
+            // colon inside ${date} as the start of another option.
             dbTarget.Parameters.Add(new DatabaseParameterInfo
             {
                 Name = "@DtAlt",

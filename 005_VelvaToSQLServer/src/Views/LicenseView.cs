@@ -61,7 +61,7 @@ namespace VelvaTo.SQLServer.Views
             var licenseKey = TbLicenseKey.Text.Trim();
             if (string.IsNullOrEmpty(licenseKey))
             {
-                MessageBox.Show(VelvaTo.Core.Localization.Global.InfoEmptyLicense, SmartApp._appName);
+                MessageBox.Show(VelvaTo.Core.Localization.Global.InfoLicenseNotValid, SmartApp._appName);
                 return;
             }
 

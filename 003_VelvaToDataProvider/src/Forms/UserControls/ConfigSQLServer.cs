@@ -183,7 +183,7 @@ namespace VelvaTo.DataProvider.Forms.UserControls
             this.CbUseWindowsAuth.Font = new Font("Segoe UI", 9F, FontStyle.Regular, GraphicsUnit.Point, 0);
             this.CbUseWindowsAuth.Location = new Point(8, 106);
             this.CbUseWindowsAuth.Name = "CbUseWindowsAuth";
-            this.CbUseWindowsAuth.Size = new Size(200, 23);
+            this.CbUseWindowsAuth.Size = new Size(180, 23);
             this.CbUseWindowsAuth.TabIndex = 4;
             this.CbUseWindowsAuth.Text = "Autenticação Windows";
             this.CbUseWindowsAuth.UseVisualStyleBackColor = true;
@@ -191,9 +191,9 @@ namespace VelvaTo.DataProvider.Forms.UserControls
             // CbAutoCreateDatabase
             // 
             this.CbAutoCreateDatabase.Font = new Font("Segoe UI", 9F, FontStyle.Regular, GraphicsUnit.Point, 0);
-            this.CbAutoCreateDatabase.Location = new Point(214, 106);
+            this.CbAutoCreateDatabase.Location = new Point(190, 106);
             this.CbAutoCreateDatabase.Name = "CbAutoCreateDatabase";
-            this.CbAutoCreateDatabase.Size = new Size(254, 23);
+            this.CbAutoCreateDatabase.Size = new Size(278, 23);
             this.CbAutoCreateDatabase.TabIndex = 5;
             this.CbAutoCreateDatabase.Text = "Criar base de dados se não existir";
             this.CbAutoCreateDatabase.UseVisualStyleBackColor = true;
