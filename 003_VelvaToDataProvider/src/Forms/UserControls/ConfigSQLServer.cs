@@ -183,7 +183,7 @@ namespace VelvaTo.DataProvider.Forms.UserControls
             this.CbUseWindowsAuth.Font = new Font("Segoe UI", 9F, FontStyle.Regular, GraphicsUnit.Point, 0);
             this.CbUseWindowsAuth.Location = new Point(8, 106);
             this.CbUseWindowsAuth.Name = "CbUseWindowsAuth";
-            this.CbUseWindowsAuth.Size = new Size(180, 23);
+            this.CbUseWindowsAuth.Size = new Size(460, 23);
             this.CbUseWindowsAuth.TabIndex = 4;
             this.CbUseWindowsAuth.Text = "Autenticação Windows";
             this.CbUseWindowsAuth.UseVisualStyleBackColor = true;
@@ -191,9 +191,9 @@ namespace VelvaTo.DataProvider.Forms.UserControls
             // CbAutoCreateDatabase
             // 
             this.CbAutoCreateDatabase.Font = new Font("Segoe UI", 9F, FontStyle.Regular, GraphicsUnit.Point, 0);
-            this.CbAutoCreateDatabase.Location = new Point(190, 106);
+            this.CbAutoCreateDatabase.Location = new Point(8, 130);
             this.CbAutoCreateDatabase.Name = "CbAutoCreateDatabase";
-            this.CbAutoCreateDatabase.Size = new Size(278, 23);
+            this.CbAutoCreateDatabase.Size = new Size(460, 23);
             this.CbAutoCreateDatabase.TabIndex = 5;
             this.CbAutoCreateDatabase.Text = "Criar base de dados se não existir";
             this.CbAutoCreateDatabase.UseVisualStyleBackColor = true;
@@ -201,7 +201,7 @@ namespace VelvaTo.DataProvider.Forms.UserControls
             // LblUsername
             // 
             this.LblUsername.Font = new Font("Segoe UI", 9F, FontStyle.Regular, GraphicsUnit.Point, 0);
-            this.LblUsername.Location = new Point(8, 134);
+            this.LblUsername.Location = new Point(8, 158);
             this.LblUsername.Name = "LblUsername";
             this.LblUsername.Size = new Size(400, 20);
             this.LblUsername.TabIndex = 6;
@@ -211,7 +211,7 @@ namespace VelvaTo.DataProvider.Forms.UserControls
             // 
             this.TbUsername.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             this.TbUsername.Font = new Font("Segoe UI", 9F, FontStyle.Regular, GraphicsUnit.Point, 0);
-            this.TbUsername.Location = new Point(8, 156);
+            this.TbUsername.Location = new Point(8, 180);
             this.TbUsername.Name = "TbUsername";
             this.TbUsername.Size = new Size(460, 23);
             this.TbUsername.TabIndex = 7;
@@ -219,7 +219,7 @@ namespace VelvaTo.DataProvider.Forms.UserControls
             // LblPassword
             // 
             this.LblPassword.Font = new Font("Segoe UI", 9F, FontStyle.Regular, GraphicsUnit.Point, 0);
-            this.LblPassword.Location = new Point(8, 184);
+            this.LblPassword.Location = new Point(8, 208);
             this.LblPassword.Name = "LblPassword";
             this.LblPassword.Size = new Size(400, 20);
             this.LblPassword.TabIndex = 8;
@@ -229,7 +229,7 @@ namespace VelvaTo.DataProvider.Forms.UserControls
             // 
             this.TbPassword.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             this.TbPassword.Font = new Font("Segoe UI", 9F, FontStyle.Regular, GraphicsUnit.Point, 0);
-            this.TbPassword.Location = new Point(8, 206);
+            this.TbPassword.Location = new Point(8, 230);
             this.TbPassword.Name = "TbPassword";
             this.TbPassword.PasswordChar = '*';
             this.TbPassword.Size = new Size(460, 23);
@@ -250,7 +250,7 @@ namespace VelvaTo.DataProvider.Forms.UserControls
             this.Controls.Add(this.TbServer);
             this.Controls.Add(this.LblServer);
             this.Name = "ConfigSQLServer";
-            this.Size = new Size(476, 236);
+            this.Size = new Size(476, 260);
             this.ResumeLayout(false);
             this.PerformLayout();
         }
