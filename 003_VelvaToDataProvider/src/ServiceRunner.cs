@@ -176,6 +176,9 @@ namespace VelvaTo.DataProvider
                 // The service stops itself once MethodRun returns; if anything throws, the
                 // exception is swallowed and Stop is not called.
                 Stop();
+                // Under mono-service Stop only runs OnStop and the host waits on; end the process as
+                // Program.Main does once ServiceBase.Run returns.
+                Process.GetCurrentProcess().Kill();
             }
             catch (Exception)
             {

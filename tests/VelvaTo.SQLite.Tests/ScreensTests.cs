@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using VelvaTo.Core.Localization;
 using VelvaTo.Core.Models;
@@ -16,8 +18,15 @@ using GridSD = VelvaTo.SQLite.Views.Component.DataGridView;
 namespace VelvaTo.SQLite.Tests
 {
     /// <summary>The query builder and the grid component, shown on a form as a program shows them (xvfb under tests/run).</summary>
-    public class ScreensTests
+    public class ScreensTests : IDisposable
     {
+        private readonly CultureInfo _culture = Thread.CurrentThread.CurrentCulture;
+
+        // SmartApp.Init sets pt-PT on the thread, as here.
+        public ScreensTests() => Thread.CurrentThread.CurrentCulture = new CultureInfo("pt-PT", false);
+
+        public void Dispose() => Thread.CurrentThread.CurrentCulture = _culture;
+
         private static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();
 
         private static FormQueryBuilder OpenQueryBuilder(SQLiteAppFixture db, string sql, params string[] fields)
@@ -66,6 +75,109 @@ namespace VelvaTo.SQLite.Tests
                 Assert.Equal(new[] { codeDestination, nameDestination }, form.MappingFields.Select(mf => mf.Destination));
                 if (result != DialogResult.OK)
                     Assert.Equal("Todos os campos devem ser mapeados.", Find<Label>(form, "LMessage").Text);
+            }
+        }
+
+        private static T ShowGrid<T>(Form form, string name, short workstationID = 0) where T : GridSD, new()
+        {
+            var grid = new T { Name = name, WorkstationID = workstationID };
+            form.Controls.Add(grid);
+            form.Show();
+            return grid;
+        }
+
+        private static DataTable Items()
+        {
+            var items = new DataTable();
+            items.Columns.Add("Code");
+            items.Columns.Add("Name");
+            items.Columns.Add("Quantity", typeof(double));
+            items.Rows.Add("A1", "Coffee", 1.0);
+            return items;
+        }
+
+        /// <summary>Raises CellParsing as the grid does when it commits an edit (Mono's grid parses without raising it).</summary>
+        private class ParsingGrid : GridSD
+        {
+            public DataGridViewCellParsingEventArgs Parse(string text)
+            {
+                var e = new DataGridViewCellParsingEventArgs(0, Columns["Quantity"].Index, text, typeof(double), DefaultCellStyle);
+                OnCellParsing(e);
+                return e;
+            }
+        }
+
+        [Theory]
+        [InlineData("2,75", true, 2.75)]
+        [InlineData("4.5", true, 4.5)]
+        [InlineData("abc", false, "abc")]
+        public void Grid_ParsesNumbersWithEitherDecimalSeparator(string text, bool applied, object value)
+        {
+            using (var form = new Form())
+            {
+                var grid = ShowGrid<ParsingGrid>(form, "dgvQuantities");
+                grid.DataSource = Items();
+                var parsed = grid.Parse(text);
+
+                Assert.Equal(applied, parsed.ParsingApplied);
+                Assert.Equal(value, parsed.Value);
+            }
+        }
+
+        [Theory]
+        [InlineData("2,75", false)]
+        [InlineData("0", true)]
+        [InlineData("-3", true)]
+        public void Grid_RejectsEditedNumbersNotAboveZero(string text, bool rejected)
+        {
+            using (var form = new Form())
+            {
+                var grid = ShowGrid<GridSD>(form, "dgvQuantities");
+                grid.ColumnsToValidateOnlyNumber = new List<string> { "Quantity" };
+                var items = Items();
+                grid.DataSource = items;
+
+                grid.CurrentCell = grid.Rows[0].Cells["Quantity"];
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = text;
+
+                Assert.Equal(!rejected, grid.EndEdit());
+                Assert.Equal(rejected ? Global.ErrorInvalidNumber : "", grid.Rows[0].ErrorText);
+            }
+        }
+
+        [Fact]
+        public void Grid_LoadsTheLayoutSavedForItsNameAndWorkstationOrElseItsDefault()
+        {
+            using (var form = new Form())
+            {
+                var saved = ShowGrid<GridSD>(form, "dgvLayout", 3);
+                saved.DataSource = Items();
+                saved.Columns["Quantity"].Width = 140;
+                saved.Columns["Name"].Visible = false;
+                var settings = new DataGridViewSettings { WorkstationID = 3 };
+                settings.DataGridViewSettingsLists.Add(new DataGridViewSettingsList { Name = "dgvLayout", DataGridViewConfiguration = saved.GetDataGridViewSettings() });
+                Assert.True(DataGridViewSDController.SaveDataGridViewSDSettings(settings, "", "dgvLayout3").Item1);
+                string file = Path.Combine(Path.GetDirectoryName(typeof(DataGridViewSDController).Assembly.Location), "dgvLayout3.txt");
+                try
+                {
+                    var loaded = ShowGrid<GridSD>(form, "dgvLayout", 3);
+                    loaded.DataSource = Items();
+                    var otherWorkstation = ShowGrid<GridSD>(form, "dgvLayout", 4);
+                    otherWorkstation.DefaultDataGridViewConfiguration = loaded.GetDataGridViewSettings();
+                    otherWorkstation.DataSource = Items();
+
+                    foreach (var grid in new[] { loaded, otherWorkstation })
+                    {
+                        Assert.Equal(140, grid.Columns["Quantity"].Width);
+                        Assert.False(grid.Columns["Name"].Visible);
+                        Assert.True(grid.Columns["Code"].Visible);
+                    }
+                }
+                finally
+                {
+                    File.Delete(file);
+                }
             }
         }
     }

@@ -108,7 +108,7 @@ namespace VelvaTo.SQLite.Controllers
                     }
                 }
 
-                SmartApp._fiscalNumber = GetHash();
+                try { SmartApp._fiscalNumber = GetHash(); } catch (NotImplementedException) { } // no WMI under Mono
 
                 result = new SmartResponse
                 {

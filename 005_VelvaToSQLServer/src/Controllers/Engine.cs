@@ -121,7 +121,7 @@ namespace VelvaTo.SQLServer.Controllers
                     }
                 }
 
-                SmartApp._fiscalNumber = GetHash();
+                try { SmartApp._fiscalNumber = GetHash(); } catch (NotImplementedException) { } // no WMI under Mono
 
                 result = new SmartResponse
                 {

@@ -284,7 +284,7 @@ namespace VelvaTo.SQLite.Views.Component
 
         /// <summary>
         /// Only number and currency text-box cells in data rows are checked. The check runs only
-        /// when a start value was recorded, that value differs from the cell's stored value, and
+        /// when a start value was recorded, the edited text differs from that value, and
         /// the edited text is non-empty. The text must then parse as a double above zero, so "0"
         /// and "-3" are rejected.
         /// </summary>
@@ -296,7 +296,7 @@ namespace VelvaTo.SQLite.Views.Component
             {
                 if (ColumnsToValidateOnlyNumber.Contains(col.Name) || ColumnsToValidateOnlyCurrency.Contains(col.Name))
                 {
-                    string cellValue = Rows[e.RowIndex].Cells[e.ColumnIndex].Value?.ToString();
+                    string cellValue = e.FormattedValue?.ToString();
 
                     if (!string.IsNullOrEmpty(InputValue) && InputValue != cellValue && !string.IsNullOrEmpty(e.FormattedValue.ToString())) {
                         if (!double.TryParse(e.FormattedValue.ToString(), NumberStyles.Any, CultureInfo.InvariantCulture, out double doubleValue) || doubleValue <= 0)
