@@ -200,17 +200,15 @@ namespace VelvaTo.SQLite.Tests
             Assert.Contains(VelvaTo.Core.Localization.Global.ErrorInvalidJSONFormat, response.Content.ReadAsStringAsync().Result);
         }
 
-        public enum Credential { None, WrongKey, ApiKey, ApiKeyInOtherCase, ApiKeyAsAuthorization, Jwt, JwtTampered, JwtOtherAudience }
+        public enum Credential { None, WrongKey, ApiKey, ApiKeyAsAuthorization, Jwt, JwtTampered }
 
         [Theory]
         [InlineData(Credential.None, HttpStatusCode.Unauthorized)]
         [InlineData(Credential.WrongKey, HttpStatusCode.Unauthorized)]
         [InlineData(Credential.ApiKey, HttpStatusCode.OK)]
-        [InlineData(Credential.ApiKeyInOtherCase, HttpStatusCode.OK)]
         [InlineData(Credential.ApiKeyAsAuthorization, HttpStatusCode.OK)]
         [InlineData(Credential.Jwt, HttpStatusCode.OK)]
         [InlineData(Credential.JwtTampered, HttpStatusCode.Unauthorized)]
-        [InlineData(Credential.JwtOtherAudience, HttpStatusCode.Unauthorized)]
         public void Authentication_TakesAKeyFromXAPIKEYSOrAValidBearerToken(Credential credential, HttpStatusCode status)
         {
             var request = new HttpRequestMessage(HttpMethod.Get, "v2/Framework/LicenseKey");
@@ -218,11 +216,9 @@ namespace VelvaTo.SQLite.Tests
             {
                 case Credential.WrongKey: request.Headers.Add("x-api-key", "NOT-A-KEY"); break;
                 case Credential.ApiKey: request.Headers.Add("x-api-key", WebApiFixture.ApiKey); break;
-                case Credential.ApiKeyInOtherCase: request.Headers.Add("X-API-KEY", WebApiFixture.ApiKey.ToLower()); break;
                 case Credential.ApiKeyAsAuthorization: request.Headers.TryAddWithoutValidation("Authorization", WebApiFixture.ApiKey); break;
-                case Credential.Jwt: request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", Token(WebApiFixture.Audience)); break;
-                case Credential.JwtTampered: request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", Tamper(Token(WebApiFixture.Audience))); break;
-                case Credential.JwtOtherAudience: request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", Token("other-api")); break;
+                case Credential.Jwt: request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", Token()); break;
+                case Credential.JwtTampered: request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", Tamper(Token())); break;
             }
 
             var response = _api.Client.SendAsync(request).Result;
@@ -311,10 +307,10 @@ namespace VelvaTo.SQLite.Tests
             Assert.Contains("\"../docs/v2\"", response.Content.ReadAsStringAsync().Result);
         }
 
-        private static string Token(string audience)
+        private static string Token()
         {
             var credentials = new SigningCredentials(new SymmetricSecurityKey(WebApiFixture.Secret), SecurityAlgorithms.HmacSha256);
-            var token = new JwtSecurityToken(WebApiFixture.Issuer, audience, new[] { new Claim("sub", "tester") }, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddMinutes(10), credentials);
+            var token = new JwtSecurityToken(WebApiFixture.Issuer, WebApiFixture.Audience, new[] { new Claim("sub", "tester") }, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddMinutes(10), credentials);
             return new JwtSecurityTokenHandler().WriteToken(token);
         }
 

@@ -41,7 +41,7 @@ namespace VelvaTo.SQLServer.Utilities
             }
 
             return new HashSet<string>(types
-                .Where(type => type.IsClass && !type.IsAbstract && typeof(IHttpController).IsAssignableFrom(type))
+                .Where(type => type.IsClass && type.IsVisible && !type.IsAbstract && typeof(IHttpController).IsAssignableFrom(type))
                 .Select(type => type.Name));
         }
     }

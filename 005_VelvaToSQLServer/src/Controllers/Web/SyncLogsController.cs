@@ -18,6 +18,11 @@ namespace VelvaTo.SQLServer.Controllers.Web
     {
         private readonly ISmartApp SmartApp;
 
+        public SyncLogsController()
+        {
+            SmartApp = Shared.SmartApp;
+        }
+
         public SyncLogsController(ISmartApp smartApp)
         {
             SmartApp = smartApp;

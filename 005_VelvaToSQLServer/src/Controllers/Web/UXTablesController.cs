@@ -108,7 +108,7 @@ namespace VelvaTo.SQLServer.Controllers.Web
             var controller = SmartApp.SageControllers.UXTables.FirstOrDefault(c => c.EntityName == tableName.ToLower());
             if (controller != null)
             {
-                var response = controller.Patch(entity);
+                var response = controller.Patch(JsonConvert.DeserializeObject(entity.ToString(), controller.Type));
                 if (response.Status == HttpStatusCode.OK)
                     httpResponseMessage = Request.CreateResponse(response.Status, response.Data);
                 else

@@ -68,17 +68,10 @@ namespace Swashbuckle.Application
     {
         internal string Version;
         internal string Title;
-        internal string DescriptionText;
-
-        public InfoBuilder Description(string description)
-        {
-            DescriptionText = description;
-            return this;
-        }
 
         internal Info Build()
         {
-            return new Info { version = Version, title = Title, description = DescriptionText };
+            return new Info { version = Version, title = Title };
         }
     }
 

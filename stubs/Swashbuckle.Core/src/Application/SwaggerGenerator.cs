@@ -78,15 +78,13 @@ namespace Swashbuckle.Application
 
             var operation = new Operation
             {
-                tags = swaggerOperation?.Tags ?? new[] { controllerName },
+                tags = new[] { controllerName },
                 operationId = swaggerOperation?.OperationId ?? controllerName + "_" + actionDescriptor.ActionName,
                 summary = XmlComments.Text(member, "summary") ?? NullIfEmpty(apiDescription.Documentation),
                 description = XmlComments.Text(member, "remarks"),
-                schemes = swaggerOperation?.Schemes,
                 produces = mediaTypes,
                 parameters = new List<Parameter>(),
-                responses = new Dictionary<string, Response>(),
-                deprecated = actionDescriptor.GetCustomAttributes<ObsoleteAttribute>().Any() ? true : (bool?)null
+                responses = new Dictionary<string, Response>()
             };
 
             foreach (ApiParameterDescription parameterDescription in apiDescription.ParameterDescriptions)

@@ -18,7 +18,7 @@ namespace Swashbuckle.Swagger
         private readonly bool _camelCaseEnums;
         private readonly XmlComments _xmlComments;
 
-        public SchemaRegistry(bool useFullTypeNameInSchemaIds, bool describeAllEnumsAsStrings, bool camelCaseEnums, XmlComments xmlComments)
+        internal SchemaRegistry(bool useFullTypeNameInSchemaIds, bool describeAllEnumsAsStrings, bool camelCaseEnums, XmlComments xmlComments)
         {
             _useFullTypeNameInSchemaIds = useFullTypeNameInSchemaIds;
             _describeAllEnumsAsStrings = describeAllEnumsAsStrings;
@@ -27,9 +27,9 @@ namespace Swashbuckle.Swagger
             Definitions = new SortedDictionary<string, Schema>();
         }
 
-        public IDictionary<string, Schema> Definitions { get; private set; }
+        internal IDictionary<string, Schema> Definitions { get; private set; }
 
-        public Schema GetOrRegister(Type type)
+        internal Schema GetOrRegister(Type type)
         {
             type = Nullable.GetUnderlyingType(type) ?? type;
 

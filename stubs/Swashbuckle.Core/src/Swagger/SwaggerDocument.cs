@@ -12,26 +12,16 @@ namespace Swashbuckle.Swagger
         public string host;
         public string basePath;
         public IList<string> schemes;
-        public IList<string> consumes;
-        public IList<string> produces;
         public IDictionary<string, PathItem> paths;
         public IDictionary<string, Schema> definitions;
         public IDictionary<string, SecurityScheme> securityDefinitions;
         public IList<IDictionary<string, IEnumerable<string>>> security;
-        public IList<Tag> tags;
     }
 
     public class Info
     {
         public string version;
         public string title;
-        public string description;
-    }
-
-    public class Tag
-    {
-        public string name;
-        public string description;
     }
 
     public class SecurityScheme
@@ -63,8 +53,6 @@ namespace Swashbuckle.Swagger
         public IList<string> produces;
         public IList<Parameter> parameters;
         public IDictionary<string, Response> responses;
-        public IList<string> schemes;
-        public bool? deprecated;
     }
 
     public class Response
@@ -98,14 +86,10 @@ namespace Swashbuckle.Swagger
         public string @ref;
         public string type;
         public string format;
-        public string title;
         public string description;
-        public object @default;
-        public IList<string> required;
         public Schema items;
         public IDictionary<string, Schema> properties;
         public Schema additionalProperties;
         public IList<object> @enum;
-        public bool? readOnly;
     }
 }

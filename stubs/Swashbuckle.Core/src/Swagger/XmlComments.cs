@@ -11,7 +11,7 @@ using System.Xml.Linq;
 
 namespace Swashbuckle.Swagger
 {
-    public class XmlComments
+    internal class XmlComments
     {
         private readonly Dictionary<string, XElement> _members = new Dictionary<string, XElement>();
 

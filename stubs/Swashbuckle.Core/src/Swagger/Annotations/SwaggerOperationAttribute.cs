@@ -12,9 +12,5 @@ namespace Swashbuckle.Swagger.Annotations
         }
 
         public string OperationId { get; set; }
-
-        public string[] Tags { get; set; }
-
-        public string[] Schemes { get; set; }
     }
 }
