@@ -3,6 +3,8 @@
  * provider's ConfigParameters from the control's fields, and Verify checks them against the
  * database for the given app.
  */
+using System;
+using System.Net;
 using VelvaTo.Core.Models;
 using VelvaTo.Core.Utilities;
 
@@ -19,5 +21,44 @@ namespace VelvaTo.DataProvider.Interfaces
         /// Get the parameters entered in the control
         /// </summary>
         ConfigParameters GetParameters();
+    }
+
+    internal static class ConfigVerification
+    {
+        /// <summary>
+        /// Create a provider's app and check its database (createAndCheck); never throws. On success
+        /// Data holds the app, otherwise the status and message of the failed check
+        /// </summary>
+        internal static SmartResponse VerifyApp(Func<Tuple<object, SmartResponse>> createAndCheck)
+        {
+            try
+            {
+                var result = createAndCheck();
+                var response = result.Item2;
+                if (response?.Status != HttpStatusCode.OK)
+                {
+                    return new SmartResponse
+                    {
+                        Status = response?.Status ?? HttpStatusCode.InternalServerError,
+                        Message = response?.Data?.ToString()
+                    };
+                }
+
+                return new SmartResponse
+                {
+                    Status = HttpStatusCode.OK,
+                    Data = result.Item1,
+                    Message = response.Data?.ToString()
+                };
+            }
+            catch (Exception ex)
+            {
+                return new SmartResponse
+                {
+                    Status = HttpStatusCode.InternalServerError,
+                    Message = ex.Message
+                };
+            }
+        }
     }
 }

@@ -83,7 +83,7 @@ namespace VelvaTo.DataProvider.Forms.UserControls
         /// </summary>
         public static SmartResponse VerifyCore(string appName, SQLServer.Models.ConfigParameters parameters)
         {
-            try
+            return ConfigVerification.VerifyApp(() =>
             {
                 var smartApp = new SQLServer.SmartApp
                 {
@@ -91,32 +91,8 @@ namespace VelvaTo.DataProvider.Forms.UserControls
                     Parameters = parameters
                 };
                 smartApp.Engine = new Engine(smartApp);
-
-                var response = new ConfigController(smartApp).Verify(parameters);
-                if (response?.Status != HttpStatusCode.OK)
-                {
-                    return new SmartResponse
-                    {
-                        Status = response?.Status ?? HttpStatusCode.InternalServerError,
-                        Message = response?.Data?.ToString()
-                    };
-                }
-
-                return new SmartResponse
-                {
-                    Status = HttpStatusCode.OK,
-                    Data = smartApp,
-                    Message = response.Data?.ToString()
-                };
-            }
-            catch (Exception ex)
-            {
-                return new SmartResponse
-                {
-                    Status = HttpStatusCode.InternalServerError,
-                    Message = ex.Message
-                };
-            }
+                return Tuple.Create<object, SmartResponse>(smartApp, new ConfigController(smartApp).Verify(parameters));
+            });
         }
 
         protected override void Dispose(bool disposing)
