@@ -173,16 +173,17 @@ namespace VelvaTo.DataProvider
                         Args,
                         true,
                         false);
-                // The service stops itself once MethodRun returns; if anything throws, the
-                // exception is swallowed and Stop is not called.
-                Stop();
-                // Under mono-service Stop only runs OnStop and the host waits on; end the process as
-                // Program.Main does once ServiceBase.Run returns.
-                Process.GetCurrentProcess().Kill();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                WriteToEventLog(ex.ToString(), EventLogEntryType.Error);
             }
+
+            // The service stops itself once MethodRun returns or the job throws.
+            Stop();
+            // Under mono-service Stop only runs OnStop and the host waits on; end the process as
+            // Program.Main does once ServiceBase.Run returns.
+            Process.GetCurrentProcess().Kill();
         }
 
         protected override void Dispose(bool disposing)

@@ -223,12 +223,13 @@ namespace VelvaTo.SQLite
             try
             {
                 RunServiceThread(true, Args, true, false);
-                Stop();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                WriteToEventLog(ex.ToString(), EventLogEntryType.Error);
             }
+
+            Stop();
         }
 
         protected override void Dispose(bool disposing)

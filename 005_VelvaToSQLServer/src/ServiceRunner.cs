@@ -148,12 +148,12 @@ namespace VelvaTo.SQLServer
             try
             {
                 RunServiceThread(true, Args, true, false);
-                this.Stop();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                WriteToEventLog(ex.ToString(), EventLogEntryType.Error);
             }
+            this.Stop();
         }
     }
 }
