@@ -63,6 +63,7 @@ namespace VelvaTo.SQLite.Controllers
                 catch (Exception ex)
                 {
                     SmartApp.Logger.Error(ex, $"Error at {GetType().Name}.{MethodBase.GetCurrentMethod().Name}");
+                    break;
                 }
             }
 
