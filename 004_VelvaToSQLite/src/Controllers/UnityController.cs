@@ -40,10 +40,10 @@ namespace VelvaTo.SQLite.Controllers
 
         public static void RegisterTypes(IUnityContainer container)
         {
-            // The instance registration uses whatever SmartApp holds at this moment. Reassigning
-            // the property later does not change the container.
-            container.RegisterInstance(SmartApp);
             container.RegisterType<ISmartApp, SmartApp>(new ContainerControlledLifetimeManager());
+            // The instance registration uses whatever SmartApp holds at this moment and, made last,
+            // replaces the type mapping. Reassigning the property later does not change the container.
+            container.RegisterInstance(SmartApp);
             container.RegisterType<ComboBox>();
 
             container.RegisterType<HTTPUtility>();
