@@ -19,10 +19,10 @@ namespace VelvaTo.SQLite.Utilities
                         {
                             arg.Replace("-sp", String.Empty).Split(',').ToList().ForEach(fe =>
                             {
-                                if (fe.StartsWith("SageVersion:"))
+                                if (fe.StartsWith("SageVersion:") && Enum.TryParse(fe.Replace("SageVersion:", String.Empty), out SmartApp.SageProduct sageProduct))
                                 {
                                     config.AppSettings.Settings.Remove("SageProduct");
-                                    config.AppSettings.Settings.Add("SageProduct", ((SmartApp.SageProduct)Enum.Parse(typeof(SmartApp.SageProduct), fe.Replace("SageVersion:", String.Empty))).ToString());
+                                    config.AppSettings.Settings.Add("SageProduct", sageProduct.ToString());
                                 }
 
                                 if (fe.StartsWith("SageCompanyID:"))

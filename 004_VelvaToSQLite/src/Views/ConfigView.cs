@@ -151,9 +151,9 @@ namespace VelvaTo.SQLite.Views
 
         private void BLbServiceDependenciesRemove_Click(object sender, EventArgs e)
         {
-            if (LbServiceDependencies.SelectedItem != null)
+            while (LbServiceDependencies.SelectedItems.Count > 0)
             {
-                LbServiceDependencies.Items.Remove(LbServiceDependencies.SelectedItem);
+                LbServiceDependencies.Items.Remove(LbServiceDependencies.SelectedItems[0]);
             }
         }
 
@@ -162,11 +162,11 @@ namespace VelvaTo.SQLite.Views
             var txt = CbServiceDependencies.Text?.Trim();
             if (!string.IsNullOrEmpty(txt) && !LbServiceDependencies.Items.Contains(txt))
             {
-                // extract internal value (name) from combobox
-                string serviceName = CbServiceDependencies.SelectedValue?.ToString();
+                // extract internal value (name) from combobox, else the typed name (custom service)
+                string serviceName = CbServiceDependencies.SelectedValue?.ToString() ?? txt;
 
                 // extract display name from row view
-                string displayName = (CbServiceDependencies.SelectedItem as DataRowView)?[_ServiceDisplayNameColumn]?.ToString();
+                string displayName = (CbServiceDependencies.SelectedItem as DataRowView)?[_ServiceDisplayNameColumn]?.ToString() ?? $"{txt} (Not found)";
 
                 if (!string.IsNullOrEmpty(serviceName) && !LbServiceDependencies.Items.Cast<ListItem>().Any(i => i.ServiceName == serviceName))
                 {

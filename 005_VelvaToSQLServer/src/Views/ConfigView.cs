@@ -103,8 +103,8 @@ namespace VelvaTo.SQLServer.Views
 			string text = CbServiceDependencies.Text?.Trim();
 			if (!string.IsNullOrEmpty(text) && !LbServiceDependencies.Items.Contains(text))
 			{
-				string text2 = CbServiceDependencies.SelectedValue?.ToString();
-				string displayName = (CbServiceDependencies.SelectedItem as DataRowView)?[_ServiceDisplayNameColumn].ToString();
+				string text2 = CbServiceDependencies.SelectedValue?.ToString() ?? text;
+				string displayName = (CbServiceDependencies.SelectedItem as DataRowView)?[_ServiceDisplayNameColumn].ToString() ?? text + " (Not found)";
 				if (!string.IsNullOrEmpty(text2) && !LbServiceDependencies.Items.Cast<ListItem>().Any((ListItem i) => i.ServiceName == text2))
 				{
 					LbServiceDependencies.Items.Add(new ListItem(text2, displayName));
@@ -236,9 +236,9 @@ namespace VelvaTo.SQLServer.Views
 
 		private void BLbServiceDependenciesRemove_Click(object sender, EventArgs e)
 		{
-			if (LbServiceDependencies.SelectedItem != null)
+			while (LbServiceDependencies.SelectedItems.Count > 0)
 			{
-				LbServiceDependencies.Items.Remove(LbServiceDependencies.SelectedItem);
+				LbServiceDependencies.Items.Remove(LbServiceDependencies.SelectedItems[0]);
 			}
 		}
 

@@ -47,7 +47,7 @@ namespace VelvaTo.SQLServer.Controllers.Sage
 
         public DataTable DynamicSqlQueryV2(string sql, int connectionTimeout = 15, params object[] parameters)
         {
-            return new SQLUtility(SmartApp).GetDataTable(sql);
+            return new SQLUtility(SmartApp).GetDataTable(sql, connectionTimeout, parameters);
         }
         internal int ExecuteSqlCommandWithAffectedRows(string sql, int connectionTimeout = 15, params object[] parameters)
         {
