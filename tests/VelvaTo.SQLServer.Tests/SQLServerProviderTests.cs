@@ -1,8 +1,11 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using NLog;
 using NLog.Targets;
+using Unity;
 using VelvaTo.Core.Controllers;
 using VelvaTo.SQLServer.Controllers;
 using VelvaTo.SQLServer.Models;
@@ -53,6 +56,37 @@ namespace VelvaTo.SQLServer.Tests
             var parameters = Assert.IsType<ConfigParameters>(smartApp.Parameters);
             Assert.Equal(("127.0.0.1,1433", "Sales", false, "sa", "p4ss", true),
                 (parameters.Server, parameters.Database, parameters.UseWindowsAuth, parameters.Username, parameters.Password, parameters.AutoCreateDatabase));
+        }
+
+        [Fact]
+        public void ConfigInit_WhenReadingTheConfigThrows_EndsWithAnInvalidConfig()
+        {
+            // Engine is made by SmartApp.Init; before it, each verification of the config throws.
+            var smartApp = new SmartApp();
+
+            var init = Task.Run(() => new ConfigController(smartApp).Init(canShowMessages: false));
+
+            Assert.True(init.Wait(TimeSpan.FromSeconds(5)));
+            Assert.False(smartApp.IsValidConfig);
+        }
+
+        [Fact]
+        public void UnityContainer_ResolvesTheSmartAppThatWasSet()
+        {
+            var previous = UnityController.SmartApp;
+            try
+            {
+                var smartApp = new SmartApp();
+                UnityController.SmartApp = smartApp;
+                var container = new UnityContainer();
+                UnityController.RegisterTypes(container);
+
+                Assert.Same(smartApp, container.Resolve<Interfaces.ISmartApp>());
+            }
+            finally
+            {
+                UnityController.SmartApp = previous;
+            }
         }
 
         [Theory]

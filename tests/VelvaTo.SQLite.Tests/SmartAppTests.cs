@@ -2,7 +2,9 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using NLog;
+using Unity;
 using VelvaTo.Core.Controllers;
 using VelvaTo.Core.Models;
 using VelvaTo.SQLite.Controllers;
@@ -61,6 +63,37 @@ namespace VelvaTo.SQLite.Tests
                     Thread.CurrentThread.CurrentCulture = culture;
                     Thread.CurrentThread.CurrentUICulture = uiCulture;
                 }
+            }
+        }
+
+        [Fact]
+        public void ConfigInit_WhenReadingTheConfigThrows_EndsWithAnInvalidConfig()
+        {
+            // Engine is made by SmartApp.Init; before it, each verification of the config throws.
+            var app = new SmartApp();
+
+            var init = Task.Run(() => new ConfigController(app).Init(canShowMessages: false));
+
+            Assert.True(init.Wait(TimeSpan.FromSeconds(5)));
+            Assert.False(app.IsValidConfig);
+        }
+
+        [Fact]
+        public void UnityContainer_ResolvesTheSmartAppThatWasSet()
+        {
+            var previous = UnityController.SmartApp;
+            try
+            {
+                var app = new SmartApp();
+                UnityController.SmartApp = app;
+                var container = new UnityContainer();
+                UnityController.RegisterTypes(container);
+
+                Assert.Same(app, container.Resolve<Interfaces.ISmartApp>());
+            }
+            finally
+            {
+                UnityController.SmartApp = previous;
             }
         }
 
