@@ -66,7 +66,7 @@ namespace VelvaTo.SQLite.Controllers.Sage
 		{
 			var SQL = new SQLUtility(SmartApp);
 
-			return SQL.GetDataTable(sql);
+			return SQL.GetDataTable(sql, connectionTimeout, parameters);
 		}
 
 		internal int ExecuteSqlCommandWithAffectedRows(string sql, int connectionTimeout = 15, params object[] parameters)
