@@ -137,9 +137,10 @@ namespace JaldaZo.FenviNex.Sage
                         var scriptTablesCreated = sql.CreateTables(startupModule.Parameters.InitializeDatabaseScript);
                         break;
                     case DatabaseTypeUniversal.SQLite:
+                    case DatabaseTypeUniversal.SQLite_ENCRYPTED:
                         var sqliteTablesCreated = sql.CreateTables(Properties.Resources.CashSQLITE);
                         break;
-                    case DatabaseTypeUniversal.SQLite_ENCRYPTED:
+                    case DatabaseTypeUniversal.SQLServer:
                         sql.CreateTables(Properties.Resources.CashSQLSERVER);
                         break;
                     case DatabaseTypeUniversal.MYSQL:
@@ -172,7 +173,7 @@ namespace JaldaZo.FenviNex.Sage
 
                 IniFileController iniFile = new IniFileController(AppNameServiceConfigNameFile);
 
-                if (iniFile != null)
+                if (File.Exists(AppNameServiceConfigNameFile))
                 {
                     _smartApp.Logger.Info("Config file exist. Reading configurations...");
 

@@ -17,19 +17,21 @@ namespace JaldaZo.FenviNex.Sage.Tests
 {
     public class AppInitializeTests
     {
-        private static bool Initialize(ISmartApp smartApp, bool offline, string jsonOffline = null, string workstationID = null) =>
+        private static bool Initialize(ISmartApp smartApp, bool offline, string jsonOffline = null, string workstationID = null, DatabaseTypeUniversal databaseType = DatabaseTypeUniversal.SQLite) =>
             ((IStartupModule)new App(smartApp)).Initialize(new StartupModule()
             {
-                DatabaseType = DatabaseTypeUniversal.SQLite,
+                DatabaseType = databaseType,
                 Parameters = new StartupModuleParameters() { Offline = offline, JsonOffline = jsonOffline, WorkstationID = workstationID }
             });
 
-        [Fact]
-        public void Initialize_OnSQLite_CreatesTheModulesTablesFromCashSQLITE()
+        [Theory]
+        [InlineData(DatabaseTypeUniversal.SQLite)]
+        [InlineData(DatabaseTypeUniversal.SQLite_ENCRYPTED)]
+        public void Initialize_OnSQLite_CreatesTheModulesTablesFromCashSQLITE(DatabaseTypeUniversal databaseType)
         {
             using (var app = new TestApp(createTables: false))
             {
-                Assert.True(Initialize(app, offline: false));
+                Assert.True(Initialize(app, offline: false, databaseType: databaseType));
 
                 var tables = app.Rows("SELECT name FROM sqlite_master WHERE type = 'table'").Rows.Cast<DataRow>().Select(r => r["name"].ToString()).ToList();
                 Assert.Subset(new HashSet<string>(tables), new HashSet<string>() { "SD_Cashless_Settings", "UX_SD_Cashless_Transaction", "UX_SD_Cashless_Period_Tickets", "EntityLog" });
