@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using JaldaZo.FenviNex.Sage.Utilities;
 using VelvaTo.Core.Interfaces;
 using VelvaTo.Core.Models;
@@ -85,5 +89,44 @@ namespace JaldaZo.FenviNex.Sage.Tests
         public IDbDataParameter CreateParameter(string name, object value, DbType type) => _sqlite.CreateParameter(name, value, type);
         public object ExecuteScalar(string command, int connectionTimeout = 15, params object[] parameters) => _sqlite.ExecuteScalar(ToSQLite(command), connectionTimeout, parameters);
         public string GetISOCurrencyCode(string currencyID) => _sqlite.GetISOCurrencyCode(currencyID);
+    }
+
+    /// <summary>
+    /// An HTTP server on the loopback address for the code whose service address is a setting: answers each
+    /// request with the handler's status and JSON body and keeps "METHOD path?query" of each request.
+    /// </summary>
+    public sealed class LoopbackServer : IDisposable
+    {
+        private readonly HttpListener _listener = new HttpListener();
+
+        public string Url { get; }
+        public List<string> Requests { get; } = new List<string>();
+
+        public LoopbackServer(Func<HttpListenerRequest, (int status, string body)> answer)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            _listener.Prefixes.Add(Url + "/");
+            _listener.Start();
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    HttpListenerContext context;
+                    try { context = _listener.GetContext(); } catch (Exception) { return; }
+                    lock (Requests) Requests.Add(context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery);
+                    var (status, body) = answer(context.Request);
+                    var bytes = Encoding.UTF8.GetBytes(body ?? string.Empty);
+                    context.Response.StatusCode = status;
+                    context.Response.ContentType = "application/json";
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        public void Dispose() => _listener.Close();
     }
 }

@@ -105,7 +105,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.APPs.Klarna
 
                       message = jsondataResult["fraud_status"]?.ToString();
                       status = jsondataResult["fraud_status"]?.ToString();
-                      URL = jsondataResult["order_uri"]["type"]?.ToString();
+                      URL = jsondataResult["order_uri"]?.ToString();
                       return (true, message, status, URL);
 
                   }
@@ -260,7 +260,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.APPs.Klarna
             var code = string.Empty;
             var requestURL = string.Empty;
             if (this.CreatePayment(url,
-                "Basic",
+                "/checkout/v3/orders",
                 accountID,
                 apiKey,
                 receiverAccountID,
@@ -345,7 +345,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.APPs.Klarna
                     paymentResponseModel.Code = response.StatusCode.ToString();
                     paymentResponseModel.CodeDescription = response.StatusCode.ToString();
 
-                    paymentResponseModel.Request_URL = response.Headers.Location.ToString();
+                    paymentResponseModel.Request_URL = response.Headers.Location?.ToString();
                     paymentResponseModel.Success = true;
 
                     new SyncLogsUtility(_smartApp).AddLog(
@@ -428,7 +428,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.APPs.Klarna
                             var response = await result.Content.ReadAsStringAsync();
                             var jsondataResult = JObject.Parse(response);
 
-                            STATUS = jsondataResult["fraud_status"].ToString();
+                            STATUS = jsondataResult["fraud_status"]?.ToString();
                             orderID = jsondataResult["order_uri"]?.ToString();
 
                         new SyncLogsUtility(_smartApp).AddLog(
