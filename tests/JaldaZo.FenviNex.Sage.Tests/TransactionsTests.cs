@@ -144,6 +144,59 @@ namespace JaldaZo.FenviNex.Sage.Tests
             }
         }
 
+        private static MBWaySettingsModel MBWayProfile(Provider provider, string endpoint) => new MBWaySettingsModel()
+        {
+            ProviderID = provider,
+            APIKey = "key",
+            AccountID = "account",
+            CustomSettings = JObject.FromObject(new Settings() { Endpoint = endpoint, ClientID = "client", EndpointAuth = "/auth", EndpointMBWay = "/mbway", EndpointMBWayCheck = "/check", TimeOut = 2000 }).ToString()
+        };
+
+        private static readonly JObject MBWayCustomer = new JObject() { ["MobileTelephone1"] = "910000000", ["Email"] = "a@b.pt", ["OrganizationName"] = "Cliente" };
+
+        [Theory]
+        [InlineData(200, "{\"payment_status\":\"cancelled\",\"value\":1.5}", "cancelled")]
+        [InlineData(500, "status unavailable", "status unavailable")]
+        public void PerformTransaction_EasyPayPaymentCancelledOrStatusFailing_EndsAtOnceAsAFailure(int statusCode, string statusBody, string message)
+        {
+            var previous = EasyPayWebRequest.IP_ADDRESS;
+            using (var server = new LoopbackServer(request => request.HttpMethod == "POST" ? (201, "{\"id\":\"p1\"}") : request.HttpMethod == "GET" ? (statusCode, statusBody) : (200, string.Empty)))
+            using (var app = new TestApp())
+            {
+                EasyPayWebRequest.IP_ADDRESS = server.Url + "/";
+                try
+                {
+                    var payment = System.Threading.Tasks.Task.Run(() => new ProviderHelper(app).PerformTransaction("OUT", 1.5, MBWayProfile(Provider.EasypayMbWay, server.Url), MBWayCustomer, null, string.Empty, false));
+
+                    Assert.True(payment.Wait(5000));
+                    Assert.False(payment.Result.Success);
+                    Assert.True(payment.Result.Message.Contains(message), payment.Result.Message);
+                    Assert.Equal(new[] { "POST /", "GET /?id=p1", "DELETE /?id=p1" }, server.Requests);
+                }
+                finally
+                {
+                    EasyPayWebRequest.IP_ADDRESS = previous;
+                }
+            }
+        }
+
+        [Fact]
+        public void PerformTransaction_SIBSStatusCheckFailing_EndsWithTheChecksError()
+        {
+            using (var server = new LoopbackServer(request => request.Url.AbsolutePath == "/auth"
+                ? (200, "{\"transactionID\":\"t1\",\"transactionSignature\":\"s1\",\"returnStatus\":{\"statusCode\":\"000\"}}")
+                : request.Url.AbsolutePath == "/auth/mbway" ? (200, "{\"transactionID\":\"t1\"}") : (500, "status unavailable")))
+            using (var app = new TestApp())
+            {
+                var result = new ProviderHelper(app).PerformTransaction("OUT", 1.5, MBWayProfile(Provider.SibsMBWay, server.Url), MBWayCustomer, null, string.Empty, false);
+
+                Assert.False(result.Success);
+                var log = string.Join("\n", app.Rows("SELECT Value FROM EntityLog").Rows.Cast<DataRow>().Select(r => r["Value"].ToString()));
+                Assert.Contains("ProtocolError", log);
+                Assert.DoesNotContain("RequestPayment FAILED", log);
+            }
+        }
+
         [Theory]
         [InlineData(Provider.MockTPA, TpaPeriodState.Open, true)]
         [InlineData(Provider.MockTPA, TpaPeriodState.Close, true)]

@@ -149,6 +149,15 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                     string responseCode;
                     this.SmartApp.HttpUtility.EXECUTE<EasyPaySingleDetailResponse>(EasyPayWebRequest.IP_ADDRESS + "?id=" + response.id, string.Empty, "GET", string.Empty, this._passData, out multibancoResponse, out resMsg, out responseCode, string.Empty, "application/json", 1200, SecurityProtocolType.Tls12);
 
+                    if (multibancoResponse == null)
+                    {
+                        RequestCancel();
+                        result.Code = resMsg;
+                        result.CodeDescription = responseCode;
+                        result.Success = false;
+                        break;
+                    }
+
                     status = false;
 
                     switch (multibancoResponse.payment_status)
@@ -180,7 +189,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                     result.CodeDescription = multibancoResponse.payment_status;
                     result.Success = status;
 
-                    if (multibancoResponse.payment_status == "failed") break;
+                    if (multibancoResponse.payment_status == "failed" || multibancoResponse.payment_status == "cancelled") break;
                 }
 
                 return result;

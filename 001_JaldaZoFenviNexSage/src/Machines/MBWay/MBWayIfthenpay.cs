@@ -168,7 +168,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                             
                                 if (resEstadoPedidos != null)
                                 {
-                                    if (resPedido.Estado == "000")
+                                    if (resEstadoPedidos.Estado == "000")
                                     {
                                         if (resEstadoPedidos.EstadoPedidos.Count() > 0)
                                         {

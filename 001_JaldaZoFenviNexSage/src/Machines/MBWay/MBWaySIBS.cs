@@ -285,7 +285,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                 {
                     if (!string.IsNullOrEmpty(errResult))
                     {
-                        var r = new MultibancoReferenceCheckResponse
+                        return new MultibancoReferenceCheckResponse
                         {
                             ReturnStatus = new ReturnStatus
                             {
