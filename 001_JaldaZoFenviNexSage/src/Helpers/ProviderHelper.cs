@@ -709,9 +709,9 @@ namespace JaldaZo.FenviNex.Sage.Helpers
                 return Localization.Global.PrinterNotFoundForWorkstationID + " " + workstationID;
             }
 
-            Tuple<bool, Exception> printresult = PrintTickets(printer, tickets.Item2, tickets.Item3, offline);
+            Tuple<bool, Exception> printresult = PrintTickets(printer, tickets.Item2, tickets.Item3);
 
-            return Localization.Global.InfoPrintSuccess;
+            return printresult != null && !printresult.Item1 ? printresult.Item2?.Message : Localization.Global.InfoPrintSuccess;
         }
 
         public static void SibsSendCustomerDataReqRequest(TPASibs tPASibs)

@@ -251,7 +251,7 @@ namespace JaldaZo.FenviNex.Sage.Helpers
 				}
 			}
 
-			profile.Tenders = active.Concat(cache).ToList();
+			profile.Tenders = active.Concat(cache.Where(t => !byId.Contains(t.TenderID))).ToList();
 		}
 
 		private static TenderWindowTenderItem Copy(TenderWindowTenderItem t)
@@ -407,7 +407,7 @@ namespace JaldaZo.FenviNex.Sage.Helpers
 
 			var json = JsonConvert.SerializeObject(container, jsonSettings);
 
-			try { System.IO.File.WriteAllText(OfflineSettingsFile, json); } catch { /* best effort cache */ }
+			try { System.IO.File.WriteAllText(OfflineSettingsFile, json); } catch { if (offline) return false; /* online: best effort cache */ }
 
 			if (offline)
 				return true;

@@ -45,9 +45,9 @@ namespace JaldaZo.FenviNex.Sage.Utilities
                         if (singleLine.ToLower().Contains(_ContactlessString1) && addContactlessImage)
                         {
                             printEntireLine = false;
-                            var truncatedStart = singleLine.ToLower().Substring(0,
+                            var truncatedStart = singleLine.Substring(0,
                                     singleLine.ToLower().IndexOf(_ContactlessString1));
-                            var truncatedEnd = singleLine.ToLower().Substring(
+                            var truncatedEnd = singleLine.Substring(
                                 singleLine.ToLower().IndexOf(_ContactlessString1) +
                                 _ContactlessString1.Length);
 
@@ -57,15 +57,15 @@ namespace JaldaZo.FenviNex.Sage.Utilities
 
                             e.Graphics.DrawImage(
                                 contactlessLogoImage,
-                                60,
+                                newPosition,
                                 yPos);
-
-                            yPos += contactlessLogoImage.Height;
 
                             e.Graphics.DrawString(truncatedEnd, printFont, printBrush,
                                 newPosition +
                                 contactlessLogoImage.Width,
                                 yPos);
+
+                            yPos += contactlessLogoImage.Height;
                         }
 
                         if (printEntireLine)
@@ -137,7 +137,7 @@ namespace JaldaZo.FenviNex.Sage.Utilities
                                         lineStartX += e.Graphics.MeasureString(pretext, printFont).Width;
                                     }
 
-                                    e.Graphics.DrawImage(contactlessLogoImage, 60, yPos);
+                                    e.Graphics.DrawImage(contactlessLogoImage, lineStartX, yPos);
 
                                     lineHeight = Math.Max(lineHeight, contactlessLogoImage.Height);
                                     lineStartX += contactlessLogoImage.Width;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using Newtonsoft.Json;
 using VelvaTo.Core.Interfaces;
@@ -21,10 +22,11 @@ namespace JaldaZo.FenviNex.Sage.Utilities
 
         public void InsertFuncPos(string func, string description)
         {
-            _smartApp.DTO.ExecuteCommand(
-                "IF NOT EXISTS (SELECT FuncPosID from FuncPos WHERE FuncPosID = " + EscapeSql(func) + ") " +
-                "INSERT INTO FuncPos (FuncPosID, Code, Name, Description) VALUES('" + EscapeSql(func) + "','" + EscapeSql(func) + "','" + EscapeSql(description) +
-                "','" + EscapeSql(description) + "') ");
+            _smartApp.DTO.ExecuteCommandCommandWithAffectedRows(
+                "IF NOT EXISTS (SELECT FuncPosID from FuncPos WHERE FuncPosID = @pfunc) " +
+                "INSERT INTO FuncPos (FuncPosID, Code, Name, Description) VALUES(@pfunc, @pfunc, @pdescription, @pdescription) ", 15,
+                _smartApp.DTO.CreateParameter("@pfunc", func, DbType.String),
+                _smartApp.DTO.CreateParameter("@pdescription", description, DbType.String));
         }
 
         public List<TenderName> GetTenderNames()
@@ -78,13 +80,13 @@ namespace JaldaZo.FenviNex.Sage.Utilities
 
         public void UpdateProfiles(string jsonContainer)
         {
-            var query = $"DECLARE @value NVARCHAR(MAX) = '{EscapeSql(jsonContainer)}' " + Environment.NewLine
+            var query = $"DECLARE @value NVARCHAR(MAX) = @pvalue " + Environment.NewLine
                       + $"IF NOT EXISTS (SELECT keyName FROM AppConfigGlobal WHERE keyName = 'PROFILES') " + Environment.NewLine
                       + $"INSERT AppConfigGlobal(keyName, value) VALUES ('PROFILES', @value) " + Environment.NewLine
                       + $"ELSE " + Environment.NewLine
                       + $"UPDATE AppConfigGlobal SET value=@value WHERE keyName='PROFILES' ";
 
-            _smartApp.DTO.ExecuteCommand(query);
+            _smartApp.DTO.ExecuteCommandCommandWithAffectedRows(query, 15, _smartApp.DTO.CreateParameter("@pvalue", jsonContainer, DbType.String));
         }
 
         public IProviderSettings GetProfileByTenderID(int TenderID, string workstationID, bool offline)
