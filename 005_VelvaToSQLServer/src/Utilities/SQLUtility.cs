@@ -468,9 +468,12 @@ namespace VelvaTo.SQLServer.Utilities
 				{
 					for (int i = 0; i < parameters.Length; i++)
 					{
-						// AddWithValue infers the SQL type from each value's CLR type, and null is
-						// sent as DBNull.
-						sqlCmd.Parameters.AddWithValue(string.Format("@p{0}", i), parameters[i] ?? DBNull.Value);
+						// A parameter object (CreateParameter, SqlParameter) is added as it is; AddWithValue
+						// infers the SQL type from each other value's CLR type, and null is sent as DBNull.
+						if (parameters[i] is IDbDataParameter parameter)
+							sqlCmd.Parameters.Add(parameter);
+						else
+							sqlCmd.Parameters.AddWithValue(string.Format("@p{0}", i), parameters[i] ?? DBNull.Value);
 					}
 				}
 
