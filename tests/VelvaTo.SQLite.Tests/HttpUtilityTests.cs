@@ -87,5 +87,27 @@ namespace VelvaTo.SQLite.Tests
             Assert.Equal(nameof(WebExceptionStatus.ProtocolError), errorType);
             Assert.StartsWith("terminal busy", errorDescription);
         }
+
+        [Fact]
+        public void ExecuteWithErrorType_ReportsAnErrorReplyThatIsNoJson()
+        {
+            IHttpUtility http = new HTTPUtility();
+            var url = ServeOnce(out var served);
+
+            var ok = http.EXECUTE(url + "fail", "", "POST", "{}", null, out Echo echo, out Echo error, out string errorType, out string errorDescription, "application/json", 5000);
+            served.Wait(5000);
+
+            Assert.False(ok);
+            Assert.Null(error);
+            Assert.Equal(nameof(WebExceptionStatus.ProtocolError), errorType);
+
+            url = ServeOnce(out served);
+            var result = HTTPUtility.EXECUTEAsync<Echo, Echo>(url + "fail", "", "POST", "{}", null, TimeOut: 5000).Result;
+            served.Wait(5000);
+
+            Assert.False(result.isSuccess);
+            Assert.Null(result.ErrorResponse);
+            Assert.Equal(nameof(WebExceptionStatus.ProtocolError), result.ErrorType);
+        }
     }
 }

@@ -422,10 +422,17 @@ namespace VelvaTo.SQLite.Utilities
                 }
                 if (SmartApp?.Debug == true)
                     SmartApp.Logger.Error(error);
-                if (!string.IsNullOrEmpty(contentTypeError) && contentTypeError.ToLower().Contains("xml"))
-                    ErrorResponse = XmlConverter.DeserializeXml<U>(responseError);
-                else
-                    ErrorResponse = JsonConvert.DeserializeObject<U>(responseError);
+                try
+                {
+                    if (!string.IsNullOrEmpty(contentTypeError) && contentTypeError.ToLower().Contains("xml"))
+                        ErrorResponse = XmlConverter.DeserializeXml<U>(responseError);
+                    else
+                        ErrorResponse = JsonConvert.DeserializeObject<U>(responseError);
+                }
+                catch (Exception)
+                {
+                    // The error body is no U (plain text, an HTML page): ErrorResponse stays empty.
+                }
 
                 return false;
             }
@@ -452,10 +459,19 @@ namespace VelvaTo.SQLite.Utilities
 				if (SmartApp?.Debug == true)
 					SmartApp.Logger.Info($"HTTPUtility.EXECUTE. Result: {responseBody}");
 
-				if (!string.IsNullOrEmpty(contentType) && contentType.ToLower().Contains("xml"))
-					SuccessObject = XmlConverter.DeserializeXml<T>(responseBody);
-				else
-					SuccessObject = JsonConvert.DeserializeObject<T>(responseBody);
+				try
+				{
+					if (!string.IsNullOrEmpty(contentType) && contentType.ToLower().Contains("xml"))
+						SuccessObject = XmlConverter.DeserializeXml<T>(responseBody);
+					else
+						SuccessObject = JsonConvert.DeserializeObject<T>(responseBody);
+				}
+				catch (Exception ex)
+				{
+					ErrorType = "Exception";
+					ErrorDescription = ex.Message;
+					return false;
+				}
 
                 return true;
             }
@@ -567,13 +583,20 @@ namespace VelvaTo.SQLite.Utilities
                     SmartApp.Logger.Error(error);
                 }
 
-                if (!string.IsNullOrEmpty(contentTypeError) && contentTypeError.ToLower().Contains("xml"))
+                try
                 {
-                    ErrorResponse = XmlConverter.DeserializeXml<U>(responseError);
+                    if (!string.IsNullOrEmpty(contentTypeError) && contentTypeError.ToLower().Contains("xml"))
+                    {
+                        ErrorResponse = XmlConverter.DeserializeXml<U>(responseError);
+                    }
+                    else
+                    {
+                        ErrorResponse = JsonConvert.DeserializeObject<U>(responseError);
+                    }
                 }
-                else
+                catch (Exception)
                 {
-                    ErrorResponse = JsonConvert.DeserializeObject<U>(responseError);
+                    // The error body is no U (plain text, an HTML page): ErrorResponse stays empty.
                 }
 
                 return (false, SuccessObject, ErrorResponse, ErrorType, ErrorDescription);
@@ -603,13 +626,20 @@ namespace VelvaTo.SQLite.Utilities
                     SmartApp.Logger.Info($"HTTPUtility.EXECUTEAsync. Result: {result}");
                 }
 
-                if (!string.IsNullOrEmpty(contentType) && contentType.ToLower().Contains("xml"))
+                try
                 {
-                    SuccessObject = XmlConverter.DeserializeXml<T>(result);
+                    if (!string.IsNullOrEmpty(contentType) && contentType.ToLower().Contains("xml"))
+                    {
+                        SuccessObject = XmlConverter.DeserializeXml<T>(result);
+                    }
+                    else
+                    {
+                        SuccessObject = JsonConvert.DeserializeObject<T>(result);
+                    }
                 }
-                else
+                catch (Exception ex)
                 {
-                    SuccessObject = JsonConvert.DeserializeObject<T>(result);
+                    return (false, SuccessObject, ErrorResponse, "Exception", ex.Message);
                 }
 
                 return (true, SuccessObject, ErrorResponse, ErrorType, ErrorDescription);
