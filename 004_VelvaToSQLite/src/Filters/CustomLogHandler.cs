@@ -86,7 +86,7 @@ namespace VelvaTo.SQLite.Filters
         {
             logMetadata.ResponseStatusCode = response.StatusCode;
             logMetadata.ResponseTimestamp = DateTime.Now;
-            logMetadata.ResponseContentType = response.Content?.Headers.ContentType.MediaType;
+            logMetadata.ResponseContentType = response.Content?.Headers.ContentType?.MediaType;
             return logMetadata;
         }
 
