@@ -57,7 +57,7 @@ namespace VelvaTo.SQLite.Controllers
             }
             catch (Exception ex)
             {
-                return new SmartResponseObj() { Status = HttpStatusCode.OK, Message = ex };
+                return new SmartResponseObj() { Status = HttpStatusCode.InternalServerError, Message = ex };
             }
         }
 
