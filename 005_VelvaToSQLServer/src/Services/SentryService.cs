@@ -169,10 +169,12 @@ namespace VelvaTo.SQLServer.Services
 
             try
             {
-                SentrySdk.ConfigureScope(scope =>
+                SentrySdk.CaptureException(ex, scope =>
                 {
                     if (scope == null)
                         return;
+
+                    scope.Level = level;
 
                     // Add context tags
                     if (tags != null)
@@ -195,8 +197,6 @@ namespace VelvaTo.SQLServer.Services
                         }
                     }
                 });
-
-                SentrySdk.CaptureException(ex);
             }
             catch
             {
@@ -218,7 +218,7 @@ namespace VelvaTo.SQLServer.Services
                 // Sanitize message before sending
                 var sanitizedMessage = SentryDataFilter.SanitizeExceptionMessage(message);
 
-                SentrySdk.ConfigureScope(scope =>
+                SentrySdk.CaptureMessage(sanitizedMessage, scope =>
                 {
                     if (scope == null)
                         return;
@@ -230,9 +230,7 @@ namespace VelvaTo.SQLServer.Services
                             scope.SetTag(tag.Key, tag.Value?.ToString());
                         }
                     }
-                });
-
-                SentrySdk.CaptureMessage(sanitizedMessage, level);
+                }, level);
             }
             catch
             {
