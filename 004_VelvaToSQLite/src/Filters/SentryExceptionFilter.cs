@@ -64,9 +64,9 @@ namespace VelvaTo.SQLite.Filters
                         // Tenta extrair parâmetros da rota se disponíveis
                         try
                         {
-                            if (context.Request.Properties.ContainsKey("MS_RouteData"))
+                            if (context.ActionContext.ControllerContext.RouteData != null)
                             {
-                                var routeData = context.Request.Properties["MS_RouteData"] as System.Web.Routing.RouteData;
+                                var routeData = context.ActionContext.ControllerContext.RouteData;
                                 if (routeData != null && routeData.Values.Count > 0)
                                 {
                                     var routeParams = new Dictionary<string, object>();
