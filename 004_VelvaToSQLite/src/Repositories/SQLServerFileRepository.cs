@@ -43,7 +43,8 @@ namespace VelvaTo.SQLite.Repositories
             "FROM INFORMATION_SCHEMA.TABLES " +
             "WHERE TABLE_NAME = 'UX_SD_RepoItems')) BEGIN CREATE TABLE UX_SD_RepoItems " +
             "( ItemID VARCHAR(200) NOT NULL PRIMARY KEY, Type VARCHAR(200), Description VARCHAR(500), Descriptor VARCHAR(MAX)," +
-            " TimestampUTC BIGINT, FileContent VARBINARY(MAX), ProjectID INTEGER REFERENCES UX_SD_Projects(ID), JsonToSave VARCHAR(MAX)); END";
+            " TimestampUTC BIGINT, FileContent VARBINARY(MAX), ProjectID INTEGER REFERENCES UX_SD_Projects(ID), JsonToSave VARCHAR(MAX)," +
+            " QueryToSave VARCHAR(MAX), UX_SD_RepoItems_DataType_ID INTEGER); END";
 
         /// <summary>
         /// SQL to check Contains Item key in the database
@@ -82,7 +83,6 @@ namespace VelvaTo.SQLite.Repositories
             "UPDATE UX_SD_RepoItems SET " +
             "Descriptor = @Descriptor, " +
             "TimestampUTC = @LastModificationUTC, " +
-            "JsonToSave = @JsonToSave, " + 
             "Description = @Description " +
             "WHERE ItemID = @ItemID";
 
@@ -91,7 +91,6 @@ namespace VelvaTo.SQLite.Repositories
             "Descriptor = @Descriptor, " +
             "TimestampUTC = @LastModificationUTC, " +
             "FileContent = @FileContent, " +
-            "JsonToSave = @JsonToSave, " +
             "Description = @Description " +
             "WHERE ItemID = @ItemID";
 
@@ -158,6 +157,7 @@ namespace VelvaTo.SQLite.Repositories
             catch (Exception)
             {
                 CloseSqlConnection();
+                throw;
             }
             return toReturn;
 
@@ -165,7 +165,7 @@ namespace VelvaTo.SQLite.Repositories
 
         private void CloseSqlConnection()
         {
-            sqlcommand.Dispose();
+            sqlcommand?.Dispose();
             cnn.Close();
         }
         private void CreateTables()
@@ -301,7 +301,7 @@ namespace VelvaTo.SQLite.Repositories
 
             while (reader.Read())
             {
-                content = (byte[])reader.GetValue(0);
+                content = reader.GetValue(0) as byte[];
             }
 
             // Close the reader, this is needed in order to close the sql connection
@@ -310,7 +310,8 @@ namespace VelvaTo.SQLite.Repositories
             // Close sql connection
             this.CloseSqlConnection();
 
-            destinationStream.Write(content, 0, content.Length);
+            if (content != null)
+                destinationStream.Write(content, 0, content.Length);
         }
         public bool LockItem(string id)
         {
@@ -362,7 +363,7 @@ namespace VelvaTo.SQLite.Repositories
 
             while (reader.Read())
             {
-                content = (byte[])reader.GetValue(0);
+                content = reader.GetValue(0) as byte[];
             }
 
             // Close the reader, this is needed in order to close the sql connection
@@ -371,7 +372,9 @@ namespace VelvaTo.SQLite.Repositories
             // Close sql connection
             this.CloseSqlConnection();
 
-            destinationStream.Write(content, 0, content.Length);
+            if (content != null)
+                destinationStream.Write(content, 0, content.Length);
+            destinationStream.Position = 0;
             return destinationStream;
         }
     }
