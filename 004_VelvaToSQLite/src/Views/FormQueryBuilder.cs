@@ -43,7 +43,7 @@ namespace VelvaTo.SQLite.Views
             {
                 foreach (var command in commandExceptSelect)
                 {
-                    if (lowerSql.Contains(command))
+                    if (System.Text.RegularExpressions.Regex.IsMatch(lowerSql, @"\b" + command + @"\b"))
                         return false;
                 }
                 return true;

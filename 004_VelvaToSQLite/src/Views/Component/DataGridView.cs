@@ -252,7 +252,7 @@ namespace VelvaTo.SQLite.Views.Component
                         e.ParsingApplied = true;
                         // The value handed back to the grid is a double, whatever numeric type the
                         // column declares.
-                        e.Value = Convert.ToDouble(decimalValue.ToString().Replace('.', ','));
+                        e.Value = Convert.ToDouble(decimalValue);
                     }
                 }
                 else
