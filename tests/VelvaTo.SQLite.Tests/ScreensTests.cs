@@ -6,12 +6,15 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using VelvaTo.Core.Controllers;
 using VelvaTo.Core.Localization;
 using VelvaTo.Core.Models;
 using VelvaTo.SQLite.Controllers;
 using VelvaTo.SQLite.Models;
 using VelvaTo.SQLite.Utilities;
 using VelvaTo.SQLite.Views;
+using VelvaTo.SQLite.Views.UserControls;
+using VelvaTo.SQLite.Views.UserControls.SmartLabel;
 using Xunit;
 using GridSD = VelvaTo.SQLite.Views.Component.DataGridView;
 
@@ -40,6 +43,7 @@ namespace VelvaTo.SQLite.Tests
         [Theory]
         [InlineData("SELECT ItemID, Name FROM Items -- drop it later", "Comando executado com sucesso.")]
         [InlineData("SELECT * FROM Items WHERE 1 = 0", "Comando executado com sucesso, mas não retornou resultados.")]
+        [InlineData("SELECT ItemID AS LastUpdate, Name AS IsDeleted FROM Items", "Comando executado com sucesso.")]
         [InlineData("DELETE FROM Items", "A consulta SQL não é um comando SELECT válido.")]
         [InlineData("SELECT * FROM Items; DROP TABLE Items", "A consulta SQL não é um comando SELECT válido.")]
         [InlineData("SELECT * FROM Missing", "Erro ao executar query!")]
@@ -108,11 +112,14 @@ namespace VelvaTo.SQLite.Tests
         }
 
         [Theory]
-        [InlineData("2,75", true, 2.75)]
-        [InlineData("4.5", true, 4.5)]
-        [InlineData("abc", false, "abc")]
-        public void Grid_ParsesNumbersWithEitherDecimalSeparator(string text, bool applied, object value)
+        [InlineData("pt-PT", "2,75", true, 2.75)]
+        [InlineData("pt-PT", "4.5", true, 4.5)]
+        [InlineData("pt-PT", "abc", false, "abc")]
+        [InlineData("en-US", "2.75", true, 2.75)]
+        [InlineData("en-US", "2,75", true, 2.75)]
+        public void Grid_ParsesNumbersWithEitherDecimalSeparator(string culture, string text, bool applied, object value)
         {
+            Thread.CurrentThread.CurrentCulture = new CultureInfo(culture, false);
             using (var form = new Form())
             {
                 var grid = ShowGrid<ParsingGrid>(form, "dgvQuantities");
@@ -177,6 +184,74 @@ namespace VelvaTo.SQLite.Tests
                 finally
                 {
                     File.Delete(file);
+                }
+            }
+        }
+
+        [Fact]
+        public void FileSelection_ReturnsTheAddedPaths()
+        {
+            using (var form = new Form())
+            {
+                var files = new FileSelectionSettingsUserControl();
+                form.Controls.Add(files);
+                form.Show();
+                files.LoadData();
+                Find<TextBox>(files, "TbFileID").Text = "/data/items.db";
+                Find<Button>(files, "BAdd").PerformClick();
+
+                Assert.Equal(new[] { "/data/items.db" }, files.SelectedFiles);
+            }
+        }
+
+        [Fact]
+        public void ModelToUse_BindsValueAndTextOnLoad()
+        {
+            using (var form = new Form())
+            {
+                var layouts = new DataTable();
+                layouts.Columns.Add("Value", typeof(int));
+                layouts.Columns.Add("Text");
+                layouts.Rows.Add(2, "Ticket 80 mm");
+                form.Controls.Add(new ModelToUse { DataSource = layouts });
+                form.Show();
+
+                var layoutToUse = Find<System.Windows.Forms.ComboBox>(form, "cbLayoutToUse");
+                Assert.Equal(2, layoutToUse.SelectedValue);
+                Assert.Equal("Ticket 80 mm", layoutToUse.Text);
+            }
+        }
+
+        private class CountingComboBox : VelvaTo.SQLite.Views.Component.ComboBox
+        {
+            public int Loads;
+            public override void Load() => Loads++;
+        }
+
+        [Fact]
+        public void ComboBox_StopsLoadingOnAppReadyOnceDisposed()
+        {
+            var comboBox = new CountingComboBox();
+            comboBox.Dispose();
+            comboBox.Loads = 0;
+
+            EventManagerController.OnSmartAppReady();
+
+            Assert.Equal(0, comboBox.Loads);
+        }
+
+        [Fact]
+        public void ProcessAsync_FaultsWhenTheActionThrows()
+        {
+            using (var progress = new ProgressBarUserControl())
+            using (var loader = new UserControlLoader())
+            {
+                Action fail = () => throw new InvalidOperationException();
+                foreach (var task in new[] { progress.ProcessAsync(fail, CancellationToken.None), loader.ProcessAsync(fail, CancellationToken.None) })
+                {
+                    // The continuation runs on this thread's message loop, as on a form.
+                    for (int i = 0; i < 300 && !task.IsCompleted; i++) { Application.DoEvents(); Thread.Sleep(10); }
+                    Assert.IsType<InvalidOperationException>(task.Exception?.InnerException);
                 }
             }
         }

@@ -2,7 +2,8 @@
  * Base drop-down that fills itself through the virtual Load, which subclasses override. Load runs
  * from the constructor when the shared SmartApp already exists and LoadOnInitialize is true. It
  * runs again whenever EventManagerController raises SmartAppReady, even when LoadOnInitialize is
- * false. An override can therefore run more than once on the same control.
+ * false, until the control is disposed. An override can therefore run more than once on the same
+ * control.
  */
 using VelvaTo.Core.Controllers;
 using VelvaTo.Core.Interfaces;
@@ -34,6 +35,7 @@ namespace VelvaTo.SQLite.Views.Component
 
             // Subscribe event
             EventManagerController.SmartAppReady += SmartAppReady;
+            Disposed += (s, e) => EventManagerController.SmartAppReady -= SmartAppReady;
 
             // Because Load and LoadOnInitialize are virtual, this reaches a subclass override
             // before that subclass's own constructor body has run.

@@ -52,8 +52,8 @@ namespace VelvaTo.SQLite.Views.UserControls
                 // Before LoadData binds a table, this returns an empty list rather than failing on
                 // the cast.
                 if (dataGridView1.DataSource == null) return new List<string>();
-                // Returns the ID cell of each row. Rows added through BAdd_Click hold a new GUID
-                // here and keep the typed path in the file column.
+                // Returns the ID cell of each row. Rows added through BAdd_Click hold the typed
+                // path here.
                 return ((DataTable)dataGridView1.DataSource).Rows.Cast<DataRow>().Select(a => a[ColumnNameFileID].ToString()).ToList();
             }
             set
@@ -229,9 +229,8 @@ namespace VelvaTo.SQLite.Views.UserControls
                     // Clearing first keeps the table at no more than one row in single mode.
                     CleanDataGrid();
                 }
-                // A fresh GUID as ID means AddRow never sees a duplicate here, so adding the same
-                // path twice gives two rows.
-                AddRow(Guid.NewGuid().ToString(), newValue);
+                // The path is both ID and text, so adding the same path twice keeps one row.
+                AddRow(newValue, newValue);
             }
         }
 

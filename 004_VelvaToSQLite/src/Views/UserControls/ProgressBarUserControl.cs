@@ -21,9 +21,9 @@ namespace VelvaTo.SQLite.Views.UserControls
         }
 
         /// <summary>
-        /// Every exception, including cancellation, is caught and discarded, so the returned task
-        /// always completes without error. The token stops the action only if it is already
-        /// cancelled when Task.Run would start it; the action itself never receives it.
+        /// Cancellation is caught and discarded; any other exception from the action faults the
+        /// returned task. The token stops the action only if it is already cancelled when Task.Run
+        /// would start it; the action itself never receives it.
         /// </summary>
         public async Task ProcessAsync(System.Action actionToExecute, CancellationToken cancellationToken)
         {
@@ -40,7 +40,7 @@ namespace VelvaTo.SQLite.Views.UserControls
             }
             catch (System.Exception)
             {
-                
+                throw;
             }
         }
 

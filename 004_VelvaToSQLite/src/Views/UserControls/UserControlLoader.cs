@@ -67,9 +67,8 @@ namespace VelvaTo.SQLite.Views.UserControls
         }
 
         /// <summary>
-        /// Any exception from the action, cancellation included, is swallowed, so the returned task
-        /// always completes normally. A token that is already cancelled keeps the action from
-        /// starting.
+        /// Cancellation is swallowed; any other exception from the action faults the returned task.
+        /// A token that is already cancelled keeps the action from starting.
         /// </summary>
         public async Task ProcessAsync(Action actionToExecute, CancellationToken cancellationToken)
         {
@@ -89,8 +88,7 @@ namespace VelvaTo.SQLite.Views.UserControls
             }
             catch (Exception)
             {
-               
-                return;
+                throw;
             }
         }
 
