@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 
 namespace VelvaTo.SQLite.CustomAttributes
 {
@@ -9,7 +8,7 @@ namespace VelvaTo.SQLite.CustomAttributes
         public string Format { get; }
         public FormatAttribute(string format)
         {
-            Format = $"#,0.0000 {CultureInfo.CurrentCulture.NumberFormat.CurrencySymbol}";
+            Format = format;
         }
     }
 }

@@ -56,8 +56,9 @@ namespace VelvaTo.SQLite.Extensions
 
                     if (objectHasProperties)
                     {
+                        var destinationProperty = destination.GetType().GetProperty(property.Name);
                         var sourceValue = property.GetValue(source);
-                        var destinationValue = property.GetValue(destination);
+                        var destinationValue = destinationProperty.GetValue(destination);
 
                         if (sourceValue != null && !sourceValue.Equals(destinationValue))
                         {
@@ -76,12 +77,16 @@ namespace VelvaTo.SQLite.Extensions
                                     var sourceEnumerable = sourceValue as IEnumerable;
                                     if (sourceEnumerable == null || sourceEnumerable.Cast<object>().Any())
                                     {
-                                        property.SetValue(destination, sourceValue);
+                                        destinationProperty.SetValue(destination, sourceValue);
                                     }
+                                }
+                                else if (destinationValue == null && !property.PropertyType.IsValueType)
+                                {
+                                    destinationProperty.SetValue(destination, sourceValue);
                                 }
                                 else
                                 {
-                                    CopyIfDifferent<object, object>(sourceValue, destinationValue, propertiesToIgnore, jsonSerializer);
+                                    CopyIfDifferent<object, object>(sourceValue, destinationValue, propertiesToIgnore, jsonSerializer, useReflectionMethodToSearchForProperties);
                                 }
                             }
                         }

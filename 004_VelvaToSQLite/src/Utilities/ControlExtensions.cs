@@ -23,10 +23,7 @@ namespace VelvaTo.SQLite.Utilities
                 {
                     list.Add((T)item);
                 }
-                else
-                {
-                    list.AddRange(GetAllControlsRecusrvive<T>(item));
-                }
+                list.AddRange(GetAllControlsRecusrvive<T>(item));
             }
 
             return list;
