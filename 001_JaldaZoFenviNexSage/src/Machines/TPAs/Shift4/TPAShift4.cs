@@ -860,7 +860,8 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Shift4
                     return performTransactionResult;
                 }
 
-                bool approved = string.Equals(result.transaction?.responseCode, "000", StringComparison.OrdinalIgnoreCase);
+                bool approved = string.Equals(result.transaction?.responseCode, "000", StringComparison.OrdinalIgnoreCase) ||
+                    string.Equals(result.transaction?.responseCode, "Success", StringComparison.Ordinal);
                 UpdateLastReceipts(result);
 
                 TransactionMessage = GetShift4ResponseMessage(result);
