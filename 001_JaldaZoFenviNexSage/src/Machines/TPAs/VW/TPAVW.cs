@@ -26,6 +26,8 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.VW
         public VWToken Token;
         bool _offline;
         int _satisfactionScore = -1;
+        string _sessionId;
+        const int _sessionTimeoutSeconds = 180;
         #endregion
 
         #region Constructor
@@ -528,7 +530,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.VW
                 var headers = new Dictionary<string, string>();
                 headers.Add("Authorization", "Bearer " + Token.access_token);
 
-                var result = _smartApp.HttpUtility.EXECUTE<VWPaymentOrderResponse>(vWSettingsModel.URLSession, "/" + string.Empty, "session", string.Empty, headers, out VWPaymentOrderResponse response, out string resultReason, out string resultMessage, "", 5000, System.Net.SecurityProtocolType.Tls12);
+                var result = _smartApp.HttpUtility.EXECUTE<VWPaymentOrderResponse>(vWSettingsModel.URLSession + "/" + _sessionId, "", "delete", string.Empty, headers, out VWPaymentOrderResponse response, out string resultReason, out string resultMessage, "", 5000, System.Net.SecurityProtocolType.Tls12);
 
                 if (!string.IsNullOrEmpty(resultReason))
                 {
@@ -554,9 +556,18 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.VW
                 var headers = new Dictionary<string, string>();
                 headers.Add("Authorization", "Bearer " + Token.access_token);
 
+                _sessionId = sessionId;
+                var deadline = DateTime.Now.AddSeconds(_sessionTimeoutSeconds);
                 while (string.IsNullOrEmpty(resultSession.sessionId))
                 {
-                    var result = _smartApp.HttpUtility.EXECUTE<VWSessionResponse>(vWSettingsModel.URLSession + "/" + sessionId, "", "__debug_bank", string.Empty, headers, out VWSessionResponse s, out string resultReason, out string resultMessage, "", 5000, System.Net.SecurityProtocolType.Tls12);
+                    if (DateTime.Now >= deadline)
+                    {
+                        new SyncLogsUtility(_smartApp).AddLog(HardwareModel, Global.InformationExecuting, SyncLogsUtility.GetCurrentMethod(), Global.ErrorTPATimeoutError, Offline);
+                        TransactionMessage = Global.ErrorTPATimeoutError;
+                        return null;
+                    }
+
+                    var result = _smartApp.HttpUtility.EXECUTE<VWSessionResponse>(vWSettingsModel.URLSession + "/" + sessionId, "", "get", string.Empty, headers, out VWSessionResponse s, out string resultReason, out string resultMessage, "", 5000, System.Net.SecurityProtocolType.Tls12);
 
                     try
                     {
