@@ -1,6 +1,7 @@
 // Stand-in for the SIBS terminal front library (TerminalClient): a plain device that answers each request
 // from its input, a moment after it was sent, through the event the library raises for it. A payment of an
-// amount is approved for that amount, a refund refers to the purchase data it is given, and a reconciliation
+// amount is approved for that amount, a refund refers to the purchase data it is given (one above a purchase
+// this client made is rejected with an error code), and a reconciliation
 // totals the payments this client made. No socket is opened.
 using System;
 using System.Collections.Generic;
@@ -106,9 +107,11 @@ namespace SimpleWebSocketServer.SIBS.Front
                 return Answer(() => ErrorNotificationReceived?.Invoke(this, new ErrorNotification() { Message = message, MessagePT = message }));
             }
 
+            // A refund above the purchase this client made is rejected with an error code
+            var purchase = _payments.FirstOrDefault(p => p.ServerId == request.OriginalTransactionData.ServerId);
             var refund = new RefundData()
             {
-                ErrorCode = 0,
+                ErrorCode = purchase != null && request.Amount > purchase.Amount ? 1 : 0,
                 Amount = request.Amount,
                 ServerId = Guid.NewGuid().ToString("N"),
                 OriginalTransactionData = request.OriginalTransactionData

@@ -316,6 +316,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
 
                 new SyncLogsUtility(this.smartApp).AddLog(this.HardwareModel, this.HardwareBrand, SyncLogsUtility.GetCurrentMethod(), messageToLog, this.Offline);
 
+                this.reconciliationReqResponseEvent.Reset();
                 var task = terminalClient.SendReconciliationRequest(reconciliationReq);
                 task.Wait();
 
@@ -376,10 +377,11 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
 
                 new SyncLogsUtility(this.smartApp).AddLog(this.HardwareModel, this.HardwareBrand, SyncLogsUtility.GetCurrentMethod(), messageToLog, this.Offline);
 
+                this.paymentResponseEvent.Reset();
+                this.paymentSent = true;
+
                 var task = terminalClient.SendProcessPaymentRequest(request);
                 task.Wait();
-
-                this.paymentSent = true;
 
                 this.WaitForResponse(this.paymentResponseEvent, SyncLogsUtility.GetCurrentMethod());
 
@@ -436,10 +438,11 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
 
                     new SyncLogsUtility(this.smartApp).AddLog(this.HardwareModel, this.HardwareBrand, SyncLogsUtility.GetCurrentMethod(), messageToLog, this.Offline);
 
+                    this.paymentResponseEvent.Reset();
+                    this.paymentSent = true;
+
                     var taskRefund = terminalClient.SendRefundPaymentRequest(requestRefund);
                     taskRefund.Wait();
-
-                    this.paymentSent = true;
 
                     this.WaitForResponse(this.paymentResponseEvent, SyncLogsUtility.GetCurrentMethod());
 
@@ -450,6 +453,11 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
                     }
 
                     new SyncLogsUtility(this.smartApp).AddLog(this.HardwareModel, this.HardwareBrand, SyncLogsUtility.GetCurrentMethod(), JsonConvert.SerializeObject(refundPaymentResponseObject), this.Offline);
+                }
+                else
+                {
+                    this.TransactionMessage = Localization.Global.ErrorOriginalTransactionNotFound;
+                    return result;
                 }
 
                 result.Success = true;
@@ -497,7 +505,13 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
                 smartApp.Logger.Info(processMethod + "; Waiting the response...");
             }
 
-            responseEvent.WaitOne();
+            if (!responseEvent.WaitOne(responseTimeoutMilliseconds))
+            {
+                this.paymentSent = false;
+                this.paymentResult = false;
+                this.reconciliationReqResponse = false;
+                this.TransactionMessage = Localization.Global.ErrorTerminalNoAnswerOutcomeUnknown;
+            }
             responseEvent.Reset();
         }
 
@@ -513,6 +527,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
         private RefundReqResponse refundPaymentResponseObject = null;
         private bool paymentSent = false;
         private bool paymentResult = false;
+        private const int responseTimeoutMilliseconds = 180000;
 
         readonly ManualResetEvent paymentResponseEvent = new ManualResetEvent(false);
         readonly ManualResetEvent reconciliationReqResponseEvent = new ManualResetEvent(false);
@@ -611,7 +626,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
 
         private void TerminalClient_RefundReqReceived(object sender, RefundReqResponse alarumTerminalResponseInfo)
         {
-            this.paymentResult = true;
+            this.paymentResult = alarumTerminalResponseInfo?.RefundData?.ErrorCode == 0 ? true : false;
             this.refundPaymentResponseObject = alarumTerminalResponseInfo;
 
             if (this.paymentSent)
