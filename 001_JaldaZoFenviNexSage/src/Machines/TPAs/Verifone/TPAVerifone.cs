@@ -23,6 +23,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Verifone
         private const string _closeSessionCommand = "EndSession";
         private const string _tearDownCommand = "TearDown";
         private const string _expectedCorrectStatus = "payment success";
+        private const int _tearDownTimeoutMilliseconds = 30000;
 
         #endregion
 
@@ -198,7 +199,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Verifone
                         _smartApp.Logger.Info(str1);
             }
             
-            return true;
+            return _isCommunicateWithPaymentSDK && _isLoginWithCredentials && _isStartSession ? _isAddMerchandise : false;
         }
 
         public void EOD()
@@ -383,10 +384,10 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Verifone
             return true;
         }
         
-        private void WaitBlocking(ManualResetEvent manualResetEvent, string printMessage)
+        private void WaitBlocking(ManualResetEvent manualResetEvent, string printMessage, int millisecondsTimeout = Timeout.Infinite)
         {
             _smartApp?.Logger.Info(printMessage + "Before waiting");
-            var set = manualResetEvent.WaitOne();
+            var set = manualResetEvent.WaitOne(millisecondsTimeout);
             var reset = manualResetEvent.Reset();
         }
 
@@ -435,8 +436,8 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Verifone
                 if (e.Status == "OK")
                 {
                     _isStartSession = true;
-                    _taskStartSesionMRE.Set();
                 }
+                _taskStartSesionMRE.Set();
             }
 
             if (e.Type == VerifonePayment.Lib.Enums.EventType.CloseSession)
@@ -444,8 +445,8 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Verifone
                 if (e.Status == "OK")
                 {
                     _isEndSessionSucessful = true;
-                    _taskCommunicateWithPaymentSDKMRE.Set();
                 }
+                _taskCommunicateWithPaymentSDKMRE.Set();
             }
 
             if (e.Type == VerifonePayment.Lib.Enums.EventType.LoginCredentials)
@@ -514,7 +515,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Verifone
             {
                 if (e.Message == "Success")
                 {
-                    _taskPaymentTransactionMRE.Set();
+                    _isEndSessionSucessful = true;
                 }
             }
             if (e.Type == VerifonePayment.Lib.Enums.EventType.PaymentQuestion)
@@ -537,9 +538,9 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Verifone
                     if (_verifonePayment != null)
                     {
                         var closeSessionEndPaymentMessage = _verifonePayment.EndSession();
-                        WaitBlocking(_taskCommunicateWithPaymentSDKMRE, "TearDown: ");
+                        WaitBlocking(_taskCommunicateWithPaymentSDKMRE, "TearDown: ", _tearDownTimeoutMilliseconds);
                         _verifonePayment.TearDown();
-                        WaitBlocking(_taskCommunicateWithPaymentSDKMRE, "TearDown: ");
+                        WaitBlocking(_taskCommunicateWithPaymentSDKMRE, "TearDown: ", _tearDownTimeoutMilliseconds);
                     }
                 }
                 _verifonePayment = null;
