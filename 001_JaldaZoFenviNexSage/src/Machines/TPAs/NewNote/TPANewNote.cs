@@ -101,6 +101,10 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.NewNote
                 {
                     this.OriginalPosIdentification = _connectResult.ExtraData?.ToString();
                 }
+                else
+                {
+                    TransactionMessage = _connectResult.Message;
+                }
                 new SyncLogsUtility(_smartApp).AddLog(HardwareModel, HardwareBrand, SyncLogsUtility.GetCurrentMethod(), JsonConvert.SerializeObject(_connectResult), Offline);
                 return success;
             }
@@ -278,6 +282,9 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.NewNote
             catch (Exception exception)
             {
                 _smartApp?.Logger.Error(exception, string.Format("ERROR: {0} \r\n INNER EXCEPTION: {1} \r\n STACK TRACE: {2}.", exception.Message, exception.InnerException != null ? exception.InnerException.Message : string.Empty, exception.StackTrace));
+                TransactionMessage = Global.ErrorTerminalNoAnswerOutcomeUnknown;
+                performTransactionResult.Message = TransactionMessage;
+                performTransactionResult.OutcomeUnknown = true;
                 return performTransactionResult;
             }
             finally
