@@ -160,6 +160,10 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Petrotec
                 {
                     OriginalPosIdentification = command.ExtraData?.ToString();
                 }
+                else
+                {
+                    TransactionMessage = command.Message;
+                }
 
                new SyncLogsUtility(SmartApp).AddLog(HardwareModel, HardwareBrand, SyncLogsUtility.GetCurrentMethod(),
                    JsonConvert.SerializeObject(command), Offline);
