@@ -26,7 +26,7 @@ namespace JaldaZo.FenviNex.Sage.Tests
             }
         }
 
-        private sealed class DatabaseLostAfter : IDTO
+        internal sealed class DatabaseLostAfter : IDTO
         {
             private readonly IDTO _dto;
             private int _commandsLeft;

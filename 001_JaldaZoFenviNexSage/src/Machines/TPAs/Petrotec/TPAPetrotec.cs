@@ -411,6 +411,9 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Petrotec
             catch (Exception exc)
             {
                 SmartApp?.Logger.Error(exc, string.Format("TPAPetrotec::CreatePayment - Msg: {0} InnerEx: {1}\r\nStack: {2}", exc.Message, exc.InnerException != null ? exc.InnerException.Message : string.Empty, exc.StackTrace));
+                TransactionMessage = Localization.Global.ErrorTerminalNoAnswerOutcomeUnknown;
+                performTransaction.Message = TransactionMessage;
+                performTransaction.OutcomeUnknown = true;
                 return performTransaction;
             }
             finally
