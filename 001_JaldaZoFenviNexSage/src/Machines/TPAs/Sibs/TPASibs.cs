@@ -626,7 +626,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
 
         private void TerminalClient_RefundReqReceived(object sender, RefundReqResponse alarumTerminalResponseInfo)
         {
-            this.paymentResult = alarumTerminalResponseInfo?.RefundData?.ErrorCode == 0 ? true : false;
+            this.paymentResult = alarumTerminalResponseInfo?.RefundData?.ErrorCode == 0;
             this.refundPaymentResponseObject = alarumTerminalResponseInfo;
 
             if (this.paymentSent)
