@@ -109,10 +109,5 @@ namespace JaldaZo.FenviNex.Sage.Utilities
         {
             _smartApp.DTO.ExecuteCommand(dbInitializeContent);
         }
-
-        private static string EscapeSql(string value)
-        {
-            return value?.Replace("'", "''");
-        }
     }
 }
