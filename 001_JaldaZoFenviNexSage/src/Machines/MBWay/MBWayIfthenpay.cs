@@ -220,6 +220,11 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
 
                                         log.Add(postData1);
                                         Console.WriteLine(postData1);
+
+                                        //Consulta falhou: terminar com o erro do serviço
+                                        result.Code = resEstadoPedidos.Estado;
+                                        result.CodeDescription = resEstadoPedidos.MsgDescricao;
+                                        isPaid = true;
                                     }
                                 }
                             }

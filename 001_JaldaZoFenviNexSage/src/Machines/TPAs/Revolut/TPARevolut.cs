@@ -739,7 +739,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Revolut
                 {
                     if (exit || now >= paymentDeadline)
                     {
-                        if (string.Equals(paymentIntent.state, "validated", StringComparison.OrdinalIgnoreCase))
+                        if (string.Equals(paymentIntent.state, "pending", StringComparison.OrdinalIgnoreCase))
                         {
                             graceActive = true;
                             timedOut = !exit;
