@@ -56,10 +56,10 @@ namespace VelvaTo.DataProvider
 
             using (var configForm = new Config(smartAppInitParameters))
             {
-                var boleanResponse = configForm.ShowDialog();
+                var dialogResult = configForm.ShowDialog();
                 // Any result other than OK, including closing the window, leaves SmartApp
                 // unchanged and skips Init.
-                if (boleanResponse != DialogResult.OK) return;
+                if (dialogResult != DialogResult.OK) return;
 
                 SmartApp = configForm.SmartApp;
                 SmartApp.xAPIKeys.AddRange(xAPIKeys);
