@@ -94,8 +94,7 @@ namespace VelvaTo.DataProvider.Forms
             var config = GetConfig(databaseType);
 
             // The selected control passes the parameters entered in it to its own Verify.
-            var booleanResponse = config.Verify(SmartAppInitParameters.AppName, config.GetParameters());
-            return booleanResponse;
+            return config.Verify(SmartAppInitParameters.AppName, config.GetParameters());
         }
 
         /// <summary>
