@@ -26,8 +26,8 @@ namespace SmartAPI.Universal.SelfHost
             bool showConsole = isDebug || Environment.UserInteractive;
             if (showConsole)
             {
-                var tmp = new ServiceRunner(Assembly.GetExecutingAssembly().GetName().Name, new Action<string[]>(Config), new Action<bool>(MethodToRun));
-                tmp.RunServiceThread(isDebug, args, isDebug, showConsole);
+                var serviceRunner = new ServiceRunner(Assembly.GetExecutingAssembly().GetName().Name, new Action<string[]>(Config), new Action<bool>(MethodToRun));
+                serviceRunner.RunServiceThread(isDebug, args, isDebug, showConsole);
             }
             else
             {
