@@ -204,13 +204,13 @@ namespace SmartAPI.Universal.SelfHost.Controllers.Apps.FenviNex
                         });
                 }
 
-                Task<Tuple<bool, string>> resul = providerHelper.PerformPeriod(TpaPeriodState, ProfileIdOrName, false, string.Empty, string.Empty, Printer);
-                resul.Wait();
-                Tuple<bool, string> r = resul.Result;
+                Task<Tuple<bool, string>> periodTask = providerHelper.PerformPeriod(TpaPeriodState, ProfileIdOrName, false, string.Empty, string.Empty, Printer);
+                periodTask.Wait();
+                Tuple<bool, string> periodResult = periodTask.Result;
                 response = new PerformTransactionResult()
                 {
-                    Success = r.Item1,
-                    Message = r.Item2
+                    Success = periodResult.Item1,
+                    Message = periodResult.Item2
                 };
             }
             catch (Exception)
