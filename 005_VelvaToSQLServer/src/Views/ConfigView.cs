@@ -85,7 +85,7 @@ namespace VelvaTo.SQLServer.Views
 		{
 			SmartApp = smartApp;
 			new FormUtility(SmartApp).Init(this);
-			base.Text = SmartApp._appName + " - " + Global.InfoConfig + " API";
+			Text = SmartApp._appName + " - " + Global.InfoConfig + " API";
 			ConfigParameters configParameters = SmartApp.Parameters as ConfigParameters;
 			TbServer.Text = configParameters?.Server;
 			TbDatabase.Text = configParameters?.Database;
@@ -103,11 +103,11 @@ namespace VelvaTo.SQLServer.Views
 			string text = CbServiceDependencies.Text?.Trim();
 			if (!string.IsNullOrEmpty(text) && !LbServiceDependencies.Items.Contains(text))
 			{
-				string text2 = CbServiceDependencies.SelectedValue?.ToString() ?? text;
+				string serviceName = CbServiceDependencies.SelectedValue?.ToString() ?? text;
 				string displayName = (CbServiceDependencies.SelectedItem as DataRowView)?[_ServiceDisplayNameColumn].ToString() ?? text + " (Not found)";
-				if (!string.IsNullOrEmpty(text2) && !LbServiceDependencies.Items.Cast<ListItem>().Any((ListItem i) => i.ServiceName == text2))
+				if (!string.IsNullOrEmpty(serviceName) && !LbServiceDependencies.Items.Cast<ListItem>().Any(i => i.ServiceName == serviceName))
 				{
-					LbServiceDependencies.Items.Add(new ListItem(text2, displayName));
+					LbServiceDependencies.Items.Add(new ListItem(serviceName, displayName));
 				}
 			}
 		}
@@ -140,10 +140,10 @@ namespace VelvaTo.SQLServer.Views
 			ServiceController[] services = ServiceController.GetServices();
 			foreach (string dep in deps)
 			{
-				ServiceController item = ((IEnumerable<ServiceController>)services).FirstOrDefault((Func<ServiceController, bool>)((ServiceController s) => s.ServiceName.Equals(dep, StringComparison.OrdinalIgnoreCase)));
-				if (item != null)
+				ServiceController svc = services.FirstOrDefault(s => s.ServiceName.Equals(dep, StringComparison.OrdinalIgnoreCase));
+				if (svc != null)
 				{
-					LbServiceDependencies.Items.Add(new ListItem(item.ServiceName, item.ServiceName + " (" + item.DisplayName + ")"));
+					LbServiceDependencies.Items.Add(new ListItem(svc.ServiceName, svc.ServiceName + " (" + svc.DisplayName + ")"));
 				}
 				else
 				{
@@ -155,10 +155,10 @@ namespace VelvaTo.SQLServer.Views
 		private static DataTable LoadDataTable()
 		{
 			DataTable dataTable = new DataTable();
-			dataTable.Columns.Add("ServiceName", typeof(string));
-			dataTable.Columns.Add("DisplayName", typeof(string));
+			dataTable.Columns.Add(_ServiceNameColumn, typeof(string));
+			dataTable.Columns.Add(_ServiceDisplayNameColumn, typeof(string));
 			ServiceController[] services = ServiceController.GetServices();
-			foreach (ServiceController serviceController in ((IEnumerable<ServiceController>)services).OrderBy((Func<ServiceController, string>)((ServiceController s) => s.DisplayName)))
+			foreach (ServiceController serviceController in services.OrderBy(s => s.DisplayName))
 			{
 				dataTable.Rows.Add(serviceController.ServiceName, serviceController.ServiceName + " (" + serviceController.DisplayName + ")");
 			}
@@ -192,7 +192,7 @@ namespace VelvaTo.SQLServer.Views
 				{
 					MessageBox.Show(Global.InfoConfigSaveWithSucess, SmartApp._appName);
 				}
-				base.DialogResult = DialogResult.OK;
+				DialogResult = DialogResult.OK;
 			}
 			else if (LicenseUtility.LicenseSettings.First((LicenseSettings x) => x.AppName == SmartApp._appName).EXE)
 			{
@@ -215,7 +215,7 @@ namespace VelvaTo.SQLServer.Views
 			{
 				for (int i = 0; i < LbServiceDependencies.Items.Count; i++)
 				{
-					LbServiceDependencies.SetSelected(i, value: true);
+					LbServiceDependencies.SetSelected(i, true);
 				}
 				e.SuppressKeyPress = true;
 			}
@@ -279,7 +279,7 @@ namespace VelvaTo.SQLServer.Views
 			this.TcMain.SuspendLayout();
 			this.TpGeneral.SuspendLayout();
 			this.TpService.SuspendLayout();
-			base.SuspendLayout();
+			this.SuspendLayout();
 			// ButtonVerify
 			this.ButtonVerify.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 			this.ButtonVerify.Font = new Font("Segoe UI", 9f, FontStyle.Regular, GraphicsUnit.Point, 0);
@@ -472,15 +472,15 @@ namespace VelvaTo.SQLServer.Views
 			this.TpService.Text = "Serviço";
 			this.TpService.UseVisualStyleBackColor = true;
 			// ConfigView
-			base.AutoScaleDimensions = new SizeF(6f, 13f);
-			base.AutoScaleMode = AutoScaleMode.Font;
-			base.ClientSize = new Size(533, 356);
-			base.Controls.Add(this.TcMain);
-			base.Controls.Add(this.panel1);
-			base.FormBorderStyle = FormBorderStyle.FixedSingle;
-			base.MaximizeBox = false;
-			base.Name = "ConfigView";
-			base.StartPosition = FormStartPosition.CenterScreen;
+			this.AutoScaleDimensions = new SizeF(6f, 13f);
+			this.AutoScaleMode = AutoScaleMode.Font;
+			this.ClientSize = new Size(533, 356);
+			this.Controls.Add(this.TcMain);
+			this.Controls.Add(this.panel1);
+			this.FormBorderStyle = FormBorderStyle.FixedSingle;
+			this.MaximizeBox = false;
+			this.Name = "ConfigView";
+			this.StartPosition = FormStartPosition.CenterScreen;
 			this.Text = "ConfigView";
 			this.panel1.ResumeLayout(false);
 			this.TcMain.ResumeLayout(false);
@@ -488,7 +488,7 @@ namespace VelvaTo.SQLServer.Views
 			this.TpGeneral.PerformLayout();
 			this.TpService.ResumeLayout(false);
 			this.TpService.PerformLayout();
-			base.ResumeLayout(false);
+			this.ResumeLayout(false);
 		}
 	}
 }
