@@ -302,12 +302,12 @@ namespace VelvaTo.SQLServer
 
         public void InitializeModules(StartupModule moduleParameters = null)
         {
-            var assemblies = Assembly.GetEntryAssembly();
-            if(assemblies == null){
-                Logger.Warn($"Base assembly not found. Skipping module initialization.");
+            var baseAssembly = Assembly.GetEntryAssembly();
+            if(baseAssembly == null){
+                Logger.Warn("Base assembly not found. Skipping module initialization.");
                 return;
             }
-            foreach (var reference in assemblies.GetReferencedAssemblies())
+            foreach (var reference in baseAssembly.GetReferencedAssemblies())
             {
                 try
                 {
