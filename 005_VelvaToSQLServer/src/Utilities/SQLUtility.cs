@@ -478,10 +478,10 @@ namespace VelvaTo.SQLServer.Utilities
 				}
 
 				DataTable table = new DataTable();
-				using (var sql = new SqlDataAdapter(sqlCmd))
+				using (var adapter = new SqlDataAdapter(sqlCmd))
 				{
 					// Fill opens the closed connection itself and closes it again afterwards.
-					sql.Fill(table);
+					adapter.Fill(table);
 				}
 				return table;
 			}
