@@ -232,9 +232,7 @@ namespace VelvaTo.SQLServer.Controllers
 
         public static SmartResponse ExecuteWhileInvoke(Func<SmartResponse> methodToExecute)
         {
-            SmartResponse result = methodToExecute.Invoke();
-
-            return result;
+            return methodToExecute.Invoke();
         }
 
         private void Engine_Load(object sender, EventArgs e)

@@ -32,8 +32,7 @@ namespace VelvaTo.SQLServer.Controllers
                 new SqlParameter("@key2", SqlDbType.NVarChar) { Value = key2 }
             };
             var query = "select top 1 SettingValue from ConfGeneric where Key1 = @key1 and Key2 = @key2;";
-            var jsonData = new SQLUtility(SmartApp).ExecuteCommandScalar(query, parameters);
-            return jsonData;
+            return new SQLUtility(SmartApp).ExecuteCommandScalar(query, parameters);
         }
 
         public T GetLocalSettings<T>(string key1, string key2, JsonConverter jsonConverter = default)

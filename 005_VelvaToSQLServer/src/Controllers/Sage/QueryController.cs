@@ -55,9 +55,9 @@ namespace VelvaTo.SQLServer.Controllers.Sage
         }
         internal int ExecuteSqlCommandWithLastID(string sql, int connectionTimeout = 15, params object[] parameters)
         {
-            var LastInsertedId = (new SQLUtility(SmartApp).ExecuteCommandScalar(string.Join(";", new[] { sql, "SELECT SCOPE_IDENTITY();" }), null));
-            if (LastInsertedId == null || LastInsertedId == DBNull.Value) return 0;
-            return Convert.ToInt32(LastInsertedId);
+            var lastInsertedId = new SQLUtility(SmartApp).ExecuteCommandScalar(string.Join(";", new[] { sql, "SELECT SCOPE_IDENTITY();" }), null);
+            if (lastInsertedId == null || lastInsertedId == DBNull.Value) return 0;
+            return Convert.ToInt32(lastInsertedId);
         }
     }
 }
