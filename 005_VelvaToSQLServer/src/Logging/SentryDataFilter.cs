@@ -12,7 +12,7 @@ namespace VelvaTo.SQLServer.Logging
 			"(?i)(password|passwd|pwd|pass)\\s*[:=]\\s*[^\\s]+", "(?i)(api.?key|apikey|secret|token|authorization)\\s*[:=]\\s*[^\\s]+", "(?i)(license|licensekey|license.?key)\\s*[:=]\\s*[^\\s]+", "(?i)(connection.?string)\\s*[:=]\\s*[^\\s}]+", "(?i)(x-api-key|x-auth-token)\\s*[:=]\\s*[^\\s]+", "Bearer\\s+[A-Za-z0-9\\-._~\\+\\/]+=*", "\\b\\d{4}[\\s\\-]?\\d{4}[\\s\\-]?\\d{4}[\\s\\-]?\\d{4}\\b", "(?i)(sage.?password|sage.?user|sage.?token)\\s*[:=]\\s*[^\\s]+", "(?i)(companynif|nif|vat.?number)\\s*[:=]\\s*\\d+", "(?i)(account.?number|invoice.?number|customer.?id)\\s*[:=]\\s*[^\\s}]+"
 		};
 
-		private static readonly string[] SensitiveFieldNames = new string[26]
+		private static readonly string[] SensitiveFieldNames = new string[]
 		{
 			"password", "passwd", "pwd", "pass", "secret", "apikey", "api_key", "api-key", "token", "authorization",
 			"auth_token", "license", "licensekey", "license_key", "connectionstring", "connection_string", "companynif", "nif", "vatnumber", "sagepassword",
@@ -25,18 +25,18 @@ namespace VelvaTo.SQLServer.Logging
 			{
 				return input;
 			}
-			string text = input;
+			string sanitized = input;
 			foreach (string sensitivePattern in SensitivePatterns)
 			{
 				try
 				{
-					text = Regex.Replace(text, sensitivePattern, "[REDACTED]", RegexOptions.IgnoreCase);
+					sanitized = Regex.Replace(sanitized, sensitivePattern, "[REDACTED]", RegexOptions.IgnoreCase);
 				}
 				catch (RegexMatchTimeoutException)
 				{
 				}
 			}
-			return text;
+			return sanitized;
 		}
 
 		public static bool IsSensitiveField(string fieldName)
@@ -46,7 +46,7 @@ namespace VelvaTo.SQLServer.Logging
 				return false;
 			}
 			string normalized = fieldName.ToLower().Replace("_", "").Replace("-", "");
-			return SensitiveFieldNames.Any((string s) => normalized.Contains(s));
+			return SensitiveFieldNames.Any(s => normalized.Contains(s));
 		}
 
 		public static Dictionary<string, object> FilterDictionary(Dictionary<string, object> input)
@@ -55,27 +55,27 @@ namespace VelvaTo.SQLServer.Logging
 			{
 				return null;
 			}
-			Dictionary<string, object> dictionary = new Dictionary<string, object>();
+			Dictionary<string, object> filtered = new Dictionary<string, object>();
 			foreach (KeyValuePair<string, object> item in input)
 			{
 				if (IsSensitiveField(item.Key))
 				{
-					dictionary[item.Key] = "[REDACTED]";
+					filtered[item.Key] = "[REDACTED]";
 				}
-				else if (item.Value is string input2)
+				else if (item.Value is string text)
 				{
-					dictionary[item.Key] = StripSensitiveData(input2);
+					filtered[item.Key] = StripSensitiveData(text);
 				}
-				else if (item.Value is Dictionary<string, object> input3)
+				else if (item.Value is Dictionary<string, object> nested)
 				{
-					dictionary[item.Key] = FilterDictionary(input3);
+					filtered[item.Key] = FilterDictionary(nested);
 				}
 				else
 				{
-					dictionary[item.Key] = item.Value;
+					filtered[item.Key] = item.Value;
 				}
 			}
-			return dictionary;
+			return filtered;
 		}
 
 		public static string SanitizeExceptionMessage(string message)
@@ -84,8 +84,8 @@ namespace VelvaTo.SQLServer.Logging
 			{
 				return message;
 			}
-			string input = StripSensitiveData(message);
-			return Regex.Replace(input, "[A-Za-z]:\\\\(?:[^\\\\\\n\\r]*\\\\)*[^\\\\\\n\\r]*", "[FILE_PATH]", RegexOptions.IgnoreCase);
+			string stripped = StripSensitiveData(message);
+			return Regex.Replace(stripped, "[A-Za-z]:\\\\(?:[^\\\\\\n\\r]*\\\\)*[^\\\\\\n\\r]*", "[FILE_PATH]", RegexOptions.IgnoreCase);
 		}
 
 		public static string SanitizeRequestContent(string content)
@@ -103,7 +103,7 @@ namespace VelvaTo.SQLServer.Logging
 			{
 				return false;
 			}
-			return new string[6] { "invoice", "account", "customer", "transaction", "nif", "vat" }.Any((string indicator) => text.IndexOf(indicator, StringComparison.OrdinalIgnoreCase) >= 0);
+			return new string[] { "invoice", "account", "customer", "transaction", "nif", "vat" }.Any(indicator => text.IndexOf(indicator, StringComparison.OrdinalIgnoreCase) >= 0);
 		}
 	}
 }
