@@ -156,7 +156,7 @@ namespace VelvaTo.SQLServer.Controllers
                 var assembly = Assembly.GetExecutingAssembly();
                 var version = SmartApp._appVersion;
                 if (string.IsNullOrEmpty(version)) {
-                    version = FileVersionInfo.GetVersionInfo(assembly.Location).FileVersion?.ToString() ?? "unknown";
+                    version = FileVersionInfo.GetVersionInfo(assembly.Location).FileVersion ?? "unknown";
                 }
                 else {
                     version = SmartApp._appVersion;
@@ -352,9 +352,9 @@ namespace VelvaTo.SQLServer.Controllers
         {
             try
             {
-                var methodThatThrewAnException = MethodBase.GetCurrentMethod();
+                var currentMethod = MethodBase.GetCurrentMethod();
                 var message = ex.InnerException == null ? string.Empty : ex.InnerException.Message + (ex.InnerException.InnerException != null && !string.IsNullOrEmpty(ex.InnerException.InnerException.Message) ? ". " + ex.InnerException.InnerException.Message : string.Empty);
-                var logMessage = methodThatThrewAnException.DeclaringType.Name + "." + MethodBase.GetCurrentMethod().Name + " Message: " + ex.Message + ". InnerException: " + message + ". StackTrace: " + ex.StackTrace + ".";
+                var logMessage = currentMethod.DeclaringType.Name + "." + MethodBase.GetCurrentMethod().Name + " Message: " + ex.Message + ". InnerException: " + message + ". StackTrace: " + ex.StackTrace + ".";
                 SmartApp.Logger.Error(logMessage);
             }
             catch (Exception) { }
