@@ -165,11 +165,11 @@ namespace VelvaTo.SQLServer.Controllers.Sage
 
         private string GetTableName()
         {
-            var tableName = typeof(T)
+            var tableNameAttribute = typeof(T)
                 .GetCustomAttributes(typeof(TableNameAttribute), true)
                 .FirstOrDefault() as TableNameAttribute;
 
-            return tableName?.TableName ?? typeof(T).Name;
+            return tableNameAttribute?.TableName ?? typeof(T).Name;
         }
 
         public List<object> GetEntitiesAsObjects(string whereClause = "")

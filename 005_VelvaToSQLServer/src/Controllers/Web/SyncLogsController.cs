@@ -40,8 +40,8 @@ namespace VelvaTo.SQLServer.Controllers.Web
 
         public HttpResponseMessage V2Get()
         {
-            SQLUtility SQLUtility = new SQLUtility(SmartApp);
-            DataTable response = SQLUtility.GetDataTable("SELECT * FROM UX_SD_SyncLogs ORDER BY ID DESC");
+            SQLUtility sqlUtility = new SQLUtility(SmartApp);
+            DataTable response = sqlUtility.GetDataTable("SELECT * FROM UX_SD_SyncLogs ORDER BY ID DESC");
 
             var json = JsonConvert.SerializeObject(response);
             return Request.CreateResponse(HttpStatusCode.OK, JArray.Parse(json));
