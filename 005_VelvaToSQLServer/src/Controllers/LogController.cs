@@ -135,7 +135,7 @@ namespace VelvaTo.SQLServer.Controllers
                 var sentryService = SentryService.GetInstance();
                 sentryService.Initialize(sentryConfig);
                 
-                SmartApp.Logger.Info($"Sentry initialized: {sentryConfig.ToString()}");
+                SmartApp.Logger.Info($"Sentry initialized: {sentryConfig}");
             }
             catch (Exception ex)
             {

@@ -40,8 +40,7 @@ namespace VelvaTo.SQLServer.Controllers.Web
 
         public HttpResponseMessage V2Get()
         {
-            SQLUtility sqlUtility = new SQLUtility(SmartApp);
-            DataTable response = sqlUtility.GetDataTable("SELECT * FROM UX_SD_SyncLogs ORDER BY ID DESC");
+            DataTable response = new SQLUtility(SmartApp).GetDataTable("SELECT * FROM UX_SD_SyncLogs ORDER BY ID DESC");
 
             var json = JsonConvert.SerializeObject(response);
             return Request.CreateResponse(HttpStatusCode.OK, JArray.Parse(json));
