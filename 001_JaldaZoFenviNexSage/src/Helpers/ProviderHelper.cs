@@ -50,7 +50,7 @@ namespace JaldaZo.FenviNex.Sage.Helpers
 
         public ProfileContainer ReadProfilesDataBase(bool offline)
         {
-            ProfileContainer temp = new ProfileContainer();
+            ProfileContainer profileContainer = new ProfileContainer();
             // Carregar dos profiles  a partir do Table SD_Cashless_Settings
 
             if (!offline)
@@ -59,8 +59,8 @@ namespace JaldaZo.FenviNex.Sage.Helpers
                 {
                     foreach (DataRow row in settingsTable.Rows)
                     {
-                        ProfileContainer temp1 = JsonConvert.DeserializeObject<ProfileContainer>(row["ProfileData"].ToString(), new ProviderSettingsConverter());
-                        temp.Profiles.AddRange(temp1.Profiles);
+                        ProfileContainer rowContainer = JsonConvert.DeserializeObject<ProfileContainer>(row["ProfileData"].ToString(), new ProviderSettingsConverter());
+                        profileContainer.Profiles.AddRange(rowContainer.Profiles);
                     }
                 }
             }
@@ -72,11 +72,11 @@ namespace JaldaZo.FenviNex.Sage.Helpers
                         " não existe no caminho esperado:" +
                         App.OfflineSettingsFile);
                 }
-                var temp1 = JsonConvert.DeserializeObject<ProfileContainer>(File.ReadAllText(App.OfflineSettingsFile), new ProviderSettingsConverter());
-                temp.Profiles.AddRange(temp1.Profiles);
+                var offlineContainer = JsonConvert.DeserializeObject<ProfileContainer>(File.ReadAllText(App.OfflineSettingsFile), new ProviderSettingsConverter());
+                profileContainer.Profiles.AddRange(offlineContainer.Profiles);
             }
 
-            return temp;
+            return profileContainer;
         }
 
         public IPDQ GetPDQ(TPAsSettingsModel tpaSettings, bool offline)
@@ -141,8 +141,8 @@ namespace JaldaZo.FenviNex.Sage.Helpers
                     case Enums.Enums.ProviderType.TPAs:
                         TPAsSettingsModel tpaSettings = (TPAsSettingsModel)profile;
 
-                        IPDQ tpaPtd = new ProviderHelper(smartApp).GetPDQ(tpaSettings, offline);
-                        if (tpaPtd.Connection(tpaSettings, tpaSettings.IsPersistent, false))
+                        IPDQ tpaPdq = new ProviderHelper(smartApp).GetPDQ(tpaSettings, offline);
+                        if (tpaPdq.Connection(tpaSettings, tpaSettings.IsPersistent, false))
                         {
                             bool closed = false;
                             string txId = string.Empty;
@@ -151,16 +151,16 @@ namespace JaldaZo.FenviNex.Sage.Helpers
                             switch (cashFlow)
                             {
                                 case "OUT":
-                                    result = tpaPtd.Receive(tpaSettings, transactionAmount.EuroToCent(), ref closed, txId, txSecurityCode, null, (short)tpaSettings.TenderID, null);
+                                    result = tpaPdq.Receive(tpaSettings, transactionAmount.EuroToCent(), ref closed, txId, txSecurityCode, null, (short)tpaSettings.TenderID, null);
                                     break;
                                 case "IN":
-                                    result = tpaPtd.Release(tpaSettings, transactionAmount.EuroToCent(), txId, txSecurityCode, null, string.Empty, string.Empty, string.Empty, (short)tpaSettings.TenderID, null, ((dynamic)customData).ToString());
+                                    result = tpaPdq.Release(tpaSettings, transactionAmount.EuroToCent(), txId, txSecurityCode, null, string.Empty, string.Empty, string.Empty, (short)tpaSettings.TenderID, null, ((dynamic)customData).ToString());
                                     break;
                             }
 
-                            result.Message = tpaPtd.TransactionMessage;
-                            ticket = tpaPtd.ClientTicket;
-                            merchantReceipt = tpaPtd.MerchantTicket;
+                            result.Message = tpaPdq.TransactionMessage;
+                            ticket = tpaPdq.ClientTicket;
+                            merchantReceipt = tpaPdq.MerchantTicket;
                             string customPrinter = printer;
 
                             //Caso o printer não venha de origem customizada, vai buscar ao campo PrinterDefault das configurações TPAs
@@ -191,11 +191,11 @@ namespace JaldaZo.FenviNex.Sage.Helpers
                             }
 
 
-                            tpaPtd.Dispose();
+                            tpaPdq.Dispose();
                         }
                         else
                         {
-                            result.Message = tpaPtd.TransactionMessage;
+                            result.Message = tpaPdq.TransactionMessage;
                             result.Success = false;
                         }
 
@@ -241,7 +241,7 @@ namespace JaldaZo.FenviNex.Sage.Helpers
 
                         TPAsSettingsModel tpaSettings = (TPAsSettingsModel)profile;
 
-                        IPDQ tpaPtd = new ProviderHelper(smartApp).GetPDQ(tpaSettings, offline);
+                        IPDQ tpaPdq = new ProviderHelper(smartApp).GetPDQ(tpaSettings, offline);
 
                         smartApp.Logger.Debug("PerformPeriod - IPDQ instanciado");
 
@@ -251,11 +251,11 @@ namespace JaldaZo.FenviNex.Sage.Helpers
                             {
                                 case Enums.Enums.TpaPeriodState.Open:
                                     smartApp.Logger.Info("PerformPeriod - A abrir o turno...");
-                                    result = tpaPtd.OpenPeriod(tpaSettings);
+                                    result = tpaPdq.OpenPeriod(tpaSettings);
                                     break;
                                 case Enums.Enums.TpaPeriodState.Close:
                                     smartApp.Logger.Info("PerformPeriod - A fechar o turno com o iban: " + iban + "...");
-                                    result = tpaPtd.ClosePeriod(tpaSettings, iban);
+                                    result = tpaPdq.ClosePeriod(tpaSettings, iban);
                                     break;
                                 default:
                                     smartApp.Logger.Warn($"PerformPeriod - Tpa Period Operation Not Implemented: {tpaPeriodState}");
@@ -263,8 +263,8 @@ namespace JaldaZo.FenviNex.Sage.Helpers
                                     break;
                             }
 
-                            ticket = tpaPtd.ClientTicket;
-                            merchantReceipt = tpaPtd.MerchantTicket;
+                            ticket = tpaPdq.ClientTicket;
+                            merchantReceipt = tpaPdq.MerchantTicket;
 
                             smartApp.Logger.Debug($"PerformPeriod - Tpa tickets: MerchantTicketLength:{merchantReceipt?.Length??0} ; CustomerTicketLength{ticket?.Length ?? 0}");
 
@@ -554,11 +554,11 @@ namespace JaldaZo.FenviNex.Sage.Helpers
         public static string GetLocalIPAddress()
         {
             var host = Dns.GetHostEntry(Dns.GetHostName());
-            var pc = host.AddressList
-                .FirstOrDefault(ccc => ccc.AddressFamily == AddressFamily.InterNetwork);
-            if (pc == null)
+            var ipv4Address = host.AddressList
+                .FirstOrDefault(address => address.AddressFamily == AddressFamily.InterNetwork);
+            if (ipv4Address == null)
                 return string.Empty;
-            return pc.ToString();
+            return ipv4Address.ToString();
         }
 
         /// <summary>
@@ -765,13 +765,13 @@ namespace JaldaZo.FenviNex.Sage.Helpers
         public bool SaveProvider(IProviderSettings providerSettings, string profileName, bool offline)
         {
             ProfileContainer profileContainer = ReadProfilesDataBase(offline);
-            var p1 = profileContainer.Profiles.FirstOrDefault(x => x.ProfileName == profileName);
-            if (p1 != null)
+            var existingProfile = profileContainer.Profiles.FirstOrDefault(x => x.ProfileName == profileName);
+            if (existingProfile != null)
             {
-                profileContainer.Profiles.Remove(p1);
+                profileContainer.Profiles.Remove(existingProfile);
             }
 
-            providerSettings.Workstations = p1 != null ? p1.Workstations : null;
+            providerSettings.Workstations = existingProfile != null ? existingProfile.Workstations : null;
 
             profileContainer.Profiles.Add(providerSettings);
             var profiles = JsonConvert.SerializeObject(new ProfileContainer() { Profiles = { providerSettings } }, new ProviderSettingsConverter());
@@ -799,10 +799,10 @@ namespace JaldaZo.FenviNex.Sage.Helpers
         public bool DeleteProvider(string profileName, bool offline)
         {
             var profileContainer = ReadProfilesDataBase(offline);
-            var p1 = profileContainer.Profiles.FirstOrDefault(x => x.ProfileName == profileName || x.ID == profileName);
-            if (p1 != null)
+            var existingProfile = profileContainer.Profiles.FirstOrDefault(x => x.ProfileName == profileName || x.ID == profileName);
+            if (existingProfile != null)
             {
-                profileContainer.Profiles.Remove(p1);
+                profileContainer.Profiles.Remove(existingProfile);
             }
             else
             {
@@ -812,8 +812,8 @@ namespace JaldaZo.FenviNex.Sage.Helpers
             var query = "DELETE FROM SD_Cashless_Settings WHERE ProviderType = @p2 AND ProfileName = @p3";
 
             return smartApp.DTO.ExecuteCommandCommandWithAffectedRows(query, 15, new[] {
-                smartApp.DTO.CreateParameter("@p2",p1.ProviderType.ToString(),System.Data.DbType.String ),
-                smartApp.DTO.CreateParameter("@p3",p1.ProfileName,System.Data.DbType.String ),
+                smartApp.DTO.CreateParameter("@p2",existingProfile.ProviderType.ToString(),System.Data.DbType.String ),
+                smartApp.DTO.CreateParameter("@p3",existingProfile.ProfileName,System.Data.DbType.String ),
                 smartApp.DTO.CreateParameter("@p4",profiles,System.Data.DbType.String )
             }) > 0;
         }
