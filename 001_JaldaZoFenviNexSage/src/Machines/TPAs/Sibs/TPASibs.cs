@@ -551,10 +551,10 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
             SetAuthCredentialsReceived?.Invoke(this, setAuthCredentialsReqResponse);
         }
 
-        private void TerminalClient_ProcessPaymentReqReceived(object sender, ProcessPaymentReqResponse alarumTerminalResponseInfo)
+        private void TerminalClient_ProcessPaymentReqReceived(object sender, ProcessPaymentReqResponse terminalMessage)
         {
-            this.paymentResult = alarumTerminalResponseInfo?.PaymentData?.ErrorCode == 0 ? true : false;
-            this.paymentResponseObject = alarumTerminalResponseInfo;
+            this.paymentResult = terminalMessage?.PaymentData?.ErrorCode == 0 ? true : false;
+            this.paymentResponseObject = terminalMessage;
 
             if (this.paymentResult && this.paymentSent)
             {
@@ -562,10 +562,10 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
                 this.paymentSent = false;
             }
 
-            smartApp?.Logger.Info($"PaymentResult: {JsonConvert.SerializeObject(alarumTerminalResponseInfo)}");
+            smartApp?.Logger.Info($"PaymentResult: {JsonConvert.SerializeObject(terminalMessage)}");
         }
 
-        private void TerminalClient_ReceiptNotificationReceived(object sender, ReceiptNotification alarumTerminalResponseInfo)
+        private void TerminalClient_ReceiptNotificationReceived(object sender, ReceiptNotification terminalMessage)
         {
             this.paymentResult = true;
 
@@ -576,20 +576,20 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
             }
         }
 
-        private void TerminalClient_EventNotificationReceived(object sender, EventNotification alarumTerminalResponseInfo)
+        private void TerminalClient_EventNotificationReceived(object sender, EventNotification terminalMessage)
         {
-            smartApp?.Logger.Info("Evento: " + JsonConvert.SerializeObject(alarumTerminalResponseInfo));
+            smartApp?.Logger.Info("Evento: " + JsonConvert.SerializeObject(terminalMessage));
         }
 
-        private void TerminalClient_ErrorNotificationReceived(object sender, ErrorNotification alarumTerminalResponseInfo)
+        private void TerminalClient_ErrorNotificationReceived(object sender, ErrorNotification terminalMessage)
         {
-            smartApp?.Logger.Info("ErrorInfo: " + JsonConvert.SerializeObject(alarumTerminalResponseInfo));
+            smartApp?.Logger.Info("ErrorInfo: " + JsonConvert.SerializeObject(terminalMessage));
 
-            if (alarumTerminalResponseInfo.Message == nameof(TerminalEventSpecificCode.TerminalReady))
+            if (terminalMessage.Message == nameof(TerminalEventSpecificCode.TerminalReady))
                 terminalConnected = true;
 
             this.paymentResult = false;
-            this.TransactionMessage = alarumTerminalResponseInfo.MessagePT;
+            this.TransactionMessage = terminalMessage.MessagePT;
 
             if (this.paymentSent)
             {
@@ -597,37 +597,37 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
                 this.paymentSent = false;
             }
 
-            TerminalErrorNotificationReceived?.Invoke(this, alarumTerminalResponseInfo);
+            TerminalErrorNotificationReceived?.Invoke(this, terminalMessage);
         }
 
-        private void TerminalClient_PairingReqReceived(object sender, PairingReqResponse alarumTerminalResponseInfo)
+        private void TerminalClient_PairingReqReceived(object sender, PairingReqResponse terminalMessage)
         {
-            PairingReqReceived?.Invoke(this, alarumTerminalResponseInfo);
+            PairingReqReceived?.Invoke(this, terminalMessage);
         }
 
-        private async void TerminalClient_HeartbeatNotificationReceived(object sender, HeartbeatNotification alarumTerminalResponseInfo)
+        private async void TerminalClient_HeartbeatNotificationReceived(object sender, HeartbeatNotification terminalMessage)
         {
             terminalConnected = true;
 
-            HearthbeatNotificationReceived?.Invoke(this, alarumTerminalResponseInfo);
+            HearthbeatNotificationReceived?.Invoke(this, terminalMessage);
         }
 
-        private void TerminalClient_PairingNotificationReceived(object sender, PairingNotification alarumTerminalResponseInfo)
+        private void TerminalClient_PairingNotificationReceived(object sender, PairingNotification terminalMessage)
         {
-            PairingNotificationReceived?.Invoke(this, alarumTerminalResponseInfo);
+            PairingNotificationReceived?.Invoke(this, terminalMessage);
         }
 
-        private void TerminalClient_ReconciliationReqReceived(object sender, ReconciliationReqResponse alarumTerminalResponseInfo)
+        private void TerminalClient_ReconciliationReqReceived(object sender, ReconciliationReqResponse terminalMessage)
         {
-            this.reconciliationReqResponse = alarumTerminalResponseInfo?.ReconciliationData?.ErrorCode == 0 ? true : false;
-            this.reconciliationReqResponseObject = alarumTerminalResponseInfo;
+            this.reconciliationReqResponse = terminalMessage?.ReconciliationData?.ErrorCode == 0 ? true : false;
+            this.reconciliationReqResponseObject = terminalMessage;
             this.reconciliationReqResponseEvent.Set();
         }
 
-        private void TerminalClient_RefundReqReceived(object sender, RefundReqResponse alarumTerminalResponseInfo)
+        private void TerminalClient_RefundReqReceived(object sender, RefundReqResponse terminalMessage)
         {
-            this.paymentResult = alarumTerminalResponseInfo?.RefundData?.ErrorCode == 0;
-            this.refundPaymentResponseObject = alarumTerminalResponseInfo;
+            this.paymentResult = terminalMessage?.RefundData?.ErrorCode == 0;
+            this.refundPaymentResponseObject = terminalMessage;
 
             if (this.paymentSent)
             {
@@ -635,63 +635,63 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
                 this.paymentSent = false;
             }
 
-            smartApp?.Logger.Info("PaymentResult: " + JsonConvert.SerializeObject(alarumTerminalResponseInfo));
+            smartApp?.Logger.Info("PaymentResult: " + JsonConvert.SerializeObject(terminalMessage));
 
         }
 
-        private void TerminalClient_CommunicationsReqReceived(CommunicationsReqResponse alarumTerminalResponseInfo)
+        private void TerminalClient_CommunicationsReqReceived(CommunicationsReqResponse terminalMessage)
         {
-            CommunicationReqReceived?.Invoke(this, alarumTerminalResponseInfo);
+            CommunicationReqReceived?.Invoke(this, terminalMessage);
         }
 
-        private void TerminalClient_CustomerDataResponseReceived(CustomerDataResponse alarumTerminalResponseInfo)
+        private void TerminalClient_CustomerDataResponseReceived(CustomerDataResponse terminalMessage)
         {
-            this.FederalTaxID = alarumTerminalResponseInfo?.CustomerData?.FiscalNumber;
-            this.FederalTaxIDISO2Code = alarumTerminalResponseInfo?.CustomerData?.FiscalNumberCountryISO2Code;
-            CustomerDataResponseReceived?.Invoke(this, alarumTerminalResponseInfo);
+            this.FederalTaxID = terminalMessage?.CustomerData?.FiscalNumber;
+            this.FederalTaxIDISO2Code = terminalMessage?.CustomerData?.FiscalNumberCountryISO2Code;
+            CustomerDataResponseReceived?.Invoke(this, terminalMessage);
         }
 
-        private void TerminalClient_LoyaltyInquiryResponseReceived(LoyaltyInquiryResponse alarumTerminalResponseInfo)
+        private void TerminalClient_LoyaltyInquiryResponseReceived(LoyaltyInquiryResponse terminalMessage)
         {
-            this.SatisfactionScore = alarumTerminalResponseInfo.SatisfactionScore;
-            LoyaltyInquiryRequestReceived?.Invoke(this, alarumTerminalResponseInfo);
+            this.SatisfactionScore = terminalMessage.SatisfactionScore;
+            LoyaltyInquiryRequestReceived?.Invoke(this, terminalMessage);
         }
 
-        private void TerminalClient_PendingReversalsReqReceived(PendingReversalsReqResponse alarumTerminalResponseInfo)
+        private void TerminalClient_PendingReversalsReqReceived(PendingReversalsReqResponse terminalMessage)
         {
-            PendingRevarsalsRequestReceived?.Invoke(this, alarumTerminalResponseInfo);
+            PendingRevarsalsRequestReceived?.Invoke(this, terminalMessage);
         }
 
-        private void TerminalClient_DeletePendingReversalsReqReceived(DeletePendingReversalsReqResponse alarumTerminalResponseInfo)
+        private void TerminalClient_DeletePendingReversalsReqReceived(DeletePendingReversalsReqResponse terminalMessage)
         {
-            DeletePendingRevarsalsRequestReceived?.Invoke(this, alarumTerminalResponseInfo);
+            DeletePendingRevarsalsRequestReceived?.Invoke(this, terminalMessage);
         }
 
-        private void TerminalClient_SetMerchantDataReqReceived(SetMerchantDataReqResponse alarumTerminalResponseInfo)
+        private void TerminalClient_SetMerchantDataReqReceived(SetMerchantDataReqResponse terminalMessage)
         {
-            SetMerchantDataReqReceived?.Invoke(this, alarumTerminalResponseInfo);
+            SetMerchantDataReqReceived?.Invoke(this, terminalMessage);
         }
 
-        private void TerminalClient_GetMerchantDataReqReceived(GetMerchantDataReqResponse alarumTerminalResponseInfo)
+        private void TerminalClient_GetMerchantDataReqReceived(GetMerchantDataReqResponse terminalMessage)
         {
-            GetMerchantDataReqReceived?.Invoke(this, alarumTerminalResponseInfo);
+            GetMerchantDataReqReceived?.Invoke(this, terminalMessage);
         }
 
-        private void TerminalClient_ConfigTerminalReqReceived(ConfigTerminalReqResponse alarumTerminalResponseInfo)
+        private void TerminalClient_ConfigTerminalReqReceived(ConfigTerminalReqResponse terminalMessage)
         {
-            ConfigTerminalReqReceived?.Invoke(this, alarumTerminalResponseInfo);
+            ConfigTerminalReqReceived?.Invoke(this, terminalMessage);
         }
 
-        private void TerminalClient_RegisterFrontResponseReceived(object sender, RegisterFrontResponse alarumTerminalResponseInfo)
+        private void TerminalClient_RegisterFrontResponseReceived(object sender, RegisterFrontResponse terminalMessage)
         {
             var resultSET = this.registerFrontResponseEvent.Set();
         }
 
-        private void TerminalClient_TerminalDisconnectedReceived(TerminalDisconnected alarumTerminalResponseInfo)
+        private void TerminalClient_TerminalDisconnectedReceived(TerminalDisconnected terminalMessage)
         {
             terminalConnected = false;
 
-            TerminalDisconnectedReceived?.Invoke(this, alarumTerminalResponseInfo);
+            TerminalDisconnectedReceived?.Invoke(this, terminalMessage);
         }
 
         public async Task SendPairingRequest()

@@ -567,7 +567,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.VW
                         return null;
                     }
 
-                    var result = _smartApp.HttpUtility.EXECUTE<VWSessionResponse>(vWSettingsModel.URLSession + "/" + sessionId, "", "get", string.Empty, headers, out VWSessionResponse s, out string resultReason, out string resultMessage, "", 5000, System.Net.SecurityProtocolType.Tls12);
+                    var result = _smartApp.HttpUtility.EXECUTE<VWSessionResponse>(vWSettingsModel.URLSession + "/" + sessionId, "", "get", string.Empty, headers, out VWSessionResponse sessionResponse, out string resultReason, out string resultMessage, "", 5000, System.Net.SecurityProtocolType.Tls12);
 
                     try
                     {
@@ -578,7 +578,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.VW
                             return null;
                         }
 
-                        resultSession = s;
+                        resultSession = sessionResponse;
                     }
                     catch (Exception)
                     {

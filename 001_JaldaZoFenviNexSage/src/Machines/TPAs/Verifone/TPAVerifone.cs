@@ -134,7 +134,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Verifone
 
         public bool Connection(TPAsSettingsModel tPAsSettingsModel, bool autoStartServer = false, bool showForm = false)
         {
-            string str1 = string.Empty;
+            string message = string.Empty;
 
             VerifoneSettingsModel verifoneSettingsModel = (VerifoneSettingsModel)tPAsSettingsModel;
             new SyncLogsUtility(_smartApp).AddLog(HardwareModel, HardwareBrand, SyncLogsUtility.GetCurrentMethod(), "Começou Connection", Offline);
@@ -196,7 +196,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Verifone
             {
                 if (_smartApp != null)
                     if (_smartApp.Debug)
-                        _smartApp.Logger.Info(str1);
+                        _smartApp.Logger.Info(message);
             }
             
             return _isCommunicateWithPaymentSDK && _isLoginWithCredentials && _isStartSession ? _isAddMerchandise : false;

@@ -351,13 +351,13 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.VerifoneSibs
         {
             bool Result = false;
             string devMessage = string.Empty;
-            VerifoneSibsSettingsModel node = (VerifoneSibsSettingsModel)tPAsSettingsModel;
+            VerifoneSibsSettingsModel verifoneSibsSettings = (VerifoneSibsSettingsModel)tPAsSettingsModel;
 
             new SyncLogsUtility(_smartApp).AddLog(this.HardwareModel, this.HardwareBrand, SyncLogsUtility.GetCurrentMethod(), "CONNECTION", this.Offline);
 
             try
             {
-                var _verifone = new VerifoneSPRemote(node.IpAddress, node.Port, _smartApp.Logger);
+                var _verifone = new VerifoneSPRemote(verifoneSibsSettings.IpAddress, verifoneSibsSettings.Port, _smartApp.Logger);
                 var resultStatus = _verifone.TerminalStatus();
 
                 Result = resultStatus.Success;
@@ -456,9 +456,9 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.VerifoneSibs
             {
                 new SyncLogsUtility(_smartApp).AddLog(this.HardwareModel, this.HardwareBrand, SyncLogsUtility.GetCurrentMethod(), $"[{transactionAmount}]", this.Offline);
 
-                VerifoneSibsSettingsModel node = (VerifoneSibsSettingsModel)tPAsSettingsModel;
+                VerifoneSibsSettingsModel verifoneSibsSettings = (VerifoneSibsSettingsModel)tPAsSettingsModel;
 
-                performTransactionResult = this.CreateRefundPayment(node, transactionAmount, originTransDocument, originTransSerial, originTransDocNumber, tenderID, transaction, originalPurchaseResult);
+                performTransactionResult = this.CreateRefundPayment(verifoneSibsSettings, transactionAmount, originTransDocument, originTransSerial, originTransDocNumber, tenderID, transaction, originalPurchaseResult);
             }
             catch (Exception ex)
             {
@@ -507,9 +507,9 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.VerifoneSibs
 
                 new SyncLogsUtility(_smartApp).AddLog(this.HardwareModel, this.HardwareBrand, SyncLogsUtility.GetCurrentMethod(), "OPEN_PERIOD", this.Offline);
 
-                VerifoneSibsSettingsModel node = (VerifoneSibsSettingsModel)tPAsSettingsModel;
+                VerifoneSibsSettingsModel verifoneSibsSettings = (VerifoneSibsSettingsModel)tPAsSettingsModel;
 
-                var result = openPeriod(node);
+                var result = openPeriod(verifoneSibsSettings);
 
                 return Tuple.Create(result, TransactionMessage);
             }
@@ -536,9 +536,9 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.VerifoneSibs
 
                 new SyncLogsUtility(_smartApp).AddLog(this.HardwareModel, this.HardwareBrand, SyncLogsUtility.GetCurrentMethod(), "CLOSE_PERIOD", this.Offline);
 
-                VerifoneSibsSettingsModel node = (VerifoneSibsSettingsModel)tPAsSettingsModel;
+                VerifoneSibsSettingsModel verifoneSibsSettings = (VerifoneSibsSettingsModel)tPAsSettingsModel;
 
-                var result = closePeriod(node);
+                var result = closePeriod(verifoneSibsSettings);
 
                 return Tuple.Create(result, TransactionMessage);
             }
@@ -714,20 +714,20 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.VerifoneSibs
         /// <summary>
         /// Method to call the Verifone Open Period operation.
         /// </summary>
-        /// <param name="node">Verifone SIBS terminal settings.</param>
+        /// <param name="verifoneSibsSettings">Verifone SIBS terminal settings.</param>
         /// <returns><c>true</c> if the operation succeeds; otherwise, <c>false</c>.</returns>
-        private bool openPeriod(VerifoneSibsSettingsModel node)
+        private bool openPeriod(VerifoneSibsSettingsModel verifoneSibsSettings)
         {
             VerifoneSPRemote _verifone = null;
             var devMessage = string.Empty;
 
             try
             {
-                _verifone = new VerifoneSPRemote(node.IpAddress, node.Port, this._smartApp.Logger);
+                _verifone = new VerifoneSPRemote(verifoneSibsSettings.IpAddress, verifoneSibsSettings.Port, this._smartApp.Logger);
 
                 _verifone.MessageSent += _verifone_MessageSent;
 
-                var result = _verifone.OpenPeriod(node.UseSupervisorCard, node.PrintReceiptOnTPA);
+                var result = _verifone.OpenPeriod(verifoneSibsSettings.UseSupervisorCard, verifoneSibsSettings.PrintReceiptOnTPA);
                 devMessage = result.Message;
 
                 new SyncLogsUtility(_smartApp).AddLog(this.HardwareModel, this.HardwareBrand, SyncLogsUtility.GetCurrentMethod(), JsonConvert.SerializeObject(result), this.Offline);
@@ -773,20 +773,20 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.VerifoneSibs
         /// <summary>
         /// Method to call the Verifone Close Period operation.
         /// </summary>
-        /// <param name="node">Verifone SIBS terminal settings.</param>
+        /// <param name="verifoneSibsSettings">Verifone SIBS terminal settings.</param>
         /// <returns><c>true</c> if the operation succeeds; otherwise, <c>false</c>.</returns>
-        private bool closePeriod(VerifoneSibsSettingsModel node)
+        private bool closePeriod(VerifoneSibsSettingsModel verifoneSibsSettings)
         {
             VerifoneSPRemote _verifone = null;
             var devMessage = string.Empty;
 
             try
             {
-                _verifone = new VerifoneSPRemote(node.IpAddress, node.Port, this._smartApp.Logger);
+                _verifone = new VerifoneSPRemote(verifoneSibsSettings.IpAddress, verifoneSibsSettings.Port, this._smartApp.Logger);
 
                 _verifone.MessageSent += _verifone_MessageSent;
 
-                var result = _verifone.ClosePeriod(node.UseSupervisorCard, node.PrintReceiptOnTPA);
+                var result = _verifone.ClosePeriod(verifoneSibsSettings.UseSupervisorCard, verifoneSibsSettings.PrintReceiptOnTPA);
                 devMessage = result.Message;
 
                 new SyncLogsUtility(_smartApp).AddLog(this.HardwareModel, this.HardwareBrand, SyncLogsUtility.GetCurrentMethod(), JsonConvert.SerializeObject(result), this.Offline);
