@@ -145,15 +145,15 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                 while (!status && expDate >= DateTime.Now)
                 {
                     EasyPaySingleDetailResponse multibancoResponse;
-                    string resMsg;
-                    string responseCode;
-                    this.SmartApp.HttpUtility.EXECUTE<EasyPaySingleDetailResponse>(EasyPayWebRequest.IP_ADDRESS + "?id=" + response.id, string.Empty, "GET", string.Empty, this._passData, out multibancoResponse, out resMsg, out responseCode, string.Empty, "application/json", 1200, SecurityProtocolType.Tls12);
+                    string detailCode;
+                    string detailMessage;
+                    this.SmartApp.HttpUtility.EXECUTE<EasyPaySingleDetailResponse>(EasyPayWebRequest.IP_ADDRESS + "?id=" + response.id, string.Empty, "GET", string.Empty, this._passData, out multibancoResponse, out detailCode, out detailMessage, string.Empty, "application/json", 1200, SecurityProtocolType.Tls12);
 
                     if (multibancoResponse == null)
                     {
                         RequestCancel();
-                        result.Code = resMsg;
-                        result.CodeDescription = responseCode;
+                        result.Code = detailCode;
+                        result.CodeDescription = detailMessage;
                         result.Success = false;
                         break;
                     }
@@ -219,9 +219,9 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                 return;
 
             string response;
-            string responseMessage;
             string responseCode;
-            this.SmartApp.HttpUtility.EXECUTE<string>(EasyPayWebRequest.IP_ADDRESS + "?id=" + _token, string.Empty, "DELETE", string.Empty, this._passData, out response, out responseMessage, out responseCode, string.Empty, "application/json", 1200, SecurityProtocolType.Tls12);
+            string responseMessage;
+            this.SmartApp.HttpUtility.EXECUTE<string>(EasyPayWebRequest.IP_ADDRESS + "?id=" + _token, string.Empty, "DELETE", string.Empty, this._passData, out response, out responseCode, out responseMessage, string.Empty, "application/json", 1200, SecurityProtocolType.Tls12);
         }
 
     }

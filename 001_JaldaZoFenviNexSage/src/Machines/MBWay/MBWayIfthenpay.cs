@@ -93,7 +93,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
             // Variável que vai guardar o xml a enviar para o serviço
             string postData = string.Empty;
             // Variável que vai guardar o xml a confirmar transação
-            string postData1 = string.Empty;
+            string responseData = string.Empty;
             
             // Variável para guardar a informação no log
             List<string> log = new List<string>();
@@ -105,10 +105,10 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                 BasicHttpsBinding httpBinding = new BasicHttpsBinding();
 
                 // Endereço do serviço
-                EndpointAddress ea = new EndpointAddress("https://mbw.ifthenpay.com/IfthenPayMBW.asmx");
-                using (ChannelFactory<IfthenPayMBWSoap.IfthenPayMBWSoap> mbw = new ChannelFactory<IfthenPayMBWSoap.IfthenPayMBWSoap>(httpBinding, ea))
+                EndpointAddress endpointAddress = new EndpointAddress("https://mbw.ifthenpay.com/IfthenPayMBW.asmx");
+                using (ChannelFactory<IfthenPayMBWSoap.IfthenPayMBWSoap> channelFactory = new ChannelFactory<IfthenPayMBWSoap.IfthenPayMBWSoap>(httpBinding, endpointAddress))
                 {
-                    mbwService = mbw.CreateChannel();
+                    mbwService = channelFactory.CreateChannel();
 
                     postData = "<Input>";
                     postData += "  <MBWayKey>" + MBWayKey;
@@ -127,7 +127,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
 
                     if (resPedido != null)
                     {
-                        postData1 = "<Pedido>"
+                        responseData = "<Pedido>"
                                                         + "<IdPedido>" + resPedido.IdPedido
                                                         + "<Valor>" + resPedido.Valor
                                                         + "<CodigoMoeda>" + resPedido.CodigoMoeda
@@ -135,8 +135,8 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                                                         + "<DataHora>" + resPedido.DataHora
                                                         + "<MsgDescricao>" + resPedido.MsgDescricao;
 
-                        log.Add(postData1);
-                        Console.WriteLine(postData1);
+                        log.Add(responseData);
+                        Console.WriteLine(responseData);
 
                         result.Code = resPedido.Estado;
                         result.CodeDescription = resPedido.MsgDescricao ;
@@ -146,14 +146,14 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                         {
                             string[] ids = { resPedido.IdPedido };
 
-                            Stopwatch s = new Stopwatch();
+                            Stopwatch stopwatch = new Stopwatch();
                         
-                            s.Start();
+                            stopwatch.Start();
 
                             bool isPaid = false;
                         
                             // Ciclo que vai consultar o estado do pedido durante 5 minutos, intervalo 5s
-                            while (!isPaid && s.ElapsedMilliseconds < 300000)
+                            while (!isPaid && stopwatch.ElapsedMilliseconds < 300000)
                             {
                                 postData = "<Input>"
                                                         + "  <MBWayKey>" + MBWayKey
@@ -185,7 +185,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                                                     result.Success = true;
                                                 }
 
-                                                postData1 = "<Pedido>"
+                                                responseData = "<Pedido>"
                                                                         + "<IdPedido>" + mbWayOrder.IdPedido
                                                                         + "<Estado>" + mbWayOrder.Estado
                                                                         + "<DataHoraPedidoAtualizado>" + mbWayOrder.DataHoraPedidoAtualizado
@@ -193,8 +193,8 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                                                                         + "<MsgDescricao>" + mbWayOrder.MsgDescricao
                                                                         + Environment.NewLine;
 
-                                                log.Add(postData1);
-                                                Console.WriteLine(postData1);
+                                                log.Add(responseData);
+                                                Console.WriteLine(responseData);
 
                                                 if (mbWayOrder.Estado == "555")
                                                 {
@@ -212,14 +212,14 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                                     }
                                     else
                                     {
-                                        postData1 = "<Pedido>"
+                                        responseData = "<Pedido>"
                                                                 + "<DataHora>" + resEstadoPedidos.DataHora
                                                                 + "<Estado>" + resEstadoPedidos.Estado
                                                                 + "<MsgDescricao>" + resEstadoPedidos.MsgDescricao
                                                                 + Environment.NewLine;
 
-                                        log.Add(postData1);
-                                        Console.WriteLine(postData1);
+                                        log.Add(responseData);
+                                        Console.WriteLine(responseData);
 
                                         //Consulta falhou: terminar com o erro do serviço
                                         result.Code = resEstadoPedidos.Estado;
@@ -232,7 +232,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                     }
                     //fecho canal de comunicação
                     ((ICommunicationObject)mbwService).Close();
-                    mbw.Close();
+                    channelFactory.Close();
                 }
             }
             catch (Exception)

@@ -75,15 +75,15 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                 var profileToWorkSibs = Newtonsoft.Json.JsonConvert.DeserializeObject<Settings>(profileToWork.CustomSettings?.ToString());
 
                 // SIBS Auth #1
-                var auth1 = this.InitializePaymentRequest(TransactionAmount, Customer, Description, logger, profileToWorkSibs);
-                if (string.IsNullOrEmpty(auth1?.TransactionID) || string.IsNullOrEmpty(auth1?.TransactionSignature) || auth1.ReturnStatus.StatusCode != _StatusCodeOk)
+                var authResponse = this.InitializePaymentRequest(TransactionAmount, Customer, Description, logger, profileToWorkSibs);
+                if (string.IsNullOrEmpty(authResponse?.TransactionID) || string.IsNullOrEmpty(authResponse?.TransactionSignature) || authResponse.ReturnStatus.StatusCode != _StatusCodeOk)
                 {
                     logger.AddLog(HardwareModel, HardwareBrand, SyncLogsUtility.GetCurrentMethod(), "SIBS Auth #1 -> Failed or Empty", Offline);
                     return response;
                 }
 
                 // SIBS MB Way Payment
-                var mbWayPaymentResp = this.MbWayPayment(profileToWorkSibs, auth1.TransactionSignature, auth1.TransactionID, Customer.MobileTelephone1);
+                var mbWayPaymentResp = this.MbWayPayment(profileToWorkSibs, authResponse.TransactionSignature, authResponse.TransactionID, Customer.MobileTelephone1);
                 logger.AddLog(HardwareModel, HardwareBrand, SyncLogsUtility.GetCurrentMethod(), "SIBS MB Way Payment -> " + Newtonsoft.Json.JsonConvert.SerializeObject(mbWayPaymentResp), Offline);
                 if (string.IsNullOrEmpty(mbWayPaymentResp?.TransactionID))
                 {
@@ -99,7 +99,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                 while (!isPaymentTerminated && stopWatch.ElapsedMilliseconds < profileToWorkSibs.TimeSleepBetweenPaymentChecksMax)
                 {
                     // SIBS Payment Check
-                    var respCheck = this.MultibancoReferenceCheck(profileToWorkSibs, auth1.TransactionID);
+                    var respCheck = this.MultibancoReferenceCheck(profileToWorkSibs, authResponse.TransactionID);
                     logger.AddLog(HardwareModel, HardwareBrand, SyncLogsUtility.GetCurrentMethod(), "SIBS Payment Check -> " + Newtonsoft.Json.JsonConvert.SerializeObject(respCheck), Offline);
                     if (respCheck != null && respCheck.PaymentStatus != Status.Pending)
                     {
@@ -159,7 +159,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
 
         private AuthResponse AuthMerchantRequest(Settings profileToWorkSibs, Transaction transaction)
         {
-            var auth1 = new AuthRequest
+            var authRequest = new AuthRequest
             {
                 Merchant = new Merchant
                 {
@@ -168,10 +168,10 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                 Transaction = transaction
             };
 
-            var url1 = $"{profileToWorkSibs.Endpoint}{profileToWorkSibs.EndpointAuth}".Trim();
-            var json1 = Newtonsoft.Json.JsonConvert.SerializeObject(auth1, new Newtonsoft.Json.JsonSerializerSettings { NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore, Formatting = Newtonsoft.Json.Formatting.Indented });
+            var url = $"{profileToWorkSibs.Endpoint}{profileToWorkSibs.EndpointAuth}".Trim();
+            var json = Newtonsoft.Json.JsonConvert.SerializeObject(authRequest, new Newtonsoft.Json.JsonSerializerSettings { NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore, Formatting = Newtonsoft.Json.Formatting.Indented });
 
-            var body = json1;
+            var body = json;
 
             var headers = new Dictionary<string, string>
             {
@@ -179,7 +179,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                 { HttpRequestHeaders.Authorization, $"{HttpRequestHeaders.AuthorizationScheme.Bearer} {(profileToWorkSibs.BearerTokenEncripted ? CryptoUtility.Decrypt(profileToWorkSibs.BearerToken, CryptoUtility.GenericKey) : profileToWorkSibs.BearerToken)}" }
             };
             var execute = this.m_smartApp.HttpUtility.EXECUTE(
-                endpoint: url1,
+                endpoint: url,
                 queryParams: string.Empty,
                 httpMethod: CustomHttpMethod.POST,
                 requestObject: body,
@@ -215,15 +215,15 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
 
         private MBWayResponse MbWayPayment(Settings profileToWorkSibs, string transationSignature, string transationID, string customerPhone)
         {
-            var auth1 = new MBWayRequest
+            var mbWayRequest = new MBWayRequest
             {
                 CustomerPhone = $"+351#{customerPhone}",
             };
 
-            var url1 = $"{profileToWorkSibs.Endpoint}{profileToWorkSibs.EndpointAuth}{profileToWorkSibs.EndpointMBWay.Replace("{transactionID}", transationID)}".Trim();
-            var json1 = Newtonsoft.Json.JsonConvert.SerializeObject(auth1, new Newtonsoft.Json.JsonSerializerSettings { NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore, Formatting = Newtonsoft.Json.Formatting.Indented });
+            var url = $"{profileToWorkSibs.Endpoint}{profileToWorkSibs.EndpointAuth}{profileToWorkSibs.EndpointMBWay.Replace("{transactionID}", transationID)}".Trim();
+            var json = Newtonsoft.Json.JsonConvert.SerializeObject(mbWayRequest, new Newtonsoft.Json.JsonSerializerSettings { NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore, Formatting = Newtonsoft.Json.Formatting.Indented });
 
-            var body = json1;
+            var body = json;
 
             var headers = new Dictionary<string, string>
             {
@@ -231,12 +231,12 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                 { HttpRequestHeaders.Authorization, $"{HttpRequestHeaders.AuthorizationScheme.Digest} {transationSignature}" }
             };
             var execute = this.m_smartApp.HttpUtility.EXECUTE(
-                endpoint: url1,
+                endpoint: url,
                 queryParams: string.Empty,
                 httpMethod: CustomHttpMethod.POST,
                 requestObject: body,
                 requestHeader: headers,
-                responseObject: out MBWayResponse authResponse,
+                responseObject: out MBWayResponse mbWayResponse,
                 httpErrorStatusCode: out string responseStatusCode,
                 httpErrorResult: out string errorResult,
                 userAgentName: string.Empty,
@@ -245,11 +245,11 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                 , securityProtocol: SecurityProtocolType.Tls12
                 );
 
-            if (authResponse == null)
+            if (mbWayResponse == null)
             {
                 if (!string.IsNullOrEmpty(responseStatusCode) && !string.IsNullOrEmpty(errorResult))
                 {
-                    authResponse = new MBWayResponse
+                    mbWayResponse = new MBWayResponse
                     {
                         ReturnStatus = new ReturnStatus
                         {
@@ -259,12 +259,12 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                     };
                 }
             }
-            return authResponse;
+            return mbWayResponse;
         }
 
         private MultibancoReferenceCheckResponse MultibancoReferenceCheck(Settings profileToWorkSibs, string transationID)
         {
-            var url1 = $"{profileToWorkSibs.Endpoint}{profileToWorkSibs.EndpointAuth}{profileToWorkSibs.EndpointMBWayCheck.Replace("{transactionID}", transationID)}".Trim();
+            var url = $"{profileToWorkSibs.Endpoint}{profileToWorkSibs.EndpointAuth}{profileToWorkSibs.EndpointMBWayCheck.Replace("{transactionID}", transationID)}".Trim();
             var headers = new Dictionary<string, string>
             {
                 { HttpRequestHeaders.XIBMClientId, profileToWorkSibs.ClientID },
@@ -272,7 +272,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
             };
             string responseBody = default, errStatus = default, errResult = default;
             var execute = this.m_smartApp.HttpUtility.GET(
-                url1,
+                url,
                 string.Empty,
                 headers,
                 ref responseBody,
