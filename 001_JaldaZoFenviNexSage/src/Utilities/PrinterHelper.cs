@@ -9,8 +9,8 @@ namespace JaldaZo.FenviNex.Sage.Utilities
     {
         private const string ConstFont = "Courier New";
         private const int ConstSize = 8;
-        private const string _ContactlessString1 = "contactless";
-        public const string _ContactlessString2 = "{ctls_logo}";
+        private const string _ContactlessWord = "contactless";
+        public const string _ContactlessLogoTag = "{ctls_logo}";
 
         public static Tuple<bool, Exception> PrintTextUsingWindowsPrinting(string printerName, string textToPrint, bool addContactlessImage = true)
         {
@@ -42,14 +42,14 @@ namespace JaldaZo.FenviNex.Sage.Utilities
                     {
                         bool printEntireLine = true;
 
-                        if (singleLine.ToLower().Contains(_ContactlessString1) && addContactlessImage)
+                        if (singleLine.ToLower().Contains(_ContactlessWord) && addContactlessImage)
                         {
                             printEntireLine = false;
                             var truncatedStart = singleLine.Substring(0,
-                                    singleLine.ToLower().IndexOf(_ContactlessString1));
+                                    singleLine.ToLower().IndexOf(_ContactlessWord));
                             var truncatedEnd = singleLine.Substring(
-                                singleLine.ToLower().IndexOf(_ContactlessString1) +
-                                _ContactlessString1.Length);
+                                singleLine.ToLower().IndexOf(_ContactlessWord) +
+                                _ContactlessWord.Length);
 
                             e.Graphics.DrawString(truncatedStart, printFont, printBrush, xPos, yPos);
 
@@ -106,7 +106,7 @@ namespace JaldaZo.FenviNex.Sage.Utilities
                             float xPos = 10;
                             var yPos = 60f;
 
-                            var lines = (textToPrint ?? string.Empty).Replace("<pctl_logo>", "{ctls_logo}")
+                            var lines = (textToPrint ?? string.Empty).Replace("<pctl_logo>", _ContactlessLogoTag)
                                 .Split(new[] { Environment.NewLine }, StringSplitOptions.None);
 
                             for (var i = 0; i < lines.Length; i++)
@@ -119,7 +119,7 @@ namespace JaldaZo.FenviNex.Sage.Utilities
                                 var idx = 0;
                                 while (idx < singleLine.Length)
                                 {
-                                    var imgStartIndex = singleLine.IndexOf(_ContactlessString2, idx, StringComparison.OrdinalIgnoreCase);
+                                    var imgStartIndex = singleLine.IndexOf(_ContactlessLogoTag, idx, StringComparison.OrdinalIgnoreCase);
                                     if (imgStartIndex == -1 || !addContactlessImage || contactlessLogoImage == null)
                                     {
                                         var remainingText = singleLine.Substring(idx);
@@ -141,7 +141,7 @@ namespace JaldaZo.FenviNex.Sage.Utilities
 
                                     lineHeight = Math.Max(lineHeight, contactlessLogoImage.Height);
                                     lineStartX += contactlessLogoImage.Width;
-                                    idx = imgStartIndex + _ContactlessString2.Length;
+                                    idx = imgStartIndex + _ContactlessLogoTag.Length;
                                 }
 
                                 yPos += lineHeight;

@@ -74,7 +74,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.APPs.Klarna
         private bool Offline { get => _Offline; set => _Offline = value; }
 
         #region Methods private
-        private bool CreatePayment(string url, string path, string username, string password, string requestOrderID, bool isTest, string DataPayment, out string requestID, out string code, out string description) 
+        private bool CreatePayment(string url, string path, string username, string password, string requestOrderID, bool isTest, string DataPayment, out string requestID, out string code, out string requestURL) 
         {
             var req = new HttpClient();
             try
@@ -122,7 +122,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.APPs.Klarna
 
               requestID = result.Item2;
               code = result.Item3;
-              description = result.Item4;
+              requestURL = result.Item4;
               return result.Item1;
 
             }
@@ -325,10 +325,10 @@ namespace JaldaZo.FenviNex.Sage.Machines.APPs.Klarna
             req.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", encoding);
             StringContent content = new StringContent(DataPayment, Encoding.UTF8, "application/json");
 
-            string requestHQ = string.Concat(url, "/ordermanagement/v1/orders/", orderID, "/release-remainder");
+            string releaseURL = string.Concat(url, "/ordermanagement/v1/orders/", orderID, "/release-remainder");
             try
             {
-                HttpResponseMessage response = req.PostAsync(requestHQ, content).Result;
+                HttpResponseMessage response = req.PostAsync(releaseURL, content).Result;
 
                 new SyncLogsUtility(_smartApp).AddLog(
                     HardwareModel,

@@ -23,7 +23,7 @@ namespace JaldaZo.FenviNex.Sage.Models.TPAs.Sibs
         private int _terminaID;
 
         //Reply-address to which acquirer will send subsequent requests/events to Sage’s SimpleBS
-        private string _ipAddress1 = @"http://*:28080/api/";
+        private string _replyAddress = @"http://*:28080/api/";
 
         public SibsSettingsModel() : base()
         {
@@ -36,8 +36,8 @@ namespace JaldaZo.FenviNex.Sage.Models.TPAs.Sibs
 
         public string IpAddress
         {
-            get { return _ipAddress1; }
-            set { _ipAddress1 = value; }
+            get { return _replyAddress; }
+            set { _replyAddress = value; }
         }
 
         private int _extraFieldInquiry = - 1;
