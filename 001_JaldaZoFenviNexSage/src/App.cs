@@ -134,11 +134,11 @@ namespace JaldaZo.FenviNex.Sage
                 switch (startupModule.DatabaseType)
                 {
                     case DatabaseTypeUniversal.MSSQL:
-                        var scriptTablesCreated = sql.CreateTables(startupModule.Parameters.InitializeDatabaseScript);
+                        sql.CreateTables(startupModule.Parameters.InitializeDatabaseScript);
                         break;
                     case DatabaseTypeUniversal.SQLite:
                     case DatabaseTypeUniversal.SQLite_ENCRYPTED:
-                        var sqliteTablesCreated = sql.CreateTables(Properties.Resources.CashSQLITE);
+                        sql.CreateTables(Properties.Resources.CashSQLITE);
                         break;
                     case DatabaseTypeUniversal.SQLServer:
                         sql.CreateTables(Properties.Resources.CashSQLSERVER);
@@ -196,14 +196,13 @@ namespace JaldaZo.FenviNex.Sage
             else
             {
                 _smartApp.Logger.Info("Use offline settings");
-                var json = jsonOffline;
 
-                if (!string.IsNullOrWhiteSpace(json))
+                if (!string.IsNullOrWhiteSpace(jsonOffline))
                 {
                     try
                     {
                         _smartApp.Logger.Info($"Offline settings file: {OfflineSettingsFile}");
-                        File.WriteAllText(OfflineSettingsFile, json, Encoding.UTF8);
+                        File.WriteAllText(OfflineSettingsFile, jsonOffline, Encoding.UTF8);
                         _smartApp.Logger.Info($"Write offline settings to {OfflineSettingsFile}");
                     }
                     catch (Exception err)

@@ -174,7 +174,7 @@ namespace JaldaZo.FenviNex.Sage.Helpers
                                 smartApp.Logger.Info(Localization.Global.PrinterNotFoundForWorkstationID + " " + workstationID);
                             }
 
-                            Tuple<bool, Exception> printResult = PrintTickets(customPrinter, merchantReceipt, ticket, tpaSettings.PrintMerchantReceipt);
+                            PrintTickets(customPrinter, merchantReceipt, ticket, tpaSettings.PrintMerchantReceipt);
 
                             if (result != null)
                             {
@@ -286,7 +286,7 @@ namespace JaldaZo.FenviNex.Sage.Helpers
                         
                                 smartApp.Logger.Info($"PerformPeriod - Will print ticket for Printer: {discCustomPrinter} ; PrintMerchantReceipt:{tpaSettings.PrintMerchantReceipt}");
  
-                                Tuple<bool, Exception> printResult = PrintTickets(discCustomPrinter, merchantReceipt, ticket, tpaSettings.PrintMerchantReceipt, tpaSettings.PrintTicketOrder);
+                                PrintTickets(discCustomPrinter, merchantReceipt, ticket, tpaSettings.PrintMerchantReceipt, tpaSettings.PrintTicketOrder);
                                 
                                 smartApp.Logger.Info($"PerformPeriod - Ticket printed at printer [{discCustomPrinter}]");
                                 
@@ -408,9 +408,9 @@ namespace JaldaZo.FenviNex.Sage.Helpers
 
                 List<IDataParameter> parameters = new List<IDataParameter>();
 
-                parameters.Add(smartApp.DTO.CreateParameter("@p_ExtraData", !string.IsNullOrEmpty(extraData) ? (object)extraData : (object)DBNull.Value, DbType.String));
-                parameters.Add(smartApp.DTO.CreateParameter("@p_MerchantTicket", !string.IsNullOrEmpty(merchantTicket) ? (object)merchantTicket : (object)DBNull.Value, DbType.String));
-                parameters.Add(smartApp.DTO.CreateParameter("@p_CustomerTicket", !string.IsNullOrEmpty(customerTicket) ? (object)customerTicket : (object)DBNull.Value, DbType.String));
+                parameters.Add(smartApp.DTO.CreateParameter("@p_ExtraData", !string.IsNullOrEmpty(extraData) ? (object)extraData : DBNull.Value, DbType.String));
+                parameters.Add(smartApp.DTO.CreateParameter("@p_MerchantTicket", !string.IsNullOrEmpty(merchantTicket) ? (object)merchantTicket : DBNull.Value, DbType.String));
+                parameters.Add(smartApp.DTO.CreateParameter("@p_CustomerTicket", !string.IsNullOrEmpty(customerTicket) ? (object)customerTicket : DBNull.Value, DbType.String));
                 int rows = smartApp.DTO.ExecuteCommandCommandWithAffectedRows(sql, 15, parameters.ToArray());
                 smartApp?.Logger.Info(string.Format("New Insert UX_SD_Cashless_Transaction_Standalone// done. [Rows Inserted: {0} ]", rows));
 
@@ -438,8 +438,8 @@ namespace JaldaZo.FenviNex.Sage.Helpers
 
                 List<IDataParameter> parameters = new List<IDataParameter>();
 
-                parameters.Add(smartApp.DTO.CreateParameter("@p_MerchantTicket", !string.IsNullOrEmpty(merchantTicket) ? (object)merchantTicket : (object)DBNull.Value, DbType.String));
-                parameters.Add(smartApp.DTO.CreateParameter("@p_CustomerTicket", !string.IsNullOrEmpty(customerTicket) ? (object)customerTicket : (object)DBNull.Value, DbType.String));
+                parameters.Add(smartApp.DTO.CreateParameter("@p_MerchantTicket", !string.IsNullOrEmpty(merchantTicket) ? (object)merchantTicket : DBNull.Value, DbType.String));
+                parameters.Add(smartApp.DTO.CreateParameter("@p_CustomerTicket", !string.IsNullOrEmpty(customerTicket) ? (object)customerTicket : DBNull.Value, DbType.String));
                 int rows = smartApp.DTO.ExecuteCommandCommandWithAffectedRows(sql, 15, parameters.ToArray());
                 smartApp?.Logger.Info(string.Format("New Insert UX_SD_Cashless_Transaction_Standalone// done. [Rows Inserted: {0} ]", rows));
 

@@ -24,7 +24,7 @@ namespace App.Records
         {
             ExtraFieldPair<Field, Value> typedValue
                 = value as ExtraFieldPair<Field, Value>;
-            return ((object)this) == ((object)typedValue)
+            return this == typedValue
                 || (typedValue != null
                     && EqualityComparer<Field>.Default.Equals(
                        ExtraFieldID, typedValue.ExtraFieldID)
@@ -69,7 +69,7 @@ namespace App.Records
             {
                 ContactInfo<TName, TEmail, TPhone, TPhoneIndicative> typedValue
                     = value as ContactInfo<TName, TEmail, TPhone, TPhoneIndicative>;
-                return ((object)this) == ((object)typedValue)
+                return this == typedValue
                     || (typedValue != null
                         && EqualityComparer<TName>.Default.Equals(name, typedValue.name)
                         && EqualityComparer<TEmail>.Default.Equals(email, typedValue.email)
@@ -113,7 +113,7 @@ namespace App.Records
             {
                 TransactionReference<TDescriptive, TTransactionKey> typedValue
                     = value as TransactionReference<TDescriptive, TTransactionKey>;
-                return ((object)this) == ((object)typedValue)
+                return this == typedValue
                     || (typedValue != null
                         && EqualityComparer<TDescriptive>.Default.Equals(descriptive, typedValue.descriptive)
                         && EqualityComparer<TTransactionKey>.Default.Equals(transaction_key, typedValue.transaction_key));
@@ -161,7 +161,7 @@ namespace App.Records
             {
                 PaymentRecord<TCurrency, TCustomer, TKey, TValue, TType, TMethod, TCapture> typedValue
                     = value as PaymentRecord<TCurrency, TCustomer, TKey, TValue, TType, TMethod, TCapture>;
-                return ((object)this) == ((object)typedValue)
+                return this == typedValue
                     || (typedValue != null
                         && EqualityComparer<TCurrency>.Default.Equals(currency, typedValue.currency)
                         && EqualityComparer<TCustomer>.Default.Equals(customer, typedValue.customer)

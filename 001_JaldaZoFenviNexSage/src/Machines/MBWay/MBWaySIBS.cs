@@ -148,13 +148,12 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
 
         private Transaction BuildTransaction(double amount, string currency, string description, DateTime currentDateTime, string entity)
         {
-            var res = new Transaction
+            return new Transaction
             {
                 Description = description.ToString(),
                 Amount = new Amount { Currency = currency, Value = (decimal)amount },
                 PaymentReference = new PaymentReference { Entity = entity, FinalDatetime = currentDateTime, MaxAmount = new Amount { Currency = currency, Value = (decimal)amount }, MinAmount = new Amount { Currency = currency, Value = (decimal)amount } },
             };
-            return res;
         }
 
         private AuthResponse AuthMerchantRequest(Settings profileToWorkSibs, Transaction transaction)
@@ -171,18 +170,16 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
             var url = $"{profileToWorkSibs.Endpoint}{profileToWorkSibs.EndpointAuth}".Trim();
             var json = Newtonsoft.Json.JsonConvert.SerializeObject(authRequest, new Newtonsoft.Json.JsonSerializerSettings { NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore, Formatting = Newtonsoft.Json.Formatting.Indented });
 
-            var body = json;
-
             var headers = new Dictionary<string, string>
             {
                 { HttpRequestHeaders.XIBMClientId, profileToWorkSibs.ClientID },
                 { HttpRequestHeaders.Authorization, $"{HttpRequestHeaders.AuthorizationScheme.Bearer} {(profileToWorkSibs.BearerTokenEncripted ? CryptoUtility.Decrypt(profileToWorkSibs.BearerToken, CryptoUtility.GenericKey) : profileToWorkSibs.BearerToken)}" }
             };
-            var execute = this.m_smartApp.HttpUtility.EXECUTE(
+            this.m_smartApp.HttpUtility.EXECUTE(
                 endpoint: url,
                 queryParams: string.Empty,
                 httpMethod: CustomHttpMethod.POST,
-                requestObject: body,
+                requestObject: json,
                 requestHeader: headers,
                 responseObject: out AuthResponse authResponse,
                 httpErrorStatusCode: out string responseStatusCode,
@@ -223,18 +220,16 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
             var url = $"{profileToWorkSibs.Endpoint}{profileToWorkSibs.EndpointAuth}{profileToWorkSibs.EndpointMBWay.Replace("{transactionID}", transationID)}".Trim();
             var json = Newtonsoft.Json.JsonConvert.SerializeObject(mbWayRequest, new Newtonsoft.Json.JsonSerializerSettings { NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore, Formatting = Newtonsoft.Json.Formatting.Indented });
 
-            var body = json;
-
             var headers = new Dictionary<string, string>
             {
                 { HttpRequestHeaders.XIBMClientId, profileToWorkSibs.ClientID },
                 { HttpRequestHeaders.Authorization, $"{HttpRequestHeaders.AuthorizationScheme.Digest} {transationSignature}" }
             };
-            var execute = this.m_smartApp.HttpUtility.EXECUTE(
+            this.m_smartApp.HttpUtility.EXECUTE(
                 endpoint: url,
                 queryParams: string.Empty,
                 httpMethod: CustomHttpMethod.POST,
-                requestObject: body,
+                requestObject: json,
                 requestHeader: headers,
                 responseObject: out MBWayResponse mbWayResponse,
                 httpErrorStatusCode: out string responseStatusCode,
@@ -271,7 +266,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                 { HttpRequestHeaders.Authorization, $"{HttpRequestHeaders.AuthorizationScheme.Bearer} {(profileToWorkSibs.BearerTokenEncripted ? CryptoUtility.Decrypt(profileToWorkSibs.BearerToken, CryptoUtility.GenericKey) : profileToWorkSibs.BearerToken)}" }
             };
             string responseBody = default, errStatus = default, errResult = default;
-            var execute = this.m_smartApp.HttpUtility.GET(
+            this.m_smartApp.HttpUtility.GET(
                 url,
                 string.Empty,
                 headers,

@@ -340,8 +340,6 @@ namespace JaldaZo.FenviNex.Sage.Machines.APPs.Klarna
 
                 if (response.IsSuccessStatusCode)
                 {
-                    var result = response.ToString();
-
                     paymentResponseModel.Code = response.StatusCode.ToString();
                     paymentResponseModel.CodeDescription = response.StatusCode.ToString();
 
@@ -399,7 +397,6 @@ namespace JaldaZo.FenviNex.Sage.Machines.APPs.Klarna
 
         public bool GetStatusSession(string url, string username, string password, string sessionID, bool isTest, out string Order_ID, out string Status)
         {
-            var keyURL = url;
             Status = string.Empty;
 
             Order_ID = string.Empty;
@@ -412,13 +409,13 @@ namespace JaldaZo.FenviNex.Sage.Machines.APPs.Klarna
 
                    var result = Task.Run<(bool, string, string)>(async () =>
                     {
-                        var result = await req.GetAsync(keyURL ?? "");
+                        var result = await req.GetAsync(url ?? "");
 
                         new SyncLogsUtility(_smartApp).AddLog(
                             HardwareModel,
                             HardwareBrand,
                             SyncLogsUtility.GetCurrentMethod(),
-                            $"Released {keyURL}",
+                            $"Released {url}",
                             Offline);
 
                         var STATUS = string.Empty;

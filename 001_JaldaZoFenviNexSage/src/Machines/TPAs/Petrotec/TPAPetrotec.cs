@@ -325,7 +325,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Petrotec
                 new SyncLogsUtility(SmartApp).AddLog(HardwareModel, HardwareBrand, SyncLogsUtility.GetCurrentMethod(), "Request",Offline);
 
 
-                return Tuple.Create(item1: OpenPeriod((PetrotecSettingsModel)(tPAsSettingsModel)), item2: TransactionMessage);
+                return Tuple.Create(item1: OpenPeriod((PetrotecSettingsModel)tPAsSettingsModel), item2: TransactionMessage);
             }
             catch (Exception exc)
             {
@@ -348,7 +348,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Petrotec
 
                 new SyncLogsUtility(SmartApp).AddLog(HardwareModel, HardwareBrand, SyncLogsUtility.GetCurrentMethod(), "Request", Offline);
 
-                return Tuple.Create(item1: ClosePeriod((PetrotecSettingsModel)(tPAsSettingsModel)), item2: TransactionMessage);
+                return Tuple.Create(item1: ClosePeriod((PetrotecSettingsModel)tPAsSettingsModel), item2: TransactionMessage);
             }
             catch (Exception exc)
             {
@@ -630,9 +630,6 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Petrotec
             try
             {
                 petrotec = new PetrotecRemote(PetrotecSettingsModel.TerminalAddress, GetLocalIPAddress());
-
-                var guid = Guid.NewGuid();
-                string transactionNumber = guid.ToString().Substring(0, 4); 
 
                 petrotec.MessageSent += Petrotec_MessageSent;
                 var command = petrotec.ClosePeriod();

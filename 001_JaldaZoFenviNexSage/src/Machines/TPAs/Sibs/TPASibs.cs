@@ -143,7 +143,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
                 if (!string.IsNullOrEmpty(sibsModel.IpAddress) && !string.IsNullOrEmpty(sibsModel.FrontID) && sibsModel.TerminaID != -1 && sibsModel.Active)
                 {
                     terminalClient = new TerminalClient(sibsModel.IpAddress, Guid.Parse(sibsModel.FrontID), sibsModel.TerminaID);
-                    this.terminalClient.TerminalDisconnectedReceived -= TerminalClient_TerminalDisconnectedReceived; ;
+                    this.terminalClient.TerminalDisconnectedReceived -= TerminalClient_TerminalDisconnectedReceived;
                     this.terminalClient.TerminalDisconnectedReceived += TerminalClient_TerminalDisconnectedReceived;
                     this.terminalClient.TerminalStatusReqResponseReceived -= TerminalClient_TerminalStatusReqResponseReceived;
                     this.terminalClient.TerminalStatusReqResponseReceived += TerminalClient_TerminalStatusReqResponseReceived;
@@ -197,7 +197,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
                     if (ServerRunning)
                     {
                         //Envia o parametro da frontId para acertar a sequencia de codigo do terminal                    
-                        var frontResult = Task.Run(() => terminalClient.SendRegisterFrontRequest(Guid.Parse(sibsModel.FrontID))).GetAwaiter().GetResult();
+                        Task.Run(() => terminalClient.SendRegisterFrontRequest(Guid.Parse(sibsModel.FrontID))).GetAwaiter().GetResult();
                     }
                 }
             }
@@ -481,7 +481,6 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
                 }
 
                 var resetResult = string.Empty;
-                var resetListVar = string.Empty;
 
                 if (!string.IsNullOrEmpty(resetResult))
                 {
@@ -553,12 +552,12 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
 
         private void TerminalClient_ProcessPaymentReqReceived(object sender, ProcessPaymentReqResponse terminalMessage)
         {
-            this.paymentResult = terminalMessage?.PaymentData?.ErrorCode == 0 ? true : false;
+            this.paymentResult = terminalMessage?.PaymentData?.ErrorCode == 0;
             this.paymentResponseObject = terminalMessage;
 
             if (this.paymentResult && this.paymentSent)
             {
-                bool resultDone = this.paymentResponseEvent.Set();
+                this.paymentResponseEvent.Set();
                 this.paymentSent = false;
             }
 
@@ -571,7 +570,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
 
             if (this.paymentSent)
             {
-                bool resultDone = this.paymentResponseEvent.Set();
+                this.paymentResponseEvent.Set();
                 this.paymentSent = false;
             }
         }
@@ -593,7 +592,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
 
             if (this.paymentSent)
             {
-                bool resultDone = this.paymentResponseEvent.Set();
+                this.paymentResponseEvent.Set();
                 this.paymentSent = false;
             }
 
@@ -619,7 +618,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
 
         private void TerminalClient_ReconciliationReqReceived(object sender, ReconciliationReqResponse terminalMessage)
         {
-            this.reconciliationReqResponse = terminalMessage?.ReconciliationData?.ErrorCode == 0 ? true : false;
+            this.reconciliationReqResponse = terminalMessage?.ReconciliationData?.ErrorCode == 0;
             this.reconciliationReqResponseObject = terminalMessage;
             this.reconciliationReqResponseEvent.Set();
         }
@@ -684,7 +683,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
 
         private void TerminalClient_RegisterFrontResponseReceived(object sender, RegisterFrontResponse terminalMessage)
         {
-            var resultSET = this.registerFrontResponseEvent.Set();
+            this.registerFrontResponseEvent.Set();
         }
 
         private void TerminalClient_TerminalDisconnectedReceived(TerminalDisconnected terminalMessage)

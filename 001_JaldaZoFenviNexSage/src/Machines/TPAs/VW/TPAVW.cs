@@ -224,7 +224,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.VW
                         amount = GetIsvAmount(transactionAmount),
                         terminalMerchantId = vWSettingsModel.TerminalMerchantId
                     }
-                }); ;
+                });
 
                 var headers = new Dictionary<string, string>();
                 headers.Add("Authorization", "Bearer " + Token.access_token);
@@ -326,7 +326,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.VW
                 var headers = new Dictionary<string, string>();
                 headers.Add("Authorization", "Bearer " + Token.access_token);
 
-                var payOrder = _smartApp.HttpUtility.EXECUTE<VWPaymentOrderResponse>(vWSettingsModel.URLOrderRefund, "", "post", refundData, headers, out VWPaymentOrderResponse paymentOrderResponse, out string resultReason, out string resultMessage, "", 5000, System.Net.SecurityProtocolType.Tls12);
+                _smartApp.HttpUtility.EXECUTE<VWPaymentOrderResponse>(vWSettingsModel.URLOrderRefund, "", "post", refundData, headers, out VWPaymentOrderResponse paymentOrderResponse, out string resultReason, out string resultMessage, "", 5000, System.Net.SecurityProtocolType.Tls12);
 
                 if (!string.IsNullOrEmpty(resultReason))
                 {

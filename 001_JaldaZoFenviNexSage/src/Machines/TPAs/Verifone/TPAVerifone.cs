@@ -171,7 +171,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Verifone
                     //-------------------------------------------------------------------
                     if (_isLoginWithCredentials)
                     {
-                        var sucess = _verifonePayment.StartSession(Guid.NewGuid().ToString());
+                        _verifonePayment.StartSession(Guid.NewGuid().ToString());
                         WaitBlocking(_taskStartSesionMRE, "");
                     }
                     //-------------------------------------------------------------------
@@ -299,7 +299,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Verifone
                     return transactionResult;
                 }
                 //---------------------------------------------------
-                _verifonePayment.PaymentTransaction((long) transactionAmount, VerifonePayment.Lib.Enums.PaymentType.CreditSale, 2);
+                _verifonePayment.PaymentTransaction(transactionAmount, VerifonePayment.Lib.Enums.PaymentType.CreditSale, 2);
                 WaitBlocking(_taskPaymentTransactionMRE, "");
                 //---------------------------------------------------
                 if (_paymentTransactionMessage.ToLower() != _expectedCorrectStatus)
@@ -387,8 +387,8 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Verifone
         private void WaitBlocking(ManualResetEvent manualResetEvent, string printMessage, int millisecondsTimeout = Timeout.Infinite)
         {
             _smartApp?.Logger.Info(printMessage + "Before waiting");
-            var set = manualResetEvent.WaitOne(millisecondsTimeout);
-            var reset = manualResetEvent.Reset();
+            manualResetEvent.WaitOne(millisecondsTimeout);
+            manualResetEvent.Reset();
         }
 
         #endregion Helper methods
@@ -537,7 +537,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Verifone
                 {
                     if (_verifonePayment != null)
                     {
-                        var closeSessionEndPaymentMessage = _verifonePayment.EndSession();
+                        _verifonePayment.EndSession();
                         WaitBlocking(_taskCommunicateWithPaymentSDKMRE, "TearDown: ", _tearDownTimeoutMilliseconds);
                         _verifonePayment.TearDown();
                         WaitBlocking(_taskCommunicateWithPaymentSDKMRE, "TearDown: ", _tearDownTimeoutMilliseconds);
