@@ -1,3 +1,0 @@
-using Newtonsoft.Json;
-using System.Data.SqlClient;
-using System.Text;
