@@ -40,7 +40,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.NewNote
         #region "Properties"
 
         public string HardwareID => HardwareBrand + " - " + HardwareModel;
-        public string HardwareType => "TPA";
+        public string HardwareType => TPATypeText.TPA;
         public string HardwareBrand => "NEW NOTE";
         public string HardwareModel => "SP300";
         public Bitmap HardwareLogo => null;

@@ -60,7 +60,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Shift4
         }
 
         public string HardwareID { get { return HardwareBrand + "_" + HardwareModel; } }
-        public string HardwareType { get { return "TPA"; } }
+        public string HardwareType { get { return TPATypeText.TPA; } }
         public string HardwareBrand { get { return "SHIFT4"; } }
         public string HardwareModel { get { return "C82"; } }
         public Bitmap HardwareLogo => null;

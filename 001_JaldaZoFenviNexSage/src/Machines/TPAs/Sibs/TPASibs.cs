@@ -30,7 +30,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
         #region Public Properties
 
         public string HardwareID { get { return this.HardwareBrand + "_" + this.HardwareModel; } }
-        public string HardwareType { get { return "TPA"; } }
+        public string HardwareType { get { return TPATypeText.TPA; } }
         public string HardwareBrand { get { return "SIBS"; } }
         public string HardwareModel { get { return "SIBS TPA"; } }
         public System.Drawing.Bitmap HardwareLogo { get { return null; } }

@@ -74,7 +74,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Verifone
 
         public string HardwareID => HardwareBrand + "-" + HardwareModel;
 
-        public string HardwareType => "TPA";
+        public string HardwareType => TPATypeText.TPA;
 
         public string HardwareBrand => "Verifone";
 

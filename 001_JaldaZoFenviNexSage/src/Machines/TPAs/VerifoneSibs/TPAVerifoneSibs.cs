@@ -47,7 +47,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.VerifoneSibs
         {
             get
             {
-                return "TPA";
+                return TPATypeText.TPA;
             }
         }
 
