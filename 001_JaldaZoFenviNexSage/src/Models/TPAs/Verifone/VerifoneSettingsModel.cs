@@ -17,13 +17,13 @@ namespace JaldaZo.FenviNex.Sage.Models.TPAs.Verifone
     {
         public const string _ipAddress = "";
 
-        private string _ipAddress1 = "";
+        private string _terminalIpAddress = "";
 
         public VerifoneSettingsModel() { }
         public string IpAddress
         {
-            get { return _ipAddress1; }
-            set { _ipAddress1 = value; }
+            get { return _terminalIpAddress; }
+            set { _terminalIpAddress = value; }
         }
     }
 }
