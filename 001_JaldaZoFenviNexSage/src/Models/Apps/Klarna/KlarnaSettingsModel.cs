@@ -17,9 +17,9 @@ namespace JaldaZo.FenviNex.Sage.Models.Apps.Klarna
         /// These defaults repeat the constants' text instead of referring to them, so a changed
         /// constant does not change them.
         /// </summary>
-        public string URL { get; set; } = "https://api.klarna.com";
-        public string Username { get; set; } = "<KLARNA_USERNAME>";
-        public string Password { get; set; } = "<KLARNA_PASSWORD>";
-        public string Email { get; set; } = "contact@merchant.example";
+        public string URL { get; set; } = _url;
+        public string Username { get; set; } = _username;
+        public string Password { get; set; } = _password;
+        public string Email { get; set; } = _email;
     }
 }
