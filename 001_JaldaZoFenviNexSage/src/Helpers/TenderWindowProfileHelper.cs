@@ -217,7 +217,7 @@ namespace JaldaZo.FenviNex.Sage.Helpers
 			if (orderedActive == null)
 				throw new ArgumentNullException(nameof(orderedActive));
 
-			var cache = profile.Tenders
+			var inactive = profile.Tenders
 				?.Where(t => t != null && !t.Active)
 				.Select(t => new TenderWindowTenderItem
 				{
@@ -229,29 +229,29 @@ namespace JaldaZo.FenviNex.Sage.Helpers
 				})
 					.ToList() ?? new List<TenderWindowTenderItem>();
 
-			var byId = new HashSet<int>();
+			var activeIds = new HashSet<int>();
 			var active = new List<TenderWindowTenderItem>();
 			foreach (var item in orderedActive.Where(t => t != null && t.TenderID > 0))
 			{
-				if (!byId.Add(item.TenderID))
+				if (!activeIds.Add(item.TenderID))
 					continue;
-				var u = Copy(item);
-				u.Active = true;
-				active.Add(u);
+				var copy = Copy(item);
+				copy.Active = true;
+				active.Add(copy);
 			}
 			if (profile.Tenders != null)
 			{
 				foreach (var item in profile.Tenders.Where(t => t != null && t.Active && t.TenderID > 0))
 				{
-					if (!byId.Add(item.TenderID))
+					if (!activeIds.Add(item.TenderID))
 						continue;
-					var u = Copy(item);
-					u.Active = true;
-					active.Add(u);
+					var copy = Copy(item);
+					copy.Active = true;
+					active.Add(copy);
 				}
 			}
 
-			profile.Tenders = active.Concat(cache.Where(t => !byId.Contains(t.TenderID))).ToList();
+			profile.Tenders = active.Concat(inactive.Where(t => !activeIds.Contains(t.TenderID))).ToList();
 		}
 
 		private static TenderWindowTenderItem Copy(TenderWindowTenderItem t)
@@ -445,17 +445,17 @@ namespace JaldaZo.FenviNex.Sage.Helpers
 			if (!string.IsNullOrWhiteSpace(previousProfileName) &&
 				!string.Equals(previousProfileName, profile.ProfileName, StringComparison.OrdinalIgnoreCase))
 			{
-				var renameIdx = container.Profiles.FirstOrDefault(p => string.Equals(p.ProfileName, previousProfileName, StringComparison.OrdinalIgnoreCase));
-				if (renameIdx != null)
-					container.Profiles.Remove(renameIdx);
+				var renamedProfile = container.Profiles.FirstOrDefault(p => string.Equals(p.ProfileName, previousProfileName, StringComparison.OrdinalIgnoreCase));
+				if (renamedProfile != null)
+					container.Profiles.Remove(renamedProfile);
 
 				foreach (var ws in container.Workstations.Where(w => string.Equals(w.ProfileName, previousProfileName, StringComparison.OrdinalIgnoreCase)))
 					ws.ProfileName = profile.ProfileName;
 			}
 
-			var idx = container.Profiles.FirstOrDefault(p => string.Equals(p.ProfileName, profile.ProfileName, StringComparison.OrdinalIgnoreCase));
-			if (idx != null)
-				container.Profiles.Remove(idx);
+			var existingProfile = container.Profiles.FirstOrDefault(p => string.Equals(p.ProfileName, profile.ProfileName, StringComparison.OrdinalIgnoreCase));
+			if (existingProfile != null)
+				container.Profiles.Remove(existingProfile);
 
 			container.Profiles.Add(profile);
 
@@ -502,9 +502,9 @@ namespace JaldaZo.FenviNex.Sage.Helpers
 			if (string.IsNullOrWhiteSpace(workstationID))
 				return null;
 
-			var a = FindWorkstationAssignment(Read(offline), workstationID)?.ProfileName;
-			if (a != null)
-				return a;
+			var assignedProfileName = FindWorkstationAssignment(Read(offline), workstationID)?.ProfileName;
+			if (assignedProfileName != null)
+				return assignedProfileName;
 
 			var fallback = FindWorkstationAssignment(Read(!offline), workstationID);
 			return fallback?.ProfileName;
