@@ -75,15 +75,15 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                 var profileToWorkSibs = Newtonsoft.Json.JsonConvert.DeserializeObject<Settings>(profileToWork.CustomSettings?.ToString());
 
                 // SIBS Auth #1
-                var auth1 = this.InitializePaymentRequest(TransactionAmount, Customer, Description, logger, profileToWorkSibs);
-                if (string.IsNullOrEmpty(auth1?.TransactionID) || string.IsNullOrEmpty(auth1?.TransactionSignature) || auth1.ReturnStatus.StatusCode != _StatusCodeOk)
+                var authResponse = this.InitializePaymentRequest(TransactionAmount, Customer, Description, logger, profileToWorkSibs);
+                if (string.IsNullOrEmpty(authResponse?.TransactionID) || string.IsNullOrEmpty(authResponse?.TransactionSignature) || authResponse.ReturnStatus.StatusCode != _StatusCodeOk)
                 {
                     logger.AddLog(HardwareModel, HardwareBrand, SyncLogsUtility.GetCurrentMethod(), "SIBS Auth #1 -> Failed or Empty", Offline);
                     return response;
                 }
 
                 // SIBS MB Way Payment
-                var mbWayPaymentResp = this.MbWayPayment(profileToWorkSibs, auth1.TransactionSignature, auth1.TransactionID, Customer.MobileTelephone1);
+                var mbWayPaymentResp = this.MbWayPayment(profileToWorkSibs, authResponse.TransactionSignature, authResponse.TransactionID, Customer.MobileTelephone1);
                 logger.AddLog(HardwareModel, HardwareBrand, SyncLogsUtility.GetCurrentMethod(), "SIBS MB Way Payment -> " + Newtonsoft.Json.JsonConvert.SerializeObject(mbWayPaymentResp), Offline);
                 if (string.IsNullOrEmpty(mbWayPaymentResp?.TransactionID))
                 {
@@ -99,7 +99,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                 while (!isPaymentTerminated && stopWatch.ElapsedMilliseconds < profileToWorkSibs.TimeSleepBetweenPaymentChecksMax)
                 {
                     // SIBS Payment Check
-                    var respCheck = this.MultibancoReferenceCheck(profileToWorkSibs, auth1.TransactionID);
+                    var respCheck = this.MultibancoReferenceCheck(profileToWorkSibs, authResponse.TransactionID);
                     logger.AddLog(HardwareModel, HardwareBrand, SyncLogsUtility.GetCurrentMethod(), "SIBS Payment Check -> " + Newtonsoft.Json.JsonConvert.SerializeObject(respCheck), Offline);
                     if (respCheck != null && respCheck.PaymentStatus != Status.Pending)
                     {
@@ -148,18 +148,17 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
 
         private Transaction BuildTransaction(double amount, string currency, string description, DateTime currentDateTime, string entity)
         {
-            var res = new Transaction
+            return new Transaction
             {
                 Description = description.ToString(),
                 Amount = new Amount { Currency = currency, Value = (decimal)amount },
                 PaymentReference = new PaymentReference { Entity = entity, FinalDatetime = currentDateTime, MaxAmount = new Amount { Currency = currency, Value = (decimal)amount }, MinAmount = new Amount { Currency = currency, Value = (decimal)amount } },
             };
-            return res;
         }
 
         private AuthResponse AuthMerchantRequest(Settings profileToWorkSibs, Transaction transaction)
         {
-            var auth1 = new AuthRequest
+            var authRequest = new AuthRequest
             {
                 Merchant = new Merchant
                 {
@@ -168,21 +167,19 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                 Transaction = transaction
             };
 
-            var url1 = $"{profileToWorkSibs.Endpoint}{profileToWorkSibs.EndpointAuth}".Trim();
-            var json1 = Newtonsoft.Json.JsonConvert.SerializeObject(auth1, new Newtonsoft.Json.JsonSerializerSettings { NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore, Formatting = Newtonsoft.Json.Formatting.Indented });
-
-            var body = json1;
+            var url = $"{profileToWorkSibs.Endpoint}{profileToWorkSibs.EndpointAuth}".Trim();
+            var json = Newtonsoft.Json.JsonConvert.SerializeObject(authRequest, new Newtonsoft.Json.JsonSerializerSettings { NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore, Formatting = Newtonsoft.Json.Formatting.Indented });
 
             var headers = new Dictionary<string, string>
             {
                 { HttpRequestHeaders.XIBMClientId, profileToWorkSibs.ClientID },
                 { HttpRequestHeaders.Authorization, $"{HttpRequestHeaders.AuthorizationScheme.Bearer} {(profileToWorkSibs.BearerTokenEncripted ? CryptoUtility.Decrypt(profileToWorkSibs.BearerToken, CryptoUtility.GenericKey) : profileToWorkSibs.BearerToken)}" }
             };
-            var execute = this.m_smartApp.HttpUtility.EXECUTE(
-                endpoint: url1,
+            this.m_smartApp.HttpUtility.EXECUTE(
+                endpoint: url,
                 queryParams: string.Empty,
                 httpMethod: CustomHttpMethod.POST,
-                requestObject: body,
+                requestObject: json,
                 requestHeader: headers,
                 responseObject: out AuthResponse authResponse,
                 httpErrorStatusCode: out string responseStatusCode,
@@ -215,28 +212,26 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
 
         private MBWayResponse MbWayPayment(Settings profileToWorkSibs, string transationSignature, string transationID, string customerPhone)
         {
-            var auth1 = new MBWayRequest
+            var mbWayRequest = new MBWayRequest
             {
                 CustomerPhone = $"+351#{customerPhone}",
             };
 
-            var url1 = $"{profileToWorkSibs.Endpoint}{profileToWorkSibs.EndpointAuth}{profileToWorkSibs.EndpointMBWay.Replace("{transactionID}", transationID)}".Trim();
-            var json1 = Newtonsoft.Json.JsonConvert.SerializeObject(auth1, new Newtonsoft.Json.JsonSerializerSettings { NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore, Formatting = Newtonsoft.Json.Formatting.Indented });
-
-            var body = json1;
+            var url = $"{profileToWorkSibs.Endpoint}{profileToWorkSibs.EndpointAuth}{profileToWorkSibs.EndpointMBWay.Replace("{transactionID}", transationID)}".Trim();
+            var json = Newtonsoft.Json.JsonConvert.SerializeObject(mbWayRequest, new Newtonsoft.Json.JsonSerializerSettings { NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore, Formatting = Newtonsoft.Json.Formatting.Indented });
 
             var headers = new Dictionary<string, string>
             {
                 { HttpRequestHeaders.XIBMClientId, profileToWorkSibs.ClientID },
                 { HttpRequestHeaders.Authorization, $"{HttpRequestHeaders.AuthorizationScheme.Digest} {transationSignature}" }
             };
-            var execute = this.m_smartApp.HttpUtility.EXECUTE(
-                endpoint: url1,
+            this.m_smartApp.HttpUtility.EXECUTE(
+                endpoint: url,
                 queryParams: string.Empty,
                 httpMethod: CustomHttpMethod.POST,
-                requestObject: body,
+                requestObject: json,
                 requestHeader: headers,
-                responseObject: out MBWayResponse authResponse,
+                responseObject: out MBWayResponse mbWayResponse,
                 httpErrorStatusCode: out string responseStatusCode,
                 httpErrorResult: out string errorResult,
                 userAgentName: string.Empty,
@@ -245,11 +240,11 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                 , securityProtocol: SecurityProtocolType.Tls12
                 );
 
-            if (authResponse == null)
+            if (mbWayResponse == null)
             {
                 if (!string.IsNullOrEmpty(responseStatusCode) && !string.IsNullOrEmpty(errorResult))
                 {
-                    authResponse = new MBWayResponse
+                    mbWayResponse = new MBWayResponse
                     {
                         ReturnStatus = new ReturnStatus
                         {
@@ -259,20 +254,20 @@ namespace JaldaZo.FenviNex.Sage.Machines.MBWay
                     };
                 }
             }
-            return authResponse;
+            return mbWayResponse;
         }
 
         private MultibancoReferenceCheckResponse MultibancoReferenceCheck(Settings profileToWorkSibs, string transationID)
         {
-            var url1 = $"{profileToWorkSibs.Endpoint}{profileToWorkSibs.EndpointAuth}{profileToWorkSibs.EndpointMBWayCheck.Replace("{transactionID}", transationID)}".Trim();
+            var url = $"{profileToWorkSibs.Endpoint}{profileToWorkSibs.EndpointAuth}{profileToWorkSibs.EndpointMBWayCheck.Replace("{transactionID}", transationID)}".Trim();
             var headers = new Dictionary<string, string>
             {
                 { HttpRequestHeaders.XIBMClientId, profileToWorkSibs.ClientID },
                 { HttpRequestHeaders.Authorization, $"{HttpRequestHeaders.AuthorizationScheme.Bearer} {(profileToWorkSibs.BearerTokenEncripted ? CryptoUtility.Decrypt(profileToWorkSibs.BearerToken, CryptoUtility.GenericKey) : profileToWorkSibs.BearerToken)}" }
             };
             string responseBody = default, errStatus = default, errResult = default;
-            var execute = this.m_smartApp.HttpUtility.GET(
-                url1,
+            this.m_smartApp.HttpUtility.GET(
+                url,
                 string.Empty,
                 headers,
                 ref responseBody,

@@ -30,7 +30,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
         #region Public Properties
 
         public string HardwareID { get { return this.HardwareBrand + "_" + this.HardwareModel; } }
-        public string HardwareType { get { return "TPA"; } }
+        public string HardwareType { get { return TPATypeText.TPA; } }
         public string HardwareBrand { get { return "SIBS"; } }
         public string HardwareModel { get { return "SIBS TPA"; } }
         public System.Drawing.Bitmap HardwareLogo { get { return null; } }
@@ -143,7 +143,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
                 if (!string.IsNullOrEmpty(sibsModel.IpAddress) && !string.IsNullOrEmpty(sibsModel.FrontID) && sibsModel.TerminaID != -1 && sibsModel.Active)
                 {
                     terminalClient = new TerminalClient(sibsModel.IpAddress, Guid.Parse(sibsModel.FrontID), sibsModel.TerminaID);
-                    this.terminalClient.TerminalDisconnectedReceived -= TerminalClient_TerminalDisconnectedReceived; ;
+                    this.terminalClient.TerminalDisconnectedReceived -= TerminalClient_TerminalDisconnectedReceived;
                     this.terminalClient.TerminalDisconnectedReceived += TerminalClient_TerminalDisconnectedReceived;
                     this.terminalClient.TerminalStatusReqResponseReceived -= TerminalClient_TerminalStatusReqResponseReceived;
                     this.terminalClient.TerminalStatusReqResponseReceived += TerminalClient_TerminalStatusReqResponseReceived;
@@ -197,7 +197,7 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
                     if (ServerRunning)
                     {
                         //Envia o parametro da frontId para acertar a sequencia de codigo do terminal                    
-                        var frontResult = Task.Run(() => terminalClient.SendRegisterFrontRequest(Guid.Parse(sibsModel.FrontID))).GetAwaiter().GetResult();
+                        Task.Run(() => terminalClient.SendRegisterFrontRequest(Guid.Parse(sibsModel.FrontID))).GetAwaiter().GetResult();
                     }
                 }
             }
@@ -481,7 +481,6 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
                 }
 
                 var resetResult = string.Empty;
-                var resetListVar = string.Empty;
 
                 if (!string.IsNullOrEmpty(resetResult))
                 {
@@ -551,83 +550,45 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
             SetAuthCredentialsReceived?.Invoke(this, setAuthCredentialsReqResponse);
         }
 
-        private void TerminalClient_ProcessPaymentReqReceived(object sender, ProcessPaymentReqResponse alarumTerminalResponseInfo)
+        private void TerminalClient_ProcessPaymentReqReceived(object sender, ProcessPaymentReqResponse terminalMessage)
         {
-            this.paymentResult = alarumTerminalResponseInfo?.PaymentData?.ErrorCode == 0 ? true : false;
-            this.paymentResponseObject = alarumTerminalResponseInfo;
+            this.paymentResult = terminalMessage?.PaymentData?.ErrorCode == 0;
+            this.paymentResponseObject = terminalMessage;
 
             if (this.paymentResult && this.paymentSent)
             {
-                bool resultDone = this.paymentResponseEvent.Set();
+                this.paymentResponseEvent.Set();
                 this.paymentSent = false;
             }
 
-            smartApp?.Logger.Info($"PaymentResult: {JsonConvert.SerializeObject(alarumTerminalResponseInfo)}");
+            smartApp?.Logger.Info($"PaymentResult: {JsonConvert.SerializeObject(terminalMessage)}");
         }
 
-        private void TerminalClient_ReceiptNotificationReceived(object sender, ReceiptNotification alarumTerminalResponseInfo)
+        private void TerminalClient_ReceiptNotificationReceived(object sender, ReceiptNotification terminalMessage)
         {
             this.paymentResult = true;
 
             if (this.paymentSent)
             {
-                bool resultDone = this.paymentResponseEvent.Set();
+                this.paymentResponseEvent.Set();
                 this.paymentSent = false;
             }
         }
 
-        private void TerminalClient_EventNotificationReceived(object sender, EventNotification alarumTerminalResponseInfo)
+        private void TerminalClient_EventNotificationReceived(object sender, EventNotification terminalMessage)
         {
-            smartApp?.Logger.Info("Evento: " + JsonConvert.SerializeObject(alarumTerminalResponseInfo));
+            smartApp?.Logger.Info("Evento: " + JsonConvert.SerializeObject(terminalMessage));
         }
 
-        private void TerminalClient_ErrorNotificationReceived(object sender, ErrorNotification alarumTerminalResponseInfo)
+        private void TerminalClient_ErrorNotificationReceived(object sender, ErrorNotification terminalMessage)
         {
-            smartApp?.Logger.Info("ErrorInfo: " + JsonConvert.SerializeObject(alarumTerminalResponseInfo));
+            smartApp?.Logger.Info("ErrorInfo: " + JsonConvert.SerializeObject(terminalMessage));
 
-            if (alarumTerminalResponseInfo.Message == nameof(TerminalEventSpecificCode.TerminalReady))
+            if (terminalMessage.Message == nameof(TerminalEventSpecificCode.TerminalReady))
                 terminalConnected = true;
 
             this.paymentResult = false;
-            this.TransactionMessage = alarumTerminalResponseInfo.MessagePT;
-
-            if (this.paymentSent)
-            {
-                bool resultDone = this.paymentResponseEvent.Set();
-                this.paymentSent = false;
-            }
-
-            TerminalErrorNotificationReceived?.Invoke(this, alarumTerminalResponseInfo);
-        }
-
-        private void TerminalClient_PairingReqReceived(object sender, PairingReqResponse alarumTerminalResponseInfo)
-        {
-            PairingReqReceived?.Invoke(this, alarumTerminalResponseInfo);
-        }
-
-        private async void TerminalClient_HeartbeatNotificationReceived(object sender, HeartbeatNotification alarumTerminalResponseInfo)
-        {
-            terminalConnected = true;
-
-            HearthbeatNotificationReceived?.Invoke(this, alarumTerminalResponseInfo);
-        }
-
-        private void TerminalClient_PairingNotificationReceived(object sender, PairingNotification alarumTerminalResponseInfo)
-        {
-            PairingNotificationReceived?.Invoke(this, alarumTerminalResponseInfo);
-        }
-
-        private void TerminalClient_ReconciliationReqReceived(object sender, ReconciliationReqResponse alarumTerminalResponseInfo)
-        {
-            this.reconciliationReqResponse = alarumTerminalResponseInfo?.ReconciliationData?.ErrorCode == 0 ? true : false;
-            this.reconciliationReqResponseObject = alarumTerminalResponseInfo;
-            this.reconciliationReqResponseEvent.Set();
-        }
-
-        private void TerminalClient_RefundReqReceived(object sender, RefundReqResponse alarumTerminalResponseInfo)
-        {
-            this.paymentResult = alarumTerminalResponseInfo?.RefundData?.ErrorCode == 0;
-            this.refundPaymentResponseObject = alarumTerminalResponseInfo;
+            this.TransactionMessage = terminalMessage.MessagePT;
 
             if (this.paymentSent)
             {
@@ -635,63 +596,101 @@ namespace JaldaZo.FenviNex.Sage.Machines.TPAs.Sibs
                 this.paymentSent = false;
             }
 
-            smartApp?.Logger.Info("PaymentResult: " + JsonConvert.SerializeObject(alarumTerminalResponseInfo));
-
+            TerminalErrorNotificationReceived?.Invoke(this, terminalMessage);
         }
 
-        private void TerminalClient_CommunicationsReqReceived(CommunicationsReqResponse alarumTerminalResponseInfo)
+        private void TerminalClient_PairingReqReceived(object sender, PairingReqResponse terminalMessage)
         {
-            CommunicationReqReceived?.Invoke(this, alarumTerminalResponseInfo);
+            PairingReqReceived?.Invoke(this, terminalMessage);
         }
 
-        private void TerminalClient_CustomerDataResponseReceived(CustomerDataResponse alarumTerminalResponseInfo)
+        private async void TerminalClient_HeartbeatNotificationReceived(object sender, HeartbeatNotification terminalMessage)
         {
-            this.FederalTaxID = alarumTerminalResponseInfo?.CustomerData?.FiscalNumber;
-            this.FederalTaxIDISO2Code = alarumTerminalResponseInfo?.CustomerData?.FiscalNumberCountryISO2Code;
-            CustomerDataResponseReceived?.Invoke(this, alarumTerminalResponseInfo);
+            terminalConnected = true;
+
+            HearthbeatNotificationReceived?.Invoke(this, terminalMessage);
         }
 
-        private void TerminalClient_LoyaltyInquiryResponseReceived(LoyaltyInquiryResponse alarumTerminalResponseInfo)
+        private void TerminalClient_PairingNotificationReceived(object sender, PairingNotification terminalMessage)
         {
-            this.SatisfactionScore = alarumTerminalResponseInfo.SatisfactionScore;
-            LoyaltyInquiryRequestReceived?.Invoke(this, alarumTerminalResponseInfo);
+            PairingNotificationReceived?.Invoke(this, terminalMessage);
         }
 
-        private void TerminalClient_PendingReversalsReqReceived(PendingReversalsReqResponse alarumTerminalResponseInfo)
+        private void TerminalClient_ReconciliationReqReceived(object sender, ReconciliationReqResponse terminalMessage)
         {
-            PendingRevarsalsRequestReceived?.Invoke(this, alarumTerminalResponseInfo);
+            this.reconciliationReqResponse = terminalMessage?.ReconciliationData?.ErrorCode == 0;
+            this.reconciliationReqResponseObject = terminalMessage;
+            this.reconciliationReqResponseEvent.Set();
         }
 
-        private void TerminalClient_DeletePendingReversalsReqReceived(DeletePendingReversalsReqResponse alarumTerminalResponseInfo)
+        private void TerminalClient_RefundReqReceived(object sender, RefundReqResponse terminalMessage)
         {
-            DeletePendingRevarsalsRequestReceived?.Invoke(this, alarumTerminalResponseInfo);
+            this.paymentResult = terminalMessage?.RefundData?.ErrorCode == 0;
+            this.refundPaymentResponseObject = terminalMessage;
+
+            if (this.paymentSent)
+            {
+                this.paymentResponseEvent.Set();
+                this.paymentSent = false;
+            }
+
+            smartApp?.Logger.Info("PaymentResult: " + JsonConvert.SerializeObject(terminalMessage));
+
         }
 
-        private void TerminalClient_SetMerchantDataReqReceived(SetMerchantDataReqResponse alarumTerminalResponseInfo)
+        private void TerminalClient_CommunicationsReqReceived(CommunicationsReqResponse terminalMessage)
         {
-            SetMerchantDataReqReceived?.Invoke(this, alarumTerminalResponseInfo);
+            CommunicationReqReceived?.Invoke(this, terminalMessage);
         }
 
-        private void TerminalClient_GetMerchantDataReqReceived(GetMerchantDataReqResponse alarumTerminalResponseInfo)
+        private void TerminalClient_CustomerDataResponseReceived(CustomerDataResponse terminalMessage)
         {
-            GetMerchantDataReqReceived?.Invoke(this, alarumTerminalResponseInfo);
+            this.FederalTaxID = terminalMessage?.CustomerData?.FiscalNumber;
+            this.FederalTaxIDISO2Code = terminalMessage?.CustomerData?.FiscalNumberCountryISO2Code;
+            CustomerDataResponseReceived?.Invoke(this, terminalMessage);
         }
 
-        private void TerminalClient_ConfigTerminalReqReceived(ConfigTerminalReqResponse alarumTerminalResponseInfo)
+        private void TerminalClient_LoyaltyInquiryResponseReceived(LoyaltyInquiryResponse terminalMessage)
         {
-            ConfigTerminalReqReceived?.Invoke(this, alarumTerminalResponseInfo);
+            this.SatisfactionScore = terminalMessage.SatisfactionScore;
+            LoyaltyInquiryRequestReceived?.Invoke(this, terminalMessage);
         }
 
-        private void TerminalClient_RegisterFrontResponseReceived(object sender, RegisterFrontResponse alarumTerminalResponseInfo)
+        private void TerminalClient_PendingReversalsReqReceived(PendingReversalsReqResponse terminalMessage)
         {
-            var resultSET = this.registerFrontResponseEvent.Set();
+            PendingRevarsalsRequestReceived?.Invoke(this, terminalMessage);
         }
 
-        private void TerminalClient_TerminalDisconnectedReceived(TerminalDisconnected alarumTerminalResponseInfo)
+        private void TerminalClient_DeletePendingReversalsReqReceived(DeletePendingReversalsReqResponse terminalMessage)
+        {
+            DeletePendingRevarsalsRequestReceived?.Invoke(this, terminalMessage);
+        }
+
+        private void TerminalClient_SetMerchantDataReqReceived(SetMerchantDataReqResponse terminalMessage)
+        {
+            SetMerchantDataReqReceived?.Invoke(this, terminalMessage);
+        }
+
+        private void TerminalClient_GetMerchantDataReqReceived(GetMerchantDataReqResponse terminalMessage)
+        {
+            GetMerchantDataReqReceived?.Invoke(this, terminalMessage);
+        }
+
+        private void TerminalClient_ConfigTerminalReqReceived(ConfigTerminalReqResponse terminalMessage)
+        {
+            ConfigTerminalReqReceived?.Invoke(this, terminalMessage);
+        }
+
+        private void TerminalClient_RegisterFrontResponseReceived(object sender, RegisterFrontResponse terminalMessage)
+        {
+            this.registerFrontResponseEvent.Set();
+        }
+
+        private void TerminalClient_TerminalDisconnectedReceived(TerminalDisconnected terminalMessage)
         {
             terminalConnected = false;
 
-            TerminalDisconnectedReceived?.Invoke(this, alarumTerminalResponseInfo);
+            TerminalDisconnectedReceived?.Invoke(this, terminalMessage);
         }
 
         public async Task SendPairingRequest()
