@@ -25,18 +25,18 @@ namespace VelvaTo.SQLite.Logging
 			{
 				return input;
 			}
-			string text = input;
+			string sanitized = input;
 			foreach (string sensitivePattern in SensitivePatterns)
 			{
 				try
 				{
-					text = Regex.Replace(text, sensitivePattern, "[REDACTED]", RegexOptions.IgnoreCase);
+					sanitized = Regex.Replace(sanitized, sensitivePattern, "[REDACTED]", RegexOptions.IgnoreCase);
 				}
 				catch (RegexMatchTimeoutException)
 				{
 				}
 			}
-			return text;
+			return sanitized;
 		}
 
 		public static bool IsSensitiveField(string fieldName)
@@ -55,27 +55,27 @@ namespace VelvaTo.SQLite.Logging
 			{
 				return null;
 			}
-			Dictionary<string, object> dictionary = new Dictionary<string, object>();
+			Dictionary<string, object> filtered = new Dictionary<string, object>();
 			foreach (KeyValuePair<string, object> item in input)
 			{
 				if (IsSensitiveField(item.Key))
 				{
-					dictionary[item.Key] = "[REDACTED]";
+					filtered[item.Key] = "[REDACTED]";
 				}
-				else if (item.Value is string input2)
+				else if (item.Value is string text)
 				{
-					dictionary[item.Key] = StripSensitiveData(input2);
+					filtered[item.Key] = StripSensitiveData(text);
 				}
-				else if (item.Value is Dictionary<string, object> input3)
+				else if (item.Value is Dictionary<string, object> nested)
 				{
-					dictionary[item.Key] = FilterDictionary(input3);
+					filtered[item.Key] = FilterDictionary(nested);
 				}
 				else
 				{
-					dictionary[item.Key] = item.Value;
+					filtered[item.Key] = item.Value;
 				}
 			}
-			return dictionary;
+			return filtered;
 		}
 
 		public static string SanitizeExceptionMessage(string message)
@@ -84,8 +84,8 @@ namespace VelvaTo.SQLite.Logging
 			{
 				return message;
 			}
-			string input = StripSensitiveData(message);
-			return Regex.Replace(input, "[A-Za-z]:\\\\(?:[^\\\\\\n\\r]*\\\\)*[^\\\\\\n\\r]*", "[FILE_PATH]", RegexOptions.IgnoreCase);
+			string stripped = StripSensitiveData(message);
+			return Regex.Replace(stripped, "[A-Za-z]:\\\\(?:[^\\\\\\n\\r]*\\\\)*[^\\\\\\n\\r]*", "[FILE_PATH]", RegexOptions.IgnoreCase);
 		}
 
 		public static string SanitizeRequestContent(string content)

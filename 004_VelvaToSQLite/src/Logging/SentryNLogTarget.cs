@@ -40,7 +40,7 @@ namespace VelvaTo.SQLite.Logging
 			try
 			{
 				SentryLevel sentryLevel = MapLogLevelToSentryLevel(logEvent.Level);
-				Dictionary<string, object> dictionary = new Dictionary<string, object>
+				Dictionary<string, object> tags = new Dictionary<string, object>
 				{
 					["logger_name"] = logEvent.LoggerName,
 					["log_level"] = logEvent.Level.ToString()
@@ -49,14 +49,14 @@ namespace VelvaTo.SQLite.Logging
 				{
 					foreach (KeyValuePair<object, object> objectProperty in logEvent.Properties)
 					{
-						string text = objectProperty.Key.ToString();
-						if (!SentryDataFilter.IsSensitiveField(text))
+						string propertyName = objectProperty.Key.ToString();
+						if (!SentryDataFilter.IsSensitiveField(propertyName))
 						{
-							dictionary[text] = objectProperty.Value ?? "null";
+							tags[propertyName] = objectProperty.Value ?? "null";
 						}
 					}
 				}
-				Dictionary<string, object> dictionary2 = new Dictionary<string, object>
+				Dictionary<string, object> extra = new Dictionary<string, object>
 				{
 					["log_message"] = logEvent.FormattedMessage,
 					["logger_name"] = logEvent.LoggerName,
@@ -66,17 +66,17 @@ namespace VelvaTo.SQLite.Logging
 				{
 					if (!string.IsNullOrEmpty(logEvent.Exception.Message))
 					{
-						dictionary2["exception_message"] = logEvent.Exception.Message;
+						extra["exception_message"] = logEvent.Exception.Message;
 					}
 					foreach (KeyValuePair<string, object> item in SentryContextExtractor.ExtractContext(logEvent.Exception))
 					{
-						dictionary2[item.Key] = item.Value;
+						extra[item.Key] = item.Value;
 					}
-					sentryService.CaptureException(logEvent.Exception, sentryLevel, dictionary, dictionary2);
+					sentryService.CaptureException(logEvent.Exception, sentryLevel, tags, extra);
 				}
 				else
 				{
-					sentryService.CaptureMessage(logEvent.FormattedMessage, sentryLevel, dictionary);
+					sentryService.CaptureMessage(logEvent.FormattedMessage, sentryLevel, tags);
 				}
 			}
 			catch (Exception ex)
@@ -89,7 +89,7 @@ namespace VelvaTo.SQLite.Logging
 		{
 			try
 			{
-				Dictionary<string, object> dictionary = new Dictionary<string, object>
+				Dictionary<string, object> data = new Dictionary<string, object>
 				{
 					["logger"] = logEvent.LoggerName,
 					["level"] = logEvent.Level.ToString()
@@ -98,15 +98,15 @@ namespace VelvaTo.SQLite.Logging
 				{
 					foreach (KeyValuePair<object, object> objectProperty in logEvent.Properties)
 					{
-						string text = objectProperty.Key.ToString();
-						if (!SentryDataFilter.IsSensitiveField(text))
+						string propertyName = objectProperty.Key.ToString();
+						if (!SentryDataFilter.IsSensitiveField(propertyName))
 						{
-							dictionary[text] = objectProperty.Value ?? "null";
+							data[propertyName] = objectProperty.Value ?? "null";
 						}
 					}
 				}
 				SentryLevel level = MapLogLevelToSentryLevel(logEvent.Level);
-				sentryService.AddBreadcrumb(logEvent.FormattedMessage, logEvent.LoggerName ?? "general", dictionary, level);
+				sentryService.AddBreadcrumb(logEvent.FormattedMessage, logEvent.LoggerName ?? "general", data, level);
 			}
 			catch (Exception ex)
 			{
