@@ -33,7 +33,7 @@ namespace VelvaTo.SQLite.Logging
 							ParameterInfo[] parameters = method.GetParameters();
 							if (parameters.Length != 0)
 							{
-								string parameterList = string.Join(", ", parameters.Select((ParameterInfo p) => string.Format("{0} {1}", p.ParameterType.Name, p.Name)));
+								string parameterList = string.Join(", ", parameters.Select(p => string.Format("{0} {1}", p.ParameterType.Name, p.Name)));
 								context["error_parameters"] = parameterList;
 							}
 						}

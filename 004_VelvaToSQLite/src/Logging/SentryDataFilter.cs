@@ -12,7 +12,7 @@ namespace VelvaTo.SQLite.Logging
 			"(?i)(password|passwd|pwd|pass)\\s*[:=]\\s*[^\\s]+", "(?i)(api.?key|apikey|secret|token|authorization)\\s*[:=]\\s*[^\\s]+", "(?i)(license|licensekey|license.?key)\\s*[:=]\\s*[^\\s]+", "(?i)(connection.?string)\\s*[:=]\\s*[^\\s}]+", "(?i)(x-api-key|x-auth-token)\\s*[:=]\\s*[^\\s]+", "Bearer\\s+[A-Za-z0-9\\-._~\\+\\/]+=*", "\\b\\d{4}[\\s\\-]?\\d{4}[\\s\\-]?\\d{4}[\\s\\-]?\\d{4}\\b", "(?i)(sage.?password|sage.?user|sage.?token)\\s*[:=]\\s*[^\\s]+", "(?i)(companynif|nif|vat.?number)\\s*[:=]\\s*\\d+", "(?i)(account.?number|invoice.?number|customer.?id)\\s*[:=]\\s*[^\\s}]+"
 		};
 
-		private static readonly string[] SensitiveFieldNames = new string[26]
+		private static readonly string[] SensitiveFieldNames = new string[]
 		{
 			"password", "passwd", "pwd", "pass", "secret", "apikey", "api_key", "api-key", "token", "authorization",
 			"auth_token", "license", "licensekey", "license_key", "connectionstring", "connection_string", "companynif", "nif", "vatnumber", "sagepassword",
@@ -46,7 +46,7 @@ namespace VelvaTo.SQLite.Logging
 				return false;
 			}
 			string normalized = fieldName.ToLower().Replace("_", "").Replace("-", "");
-			return SensitiveFieldNames.Any((string s) => normalized.Contains(s));
+			return SensitiveFieldNames.Any(s => normalized.Contains(s));
 		}
 
 		public static Dictionary<string, object> FilterDictionary(Dictionary<string, object> input)
@@ -103,7 +103,7 @@ namespace VelvaTo.SQLite.Logging
 			{
 				return false;
 			}
-			return new string[6] { "invoice", "account", "customer", "transaction", "nif", "vat" }.Any((string indicator) => text.IndexOf(indicator, StringComparison.OrdinalIgnoreCase) >= 0);
+			return new string[] { "invoice", "account", "customer", "transaction", "nif", "vat" }.Any(indicator => text.IndexOf(indicator, StringComparison.OrdinalIgnoreCase) >= 0);
 		}
 	}
 }
