@@ -360,7 +360,7 @@ namespace VelvaTo.SQLite
             _appName = appName;
             _appVersion = appVersion;
 
-            Engine = new Engine((Interfaces.ISmartApp)this);
+            Engine = new Engine(this);
             ShutdownApplication += SmartApp_ShutdownApplication;
 
             LogController = new LogController(this);
@@ -383,7 +383,7 @@ namespace VelvaTo.SQLite
             #region Engine setup
             if (IsInitialized)
             {
-                FrameworkControllers = new FrameworkControllers((Core.Interfaces.ISmartApp)this);
+                FrameworkControllers = new FrameworkControllers(this);
                 SageControllers = new SageControllers(this);
 
                 #region WebAPI setup
@@ -610,7 +610,7 @@ namespace VelvaTo.SQLite
         {
             Engine.ExecuteWhileInvoke(() =>
             {
-                return (SmartResponse)null;
+                return null;
             });
         }
 

@@ -37,7 +37,7 @@ namespace VelvaTo.SQLite.Controllers
                     images.Read(imagePath, settings);
 
 
-                    images.Write(tempFolder + "\\" + Path.GetFileName(imagePath.ToString().Replace(".pdf", "")) + ".bmp");
+                    images.Write(tempFolder + "\\" + Path.GetFileName(imagePath.Replace(".pdf", "")) + ".bmp");
                 }
 
                 DirectoryInfo d = new DirectoryInfo(tempFolder);

@@ -137,7 +137,7 @@ namespace VelvaTo.SQLite.Controllers
                 var sentryService = SentryService.GetInstance();
                 sentryService.Initialize(sentryConfig);
                 
-                SmartApp.Logger.Info($"Sentry initialized: {sentryConfig.ToString()}");
+                SmartApp.Logger.Info($"Sentry initialized: {sentryConfig}");
             }
             catch (Exception ex)
             {
@@ -158,7 +158,7 @@ namespace VelvaTo.SQLite.Controllers
                 var assembly = Assembly.GetExecutingAssembly();
                 var version = SmartApp._appVersion;
                 if (string.IsNullOrEmpty(version)) {
-                    version = FileVersionInfo.GetVersionInfo(assembly.Location).FileVersion?.ToString() ?? "unknown";
+                    version = FileVersionInfo.GetVersionInfo(assembly.Location).FileVersion ?? "unknown";
                 }
                 else {
                     version = SmartApp._appVersion;

@@ -40,7 +40,7 @@ namespace VelvaTo.SQLite.Filters
             {
                 try
                 {
-                    string privateKey = ApiKeys?.FirstOrDefault(x => x.Equals(apiKey.ToString().ToUpper(), StringComparison.InvariantCultureIgnoreCase));
+                    string privateKey = ApiKeys?.FirstOrDefault(x => x.Equals(apiKey.ToUpper(), StringComparison.InvariantCultureIgnoreCase));
 
                     if (privateKey?.Any() == true)
                     {

@@ -43,7 +43,7 @@ namespace VelvaTo.SQLite.Filters
                 try
                 {
                     //Get app xAPIkeys
-                    var xApiKeyResult = this.SmartApp.xAPIKeys.FirstOrDefault(x => x.Equals(apiKey.Value.FirstOrDefault().ToString().ToUpper(), StringComparison.InvariantCultureIgnoreCase));
+                    var xApiKeyResult = this.SmartApp.xAPIKeys.FirstOrDefault(x => x.Equals(apiKey.Value.FirstOrDefault().ToUpper(), StringComparison.InvariantCultureIgnoreCase));
 
                     //adicionar admin no principal
                     if (xApiKeyResult != null && xApiKeyResult.Count() > 0)

@@ -23,7 +23,7 @@ namespace VelvaTo.SQLite.Utilities
             {
                 tabControl.TabPages.Add(loopPanel.AccessibleName);
                 tabControl.TabPages[tabControl.TabPages.Count - 1].BackColor = Color.White;
-                tabControl.TabPages[tabControl.TabPages.Count - 1].Controls.Add((Control)loopPanel);
+                tabControl.TabPages[tabControl.TabPages.Count - 1].Controls.Add(loopPanel);
                 loopPanel.Left = 3;
                 loopPanel.Top = 6;
                 onFormUserControl.Width = 700;

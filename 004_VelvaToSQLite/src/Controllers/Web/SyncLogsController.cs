@@ -42,7 +42,7 @@ namespace VelvaTo.SQLite.Controllers.Web
 
 			var data = JsonConvert.SerializeObject(dt);
 
-			return Request.CreateResponse(HttpStatusCode.OK, (JArray)JArray.Parse(data));
+			return Request.CreateResponse(HttpStatusCode.OK, JArray.Parse(data));
 		}
 	}
 }

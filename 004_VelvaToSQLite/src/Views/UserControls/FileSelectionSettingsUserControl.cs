@@ -63,7 +63,7 @@ namespace VelvaTo.SQLite.Views.UserControls
                 // AddRow drops duplicates, so ["a","a"] yields one row.
                 value.ForEach(fe =>
                 {
-                    AddRow(fe.ToString(), ListOfFiles.FirstOrDefault(fod => fod.Value.ToString() == fe)?.Text);
+                    AddRow(fe, ListOfFiles.FirstOrDefault(fod => fod.Value.ToString() == fe)?.Text);
                 });
 
                 if (!_showDataGridView)
