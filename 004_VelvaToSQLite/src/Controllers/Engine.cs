@@ -219,9 +219,7 @@ namespace VelvaTo.SQLite.Controllers
 
         public static SmartResponse ExecuteWhileInvoke(Func<SmartResponse> methodToExecute)
         {
-            SmartResponse result = methodToExecute.Invoke();
-
-            return result;
+            return methodToExecute.Invoke();
         }
 
         private void Engine_Load(object sender, EventArgs e)

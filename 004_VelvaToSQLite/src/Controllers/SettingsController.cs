@@ -33,8 +33,7 @@ namespace VelvaTo.SQLite.Controllers
                 new SQLiteParameter("@key2", DbType.String) { Value = key2 }
             };
             var query = "select SettingValue from ConfGeneric where Key1 = @key1 and Key2 = @key2 limit 1;";
-            var jsonData = new SQLUtility(SmartApp).ExecuteCommandScalar(query, parameters);
-            return jsonData;
+            return new SQLUtility(SmartApp).ExecuteCommandScalar(query, parameters);
         }
 
         public T GetLocalSettings<T>(string key1, string key2, JsonConverter jsonConverter = default)

@@ -64,9 +64,7 @@ namespace VelvaTo.SQLite.Controllers.Sage
 
 		public DataTable DynamicSqlQueryV2(string sql, int connectionTimeout = 15, params object[] parameters)
 		{
-			var SQL = new SQLUtility(SmartApp);
-
-			return SQL.GetDataTable(sql, connectionTimeout, parameters);
+			return new SQLUtility(SmartApp).GetDataTable(sql, connectionTimeout, parameters);
 		}
 
 		internal int ExecuteSqlCommandWithAffectedRows(string sql, int connectionTimeout = 15, params object[] parameters)
@@ -76,9 +74,7 @@ namespace VelvaTo.SQLite.Controllers.Sage
 
 		internal int ExecuteSqlCommandWithLastID(string sql, int connectionTimeout = 15, params object[] parameters)
 		{
-			var SQL = new SQLUtility(SmartApp);
-
-			var scalar = SQL.ExecuteCommandScalar(sql + ";SELECT last_insert_rowid();", null);
+			var scalar = new SQLUtility(SmartApp).ExecuteCommandScalar(sql + ";SELECT last_insert_rowid();", null);
 			var newID = 0;
 
 			if (scalar != null)

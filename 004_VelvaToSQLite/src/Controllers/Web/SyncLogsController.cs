@@ -36,9 +36,7 @@ namespace VelvaTo.SQLite.Controllers.Web
 		[Route("v2/Framework/SyncLogs")]
 		public HttpResponseMessage V2Get()
 		{					
-			var SQL = new SQLUtility(SmartApp);
-			
-			var dt = SQL.GetDataTable("SELECT * FROM UX_SD_SyncLogs ORDER BY ID DESC");
+			var dt = new SQLUtility(SmartApp).GetDataTable("SELECT * FROM UX_SD_SyncLogs ORDER BY ID DESC");
 
 			var data = JsonConvert.SerializeObject(dt);
 
