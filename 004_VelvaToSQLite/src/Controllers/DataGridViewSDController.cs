@@ -49,7 +49,7 @@ namespace VelvaTo.SQLite.Controllers
             }
             catch (Exception ex)
             {
-                message = $"{"SaveDataGridViewSDSettings"} Message: {ex.Message}. InnerException: {(ex.InnerException != null ? ex.InnerException.Message : string.Empty)}. StackTrace: {ex.StackTrace}.";
+                message = $"{nameof(SaveDataGridViewSDSettings)} Message: {ex.Message}. InnerException: {(ex.InnerException != null ? ex.InnerException.Message : string.Empty)}. StackTrace: {ex.StackTrace}.";
                 status = false;
             }
 
@@ -98,7 +98,7 @@ namespace VelvaTo.SQLite.Controllers
             }
             catch (Exception ex)
             {
-                message = $"{"LoadDataGridViewSDSettings"} Message: {ex.Message}. InnerException: {(ex.InnerException != null ? ex.InnerException.Message : string.Empty)}. StackTrace: {ex.StackTrace}.";
+                message = $"{nameof(LoadDataGridViewSDSettings)} Message: {ex.Message}. InnerException: {(ex.InnerException != null ? ex.InnerException.Message : string.Empty)}. StackTrace: {ex.StackTrace}.";
                 status = false;
             }
 
@@ -128,7 +128,7 @@ namespace VelvaTo.SQLite.Controllers
             }
             catch (Exception ex)
             {
-                message = $"{"SetDataGridViewSDSettings"} Message: {ex.Message}. InnerException: {(ex.InnerException != null ? ex.InnerException.Message : string.Empty)}. StackTrace: {ex.StackTrace}.";
+                message = $"{nameof(SetDataGridViewSDSettings)} Message: {ex.Message}. InnerException: {(ex.InnerException != null ? ex.InnerException.Message : string.Empty)}. StackTrace: {ex.StackTrace}.";
                 status = false;
             }
 
