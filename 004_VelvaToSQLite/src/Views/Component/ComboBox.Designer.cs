@@ -19,7 +19,7 @@ namespace VelvaTo.SQLite.Views.Component
             // 
             // ComboBox
             // 
-            this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.ComboBoxTransDocument_KeyDown);
+            this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.ComboBox_KeyDown);
             this.ResumeLayout(false);
         }
     }

@@ -61,7 +61,7 @@ namespace VelvaTo.SQLite.Views.Component
         /// Enter moves focus to the next tab-stop control in the parent, wrapping to the first, as
         /// Tab would.
         /// </summary>
-        private void ComboBoxTransDocument_KeyDown(object sender, KeyEventArgs e)
+        private void ComboBox_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Return)
             {
