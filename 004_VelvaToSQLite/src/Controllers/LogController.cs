@@ -347,9 +347,9 @@ namespace VelvaTo.SQLite.Controllers
         {
             try
             {
-                var methodThatThrewAnException = MethodBase.GetCurrentMethod();
+                var currentMethod = MethodBase.GetCurrentMethod();
                 var message = ex.InnerException == null ? string.Empty : ex.InnerException.Message + (ex.InnerException.InnerException != null && !string.IsNullOrEmpty(ex.InnerException.InnerException.Message) ? ". " + ex.InnerException.InnerException.Message : string.Empty);
-                var logMessage = methodThatThrewAnException.DeclaringType.Name + "." + MethodBase.GetCurrentMethod().Name + " Message: " + ex.Message + ". InnerException: " + message + ". StackTrace: " + ex.StackTrace + ".";
+                var logMessage = currentMethod.DeclaringType.Name + "." + MethodBase.GetCurrentMethod().Name + " Message: " + ex.Message + ". InnerException: " + message + ". StackTrace: " + ex.StackTrace + ".";
                 SmartApp.Logger.Error(logMessage);
             }
             catch (Exception) { }

@@ -49,9 +49,9 @@ namespace VelvaTo.SQLite.Controllers
                 // therefore leaves this list without any controllers.
                 using (var result = new QueryController(SmartApp).DynamicSqlQueryV2(queryToSearch))
                 {
-                    result.Rows.Cast<DataRow>().ToList().ForEach(fe =>
+                    result.Rows.Cast<DataRow>().ToList().ForEach(row =>
                     {
-                        var tableName = fe[0].ToString();
+                        var tableName = row[0].ToString();
 
                         // LIMIT 1 is used because only the column structure of the result is
                         // needed.
