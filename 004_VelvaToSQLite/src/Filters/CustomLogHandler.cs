@@ -44,7 +44,7 @@ namespace VelvaTo.SQLite.Filters
             // Create and populate the log metadata container.
             var logMetadata = BuildRequestMetadata(request).Result;
             // Invoke the inner handler and await the response.
-            System.Net.Http.HttpResponseMessage response = await base.SendAsync(request, cancellationToken);
+            HttpResponseMessage response = await base.SendAsync(request, cancellationToken);
 
             // Update the log metadata container with the info from the response.
             logMetadata = BuildResponseMetadata(logMetadata, response);
