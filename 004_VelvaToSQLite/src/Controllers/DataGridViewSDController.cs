@@ -84,12 +84,12 @@ namespace VelvaTo.SQLite.Controllers
                 else
                 {
                     //default settings
-                    dataGridViewSDs?.ForEach(fe =>
+                    dataGridViewSDs?.ForEach(dataGridView =>
                     {
-                        DataGridView dataGridViewSD = dataGridViewSDs.FirstOrDefault(fod => fod.Name == fe.Name);
-                        if (dataGridViewSD != null && fe.DefaultDataGridViewConfiguration != null)
+                        DataGridView dataGridViewSD = dataGridViewSDs.FirstOrDefault(candidate => candidate.Name == dataGridView.Name);
+                        if (dataGridViewSD != null && dataGridView.DefaultDataGridViewConfiguration != null)
                         {
-                            dataGridViewSD.SetDataGridViewSettings(fe.DefaultDataGridViewConfiguration);
+                            dataGridViewSD.SetDataGridViewSettings(dataGridView.DefaultDataGridViewConfiguration);
                         }
                     });
                     status = false;
@@ -117,12 +117,12 @@ namespace VelvaTo.SQLite.Controllers
             try
             {
                 DataGridViewSettings dataGridViewSettings = JsonConvert.DeserializeObject<DataGridViewSettings>(dataGridViewSettingsJSON);
-                dataGridViewSettings?.DataGridViewSettingsLists.ForEach(fe =>
+                dataGridViewSettings?.DataGridViewSettingsLists.ForEach(settingsEntry =>
                 {
-                    DataGridView dataGridViewSD = dataGridViewSDs.FirstOrDefault(fod => fod.Name == fe.Name);
+                    DataGridView dataGridViewSD = dataGridViewSDs.FirstOrDefault(candidate => candidate.Name == settingsEntry.Name);
                     if (dataGridViewSD != null)
                     {
-                        dataGridViewSD.SetDataGridViewSettings(fe.DataGridViewConfiguration, false);
+                        dataGridViewSD.SetDataGridViewSettings(settingsEntry.DataGridViewConfiguration, false);
                     }
                 });
             }

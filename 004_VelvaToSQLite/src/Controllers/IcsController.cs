@@ -28,7 +28,7 @@ namespace VelvaTo.SQLite.Controllers
 
             if (result is null)
                 return null;
-            return result.OrderBy(ob => ob.Name).ToList();
+            return result.OrderBy(nic => nic.Name).ToList();
         }
 
         /// <summary>

@@ -17,37 +17,37 @@ namespace VelvaTo.SQLite.Utilities
                     {
                         if (arg != null && arg.StartsWith("-sp"))
                         {
-                            arg.Replace("-sp", String.Empty).Split(',').ToList().ForEach(fe =>
+                            arg.Replace("-sp", String.Empty).Split(',').ToList().ForEach(setting =>
                             {
-                                if (fe.StartsWith("SageVersion:") && Enum.TryParse(fe.Replace("SageVersion:", String.Empty), out SmartApp.SageProduct sageProduct))
+                                if (setting.StartsWith("SageVersion:") && Enum.TryParse(setting.Replace("SageVersion:", String.Empty), out SmartApp.SageProduct sageProduct))
                                 {
                                     config.AppSettings.Settings.Remove("SageProduct");
                                     config.AppSettings.Settings.Add("SageProduct", sageProduct.ToString());
                                 }
 
-                                if (fe.StartsWith("SageCompanyID:"))
+                                if (setting.StartsWith("SageCompanyID:"))
                                 {
                                     config.AppSettings.Settings.Remove("SageCompanyID");
-                                    config.AppSettings.Settings.Add("SageCompanyID", fe.Replace("SageCompanyID:", String.Empty));
+                                    config.AppSettings.Settings.Add("SageCompanyID", setting.Replace("SageCompanyID:", String.Empty));
                                 }
 
-                                if (fe.StartsWith("MachineID:"))
+                                if (setting.StartsWith("MachineID:"))
                                 {
                                     config.AppSettings.Settings.Remove("MachineID");
-                                    config.AppSettings.Settings.Add("MachineID", fe.Replace("MachineID:", String.Empty));
+                                    config.AppSettings.Settings.Add("MachineID", setting.Replace("MachineID:", String.Empty));
                                 }
 
-                                if (fe.StartsWith("OpenSettingsForm:"))
+                                if (setting.StartsWith("OpenSettingsForm:"))
                                 {
                                     openSettingsFormAux = true;
                                 }
 
-                                if (fe.StartsWith("OpenSmartLabelForm:"))
+                                if (setting.StartsWith("OpenSmartLabelForm:"))
                                 {
                                     openSmartLabelFormAux = true;
                                 }
 
-                                if (fe.StartsWith("SelfHostAPI:"))
+                                if (setting.StartsWith("SelfHostAPI:"))
                                 {
                                     config.AppSettings.Settings.Remove("SelfHostAPI");
                                     config.AppSettings.Settings.Add("SelfHostAPI", "true");

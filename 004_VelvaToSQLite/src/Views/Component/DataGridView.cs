@@ -165,9 +165,9 @@ namespace VelvaTo.SQLite.Views.Component
                     // Hidden columns are removed from Columns rather than made invisible, so later
                     // code and the saved layout no longer see them; names that are not found are
                     // ignored.
-                    ColumnsToHide.ForEach(fe =>
+                    ColumnsToHide.ForEach(columnName =>
                     {
-                        var col = this.Columns[fe];
+                        var col = this.Columns[columnName];
 
                         if (col != null) {
                             this.Columns.Remove(col);

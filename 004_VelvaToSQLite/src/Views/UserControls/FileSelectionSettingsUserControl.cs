@@ -61,9 +61,9 @@ namespace VelvaTo.SQLite.Views.UserControls
                 // Appends without clearing existing rows. Each value becomes the ID, and the text
                 // is taken from the ListOfFiles item with an equal Value (null when none matches).
                 // AddRow drops duplicates, so ["a","a"] yields one row.
-                value.ForEach(fe =>
+                value.ForEach(fileID =>
                 {
-                    AddRow(fe, ListOfFiles.FirstOrDefault(fod => fod.Value.ToString() == fe)?.Text);
+                    AddRow(fileID, ListOfFiles.FirstOrDefault(item => item.Value.ToString() == fileID)?.Text);
                 });
 
                 if (!_showDataGridView)
@@ -245,10 +245,10 @@ namespace VelvaTo.SQLite.Views.UserControls
             {
                 // Enter acts only when the text exactly equals some item's Value string; otherwise
                 // nothing happens.
-                var obj = ListOfFiles.FirstOrDefault(fod => fod.Value.ToString() == TbFileID.Text);
-                if (obj != null)
+                var matchingItem = ListOfFiles.FirstOrDefault(item => item.Value.ToString() == TbFileID.Text);
+                if (matchingItem != null)
                 {
-                    TbFileID.Text = obj.Value.ToString();
+                    TbFileID.Text = matchingItem.Value.ToString();
                     if (!_showDataGridView)
                     {
                         BAdd_Click(sender, e);

@@ -59,14 +59,14 @@ namespace VelvaTo.SQLite.Views.UserControls.SmartLabel
 
             var generateForm = new GenerateForm();
             // Reads the first panel in pParameters, which is the one the load handler added.
-            generateForm.GetContentFromPanel(pParameters.Controls.OfType<Panel>().FirstOrDefault()).ForEach(fe =>
+            generateForm.GetContentFromPanel(pParameters.Controls.OfType<Panel>().FirstOrDefault()).ForEach(field =>
             {
                 // Single quotes are doubled so the value stays inside its SQL literal: it's
                 // becomes 'it''s'.
-                DeclarationQueryString += $"DECLARE @{fe.label} VARCHAR(MAX) = '{fe.value?.Replace("'", "''")}';" + System.Environment.NewLine;
+                DeclarationQueryString += $"DECLARE @{field.label} VARCHAR(MAX) = '{field.value?.Replace("'", "''")}';" + System.Environment.NewLine;
                 // Each label must name a public property of ListLabelItemQuery that accepts a
                 // string value.
-                ListLabelItemQuery.GetType().GetProperty(fe.label).SetValue(ListLabelItemQuery, fe.value);
+                ListLabelItemQuery.GetType().GetProperty(field.label).SetValue(ListLabelItemQuery, field.value);
             });
 
             CloseForm(DialogResult.OK);
