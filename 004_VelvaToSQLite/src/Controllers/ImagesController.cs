@@ -40,9 +40,9 @@ namespace VelvaTo.SQLite.Controllers
                     images.Write(tempFolder + "\\" + Path.GetFileName(imagePath.Replace(".pdf", "")) + ".bmp");
                 }
 
-                DirectoryInfo d = new DirectoryInfo(tempFolder);
+                DirectoryInfo tempDirectory = new DirectoryInfo(tempFolder);
 
-                foreach (var file in d.GetFiles())
+                foreach (var file in tempDirectory.GetFiles())
                 {
                     Resize(file.FullName);
                     if (File.Exists(Path.GetDirectoryName(imagePath) + "\\" + file.Name))
@@ -79,17 +79,17 @@ namespace VelvaTo.SQLite.Controllers
 
                 double fixedWidth = 3000;
                 double fixedHeight = 0;
-                double size;
+                double percentage;
 
-                size = image.Width >= image.Height ? (fixedWidth * 100) / image.Width : (fixedWidth * 100) / image.Height;
+                percentage = image.Width >= image.Height ? (fixedWidth * 100) / image.Width : (fixedWidth * 100) / image.Height;
 
-                string FileFullPath = folder + "/" + fileName + ".temp";
+                string tempFilePath = folder + "/" + fileName + ".temp";
 
-                Bitmap img = ResizeImage(image, int.Parse(Math.Round((size / 100) * image.Width, 0).ToString()), int.Parse(Math.Round((size / 100) * image.Height, 0).ToString()));
-                img.Save(FileFullPath);
+                Bitmap resized = ResizeImage(image, int.Parse(Math.Round((percentage / 100) * image.Width, 0).ToString()), int.Parse(Math.Round((percentage / 100) * image.Height, 0).ToString()));
+                resized.Save(tempFilePath);
                 image.Dispose();
 
-                if (File.Exists(FileFullPath))
+                if (File.Exists(tempFilePath))
                 {
                     File.Delete(fullPath);
                 }

@@ -105,11 +105,11 @@ namespace VelvaTo.SQLite.Extensions
 
         public static T SerializeObject<T>(this JObject Obj, ISmartApp smartApp) 
         {
-            var serializerSettings = new Newtonsoft.Json.JsonSerializer()
+            var serializer = new Newtonsoft.Json.JsonSerializer()
             {
                 NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore,
             };
-            return Obj.ToObject<T>(serializerSettings);
+            return Obj.ToObject<T>(serializer);
         }
 
         //Extension method to set properties values.
