@@ -11,7 +11,7 @@ namespace VelvaTo.SQLite.Helpers
     {
         public static dynamic Serialize(dynamic item, Tuple<string, Type, dynamic>[] parts = null)
         {
-            dynamic Result = JsonConvert.DeserializeObject(JsonConvert.SerializeObject(item));
+            dynamic result = JsonConvert.DeserializeObject(JsonConvert.SerializeObject(item));
             if (parts != null)
             {
                 foreach (Tuple<string, Type, dynamic> parsable in parts)
@@ -33,15 +33,15 @@ namespace VelvaTo.SQLite.Helpers
                         }
                     }
 
-                    dynamic x = JsonConvert.DeserializeObject(JsonConvert.SerializeObject(parsableResult));
+                    dynamic parsedPart = JsonConvert.DeserializeObject(JsonConvert.SerializeObject(parsableResult));
 
 
-                    Result[parsable.Item1] = x;
+                    result[parsable.Item1] = parsedPart;
                 }
             }
 
 
-            return Result;
+            return result;
         }
 
         public static JToken SingleSerialize(Type ObjType, dynamic Obj)
