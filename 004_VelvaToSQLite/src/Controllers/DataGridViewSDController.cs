@@ -49,7 +49,7 @@ namespace VelvaTo.SQLite.Controllers
             }
             catch (Exception ex)
             {
-                message = $"{"SaveDataGridViewSDSettings"} Message: {ex.Message}. InnerException: {(ex.InnerException != null ? ex.InnerException.Message : string.Empty)}. StackTrace: {ex.StackTrace}.";
+                message = $"{nameof(SaveDataGridViewSDSettings)} Message: {ex.Message}. InnerException: {(ex.InnerException != null ? ex.InnerException.Message : string.Empty)}. StackTrace: {ex.StackTrace}.";
                 status = false;
             }
 
@@ -84,12 +84,12 @@ namespace VelvaTo.SQLite.Controllers
                 else
                 {
                     //default settings
-                    dataGridViewSDs?.ForEach(fe =>
+                    dataGridViewSDs?.ForEach(dataGridView =>
                     {
-                        DataGridView dataGridViewSD = dataGridViewSDs.FirstOrDefault(fod => fod.Name == fe.Name);
-                        if (dataGridViewSD != null && fe.DefaultDataGridViewConfiguration != null)
+                        DataGridView dataGridViewSD = dataGridViewSDs.FirstOrDefault(candidate => candidate.Name == dataGridView.Name);
+                        if (dataGridViewSD != null && dataGridView.DefaultDataGridViewConfiguration != null)
                         {
-                            dataGridViewSD.SetDataGridViewSettings(fe.DefaultDataGridViewConfiguration);
+                            dataGridViewSD.SetDataGridViewSettings(dataGridView.DefaultDataGridViewConfiguration);
                         }
                     });
                     status = false;
@@ -98,7 +98,7 @@ namespace VelvaTo.SQLite.Controllers
             }
             catch (Exception ex)
             {
-                message = $"{"LoadDataGridViewSDSettings"} Message: {ex.Message}. InnerException: {(ex.InnerException != null ? ex.InnerException.Message : string.Empty)}. StackTrace: {ex.StackTrace}.";
+                message = $"{nameof(LoadDataGridViewSDSettings)} Message: {ex.Message}. InnerException: {(ex.InnerException != null ? ex.InnerException.Message : string.Empty)}. StackTrace: {ex.StackTrace}.";
                 status = false;
             }
 
@@ -117,18 +117,18 @@ namespace VelvaTo.SQLite.Controllers
             try
             {
                 DataGridViewSettings dataGridViewSettings = JsonConvert.DeserializeObject<DataGridViewSettings>(dataGridViewSettingsJSON);
-                dataGridViewSettings?.DataGridViewSettingsLists.ForEach(fe =>
+                dataGridViewSettings?.DataGridViewSettingsLists.ForEach(settingsEntry =>
                 {
-                    DataGridView dataGridViewSD = dataGridViewSDs.FirstOrDefault(fod => fod.Name == fe.Name);
+                    DataGridView dataGridViewSD = dataGridViewSDs.FirstOrDefault(candidate => candidate.Name == settingsEntry.Name);
                     if (dataGridViewSD != null)
                     {
-                        dataGridViewSD.SetDataGridViewSettings(fe.DataGridViewConfiguration, false);
+                        dataGridViewSD.SetDataGridViewSettings(settingsEntry.DataGridViewConfiguration, false);
                     }
                 });
             }
             catch (Exception ex)
             {
-                message = $"{"SetDataGridViewSDSettings"} Message: {ex.Message}. InnerException: {(ex.InnerException != null ? ex.InnerException.Message : string.Empty)}. StackTrace: {ex.StackTrace}.";
+                message = $"{nameof(SetDataGridViewSDSettings)} Message: {ex.Message}. InnerException: {(ex.InnerException != null ? ex.InnerException.Message : string.Empty)}. StackTrace: {ex.StackTrace}.";
                 status = false;
             }
 

@@ -137,7 +137,7 @@ namespace VelvaTo.SQLite.Controllers
                 var sentryService = SentryService.GetInstance();
                 sentryService.Initialize(sentryConfig);
                 
-                SmartApp.Logger.Info($"Sentry initialized: {sentryConfig.ToString()}");
+                SmartApp.Logger.Info($"Sentry initialized: {sentryConfig}");
             }
             catch (Exception ex)
             {
@@ -158,7 +158,7 @@ namespace VelvaTo.SQLite.Controllers
                 var assembly = Assembly.GetExecutingAssembly();
                 var version = SmartApp._appVersion;
                 if (string.IsNullOrEmpty(version)) {
-                    version = FileVersionInfo.GetVersionInfo(assembly.Location).FileVersion?.ToString() ?? "unknown";
+                    version = FileVersionInfo.GetVersionInfo(assembly.Location).FileVersion ?? "unknown";
                 }
                 else {
                     version = SmartApp._appVersion;
@@ -347,9 +347,9 @@ namespace VelvaTo.SQLite.Controllers
         {
             try
             {
-                var methodThatThrewAnException = MethodBase.GetCurrentMethod();
+                var currentMethod = MethodBase.GetCurrentMethod();
                 var message = ex.InnerException == null ? string.Empty : ex.InnerException.Message + (ex.InnerException.InnerException != null && !string.IsNullOrEmpty(ex.InnerException.InnerException.Message) ? ". " + ex.InnerException.InnerException.Message : string.Empty);
-                var logMessage = methodThatThrewAnException.DeclaringType.Name + "." + MethodBase.GetCurrentMethod().Name + " Message: " + ex.Message + ". InnerException: " + message + ". StackTrace: " + ex.StackTrace + ".";
+                var logMessage = currentMethod.DeclaringType.Name + "." + MethodBase.GetCurrentMethod().Name + " Message: " + ex.Message + ". InnerException: " + message + ". StackTrace: " + ex.StackTrace + ".";
                 SmartApp.Logger.Error(logMessage);
             }
             catch (Exception) { }
