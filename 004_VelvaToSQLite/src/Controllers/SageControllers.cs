@@ -9,7 +9,6 @@ using VelvaTo.Core.Interfaces;
 using VelvaTo.SQLite.Controllers.Sage;
 using VelvaTo.SQLite.Extensions;
 using VelvaTo.SQLite.Interfaces;
-using VelvaTo.SQLite.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -31,10 +30,26 @@ namespace VelvaTo.SQLite.Controllers
             Restart = new RestartController(SmartApp);
             Query = new QueryController(SmartApp);
 
-            var queryTables = SQLUtility._queryToSearchUXTables;
+            var queryTables = $@"SELECT name AS TABLE_NAME
+            FROM sqlite_master
+            WHERE type = 'table'
+              AND lower(name) LIKE 'ux%'
+              AND (
+                SELECT lower(name)
+                FROM pragma_table_info(sqlite_master.name)
+                WHERE pk = 1
+                LIMIT 1
+              ) = 'id'
+            ORDER BY name;
+            ";
 
             // Views have no primary key, so every view whose name starts with ux is included.
-            var queryViews = SQLUtility._queryToSearchUXViews;
+            var queryViews = $@"SELECT name AS TABLE_NAME
+            FROM sqlite_master
+            WHERE type = 'view'
+              AND lower(name) LIKE 'ux%'
+            ORDER BY name;
+            ";
 
             AddUXTables(queryTables, UXTables);
             AddUXTables(queryViews, UXViews);
