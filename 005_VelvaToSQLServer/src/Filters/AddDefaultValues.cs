@@ -22,7 +22,7 @@ namespace VelvaTo.SQLServer.Filters
         private const string _SAFT_Get_InitialDate = "InitialDate";
         private const string _SAFT_Get_FinalDate = "FinalDate";
         private const string _SAFT_Get_SaftSimplified = "SaftSimplified";
-        private const string _SAFT_Get_FinalDate_Format = "yyyy-MM-dd";
+        private const string _SAFT_Get_Date_Format = "yyyy-MM-dd";
         private const string _SAFT_Get_SaftType = "SaftType";
         private const SaftTypeEnum _SAFT_Get_SaftTypeValue = SaftTypeEnum.FaturaçaoT;
         private const string _SAFT_Get_TransmissionStatus = "TransmissionStatus";
@@ -46,12 +46,12 @@ namespace VelvaTo.SQLServer.Filters
 
                     if (operation.operationId == _SAFT_Get && param.name == _SAFT_Get_InitialDate && param.@default == null)
                     {
-                        param.@default = DateTime.Now.Date.AddMonths(-1).ToStartMonth().Date.ToString(_SAFT_Get_FinalDate_Format);
+                        param.@default = DateTime.Now.Date.AddMonths(-1).ToStartMonth().Date.ToString(_SAFT_Get_Date_Format);
                     }
 
                     if (operation.operationId == _SAFT_Get && param.name == _SAFT_Get_FinalDate && param.@default == null)
                     {
-                        param.@default = DateTime.Now.Date.AddMonths(-1).ToEndMonth().Date.ToString(_SAFT_Get_FinalDate_Format);
+                        param.@default = DateTime.Now.Date.AddMonths(-1).ToEndMonth().Date.ToString(_SAFT_Get_Date_Format);
                     }
 
                     if (operation.operationId == _SAFT_Get && param.name == _SAFT_Get_SaftType && param.@default == null)
